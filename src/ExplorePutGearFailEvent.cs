@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+using Miroza.Tutorial;
+/// <summary>
+/// Completes this step when putting a gear down fails. It listens on a static event.
+/// </summary>
+public class ExplorePutGearFailEvent : TutorialEvent
+{
+    public override void Init(TutorialManager manager, Action<TutorialEvent> shootEvent)
+    {
+        base.Init(manager, shootEvent);
+        ExploreDragGearBtn._putFailEvent += Shoot;
+    }
+    /// <summary>
+    /// The event is static, so a handler that is not removed outlives this step.
+    /// </summary>
+    public override void Cancel()
+    {
+        ExploreDragGearBtn._putFailEvent -= Shoot;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no fields or methods, so attaching it adds no behaviour.
+/// </summary>
+public class PlayTipBallFail : UnityEngine.MonoBehaviour
+{
+}
