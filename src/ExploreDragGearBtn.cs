@@ -306,7 +306,7 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
             // 检查碰撞
             if (_localization)
             {
-                var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, out _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward);
+                var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, ref _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward);
                 _localization = adjust._isAdjust;
                 _addNearMatchList = adjust._relaList;
 
@@ -683,7 +683,7 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
         // 检查碰撞
         if (_localization)
         {
-            var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, out _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward, _currentLayer);
+            var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, ref _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward, _currentLayer);
             _localization = adjust._isAdjust;
             _addNearMatchList = adjust._relaList;
 
@@ -789,7 +789,7 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
         // 检查碰撞
         if (_localization)
         {
-            var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, out _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward, _currentLayer);
+            var adjust = GearModuleManager.MatchGearWheel(_mineShadow, _mineObj, _relaColumn, ref _nearMathch, true, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward, _currentLayer);
             _localization = adjust._isAdjust;
             _addNearMatchList = adjust._relaList;
 

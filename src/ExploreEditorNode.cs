@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.IO;
 using Miroza.UI;
 using System.Collections.Generic;

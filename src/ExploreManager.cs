@@ -16,7 +16,7 @@ public class ExploreManager : MonoBehaviour
     /// When empty or null, LoadData treats the session as the player's own save; any other value is
     /// read as a shared layout and switches the mode to Other.
     /// </summary>
-    public static string _json;
+    public static string _json { get { return ExplorePage._json; } }
     public static ExploreManager Instance;
 
     private ExploreState _state;
@@ -257,7 +257,7 @@ public class ExploreManager : MonoBehaviour
         else
         {
             SetMode(ExploreMode.Other);
-            ExploreDataBase.Instance.InitObjFromConditionJson(_json);
+            ExploreDataBase.Instance.InitObjFromConditionJson(_json, true);
         }
 
         //Init Build Data

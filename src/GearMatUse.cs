@@ -7,6 +7,9 @@ public class GearMatUse : MonoBehaviour
 
     public static Material _colomnMat = null;
 
+    // Slots of _specialMatAry: 2 marks an invalid placement and 3 a valid one.
+    public enum MatType { ErrorColor = 2, LightColor = 3 }
+
     public static void ResetCurrentNormalMat()
     {
         for (int i = 0; i < GearHelpManager.Instance.CameraOperateBase.GetCurrentLayerParent().transform.childCount; i++)
@@ -34,7 +37,7 @@ public class GearMatUse : MonoBehaviour
         }
     }
 
-    public static void SetMatByLayer(int layer, int specialIndex)
+    public static void SetMatByLayer(int layer, int specialIndex = 0)
     {
         for (int i = 0; i < GearHelpManager.Instance.CameraOperateBase.GetLayerParent(layer).transform.childCount; i++)
         {

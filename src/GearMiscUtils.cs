@@ -117,7 +117,7 @@ public class GearMiscUtils
 
 		public GameObject _powerObj;
 
-		public Fraction(int numerator, int denominator, GameObject powerObj)
+		public Fraction(int numerator, int denominator, GameObject powerObj = null)
 		{
 			// The denominator must be nonzero, or the integer division below throws. Integer parts
 			// truncate toward zero: 7/2 gives 3.

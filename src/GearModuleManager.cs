@@ -148,7 +148,7 @@ public class GearModuleManager
 
     }
 
-    public static bool ResetManualRotDic(GameObject gearObj, GearMiscUtils.Fraction speed, GameObject powerObj)
+    public static bool ResetManualRotDic(GameObject gearObj = null, GearMiscUtils.Fraction speed = default(GearMiscUtils.Fraction), GameObject powerObj = null)
     {
         _manualRotDic.Clear();
         // A zero denominator is replaced by a speed of 1/1, so Fraction never divides by zero
@@ -203,7 +203,7 @@ public class GearModuleManager
 
 
     // 执行自动旋转齿轮
-    public static void AutoAntiClockwiseRot(bool isReverse,bool isViewMode)
+    public static void AutoAntiClockwiseRot(bool isReverse,bool isViewMode = false)
     {
         _isViewMode = isViewMode;
         foreach (GameObject go in AutoRotateDic.Keys)
@@ -775,7 +775,7 @@ public class GearModuleManager
         GearMatUse.ResetCurrentNormalMat();
     }
     
-    public static Transform GetAttachGearWheel(Vector3 pos, Vector3 halfExtend, Vector3 dir, Quaternion rot, float maxDistance, string layer)
+    public static Transform GetAttachGearWheel(Vector3 pos, Vector3 halfExtend, Vector3 dir, Quaternion rot, float maxDistance = 0, string layer = "9")
     {
         // Only the first hit whose grandparent is a gear wheel is returned; hit order comes from
         // BoxCastAll.

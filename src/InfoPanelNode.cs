@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Miroza.UI;
-using GearData;
+using static GearData;
 
 public class InfoPanelNode : Node
 {

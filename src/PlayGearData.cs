@@ -16,7 +16,12 @@ public class PlayGearData : GearData, IGearDataBase {
 	public enum WheelBaffleType {
 		Horizontal,
 		Left,
-		Right
+		Right,
+		// No placed baffle gets this type (placement stores 0, 1 or 2), so the tip ball's
+		// "!= Vertical" checks hold for every baffle. Mid and UpFan are the top-rim baffle, stored as 0.
+		Vertical,
+		Mid = Horizontal,
+		UpFan = Horizontal
 	}
     public class PlayObstacleData
     {

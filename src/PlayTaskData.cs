@@ -1,5 +1,6 @@
 using UnityEngine;
-using System;
+using Action = System.Action;
+using Math = System.Math;
 using System.Collections;
 using System.Collections.Generic;
 using Miroza.UI;

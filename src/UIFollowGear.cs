@@ -87,7 +87,7 @@ public class UIFollowGear : MonoBehaviour
         }
     }
 
-    public void SetFollowGear(Transform follow, Vector3 offset, Vector3 worldPosOffset)
+    public void SetFollowGear(Transform follow, Vector3 offset, Vector3 worldPosOffset = default(Vector3))
     {
         _follow = follow;
         _offset = offset;

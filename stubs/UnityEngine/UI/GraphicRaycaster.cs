@@ -1,0 +1,31 @@
+// Stand-in for UnityEngine.UI's GraphicRaycaster on a screen-space overlay canvas: the active,
+// enabled raycast targets under the canvas whose rect holds the screen point, topmost first.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class GraphicRaycaster : UIBehaviour
+    {
+        public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            Graphic[] graphics = GetComponentsInChildren<Graphic>();
+            for (int i = graphics.Length - 1; i >= 0; i--)
+            {
+                Graphic graphic = graphics[i];
+                RectTransform rt = graphic.rectTransform;
+                if (!graphic.raycastTarget || !graphic.IsActive() || rt == null)
+                {
+                    continue;
+                }
+                Vector2 p = eventData.position;
+                Vector3 local = rt.InverseTransformPoint(new Vector3(p.x, p.y, rt.position.z));
+                Rect r = rt.rect;
+                if (local.x >= r.x && local.x <= r.x + r.width && local.y >= r.y && local.y <= r.y + r.height)
+                {
+                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
+                }
+            }
+        }
+    }
+}
