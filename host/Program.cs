@@ -70,7 +70,7 @@ public static class Program
             foreach (Component c in UnityEngine.Object.FindObjectsOfType<Page>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<Node>()))
             {
                 if (_shown.Add(c))
-                    Console.WriteLine((c is Page ? "page opened: " : "node opened: ") + c.name.Replace("(Clone)", ""));
+                    Console.WriteLine(c is Page ? "page opened: " + c.name.Replace("(Clone)", "") : "node opened: " + c.GetType().Name);
             }
             _shown.RemoveWhere(c => c == null || !c.gameObject.activeInHierarchy);
         }

@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Miroza.UI;
@@ -29,14 +28,12 @@ public class LoadSceneManager : MonoBehaviour
     /// With recordLast the page that is open now is remembered for PageManager.OpenLastPage; a
     /// reload or a one-way move passes false.
     /// </summary>
+    /// The page opens as soon as the scene has loaded, before the scene's Start, which reads it.
     public void LoadSceneAsyncAndOpenPage(string sceneName, string pageName, bool recordLast = true)
     {
-        StartCoroutine(LoadAndOpen(sceneName, pageName, recordLast));
-    }
-
-    private IEnumerator LoadAndOpen(string sceneName, string pageName, bool recordLast)
-    {
-        yield return SceneManager.LoadSceneAsync(sceneName);
-        PageManager.Instance.OpenPage(pageName, recordLast);
+        SceneManager.LoadSceneAsync(sceneName).completed += delegate
+        {
+            PageManager.Instance.OpenPage(pageName, recordLast);
+        };
     }
 }
