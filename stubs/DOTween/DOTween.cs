@@ -1,5 +1,4 @@
-// Stand-in for DOTween's DOTween static class and its update loop: every tween that is not inside a
-// Sequence advances by Time.deltaTime on the frame loop (after Update, before LateUpdate), and is
+// Stand-in for DOTween's DOTween static class and its update loop: every tween advances by Time.deltaTime on the frame loop (after Update, before LateUpdate), and is
 // killed when complete or when its target is destroyed.
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,11 +8,6 @@ namespace DG.Tweening
     public static class DOTween
     {
         internal static Ease defaultEaseType = Ease.OutQuad;
-
-        public static Sequence Sequence()
-        {
-            return new Sequence();
-        }
     }
 
     internal static class TweenManager
@@ -35,7 +29,7 @@ namespace DG.Tweening
             float dt = Time.deltaTime;
             foreach (Tween t in s_tweens.ToArray())
             {
-                if (!t.active || t.sequenceParent != null)
+                if (!t.active)
                 {
                     continue;
                 }
@@ -50,7 +44,7 @@ namespace DG.Tweening
                     t.DoKill();
                 }
             }
-            s_tweens.RemoveAll(t => !t.active || t.sequenceParent != null);
+            s_tweens.RemoveAll(t => !t.active);
         }
     }
 }

@@ -27,7 +27,6 @@ namespace DG.Tweening
         internal bool isComplete;
         internal bool startupDone;
         internal float elapsed;
-        internal Sequence sequenceParent;
 
         internal abstract float Duration { get; }
 

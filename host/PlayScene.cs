@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public static partial class SceneRoots
+{
+    /// <summary>
+    /// The Play scene's roots.
+    /// </summary>
+    static void CreatePlay()
+    {
+    }
+}
