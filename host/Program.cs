@@ -1,13 +1,16 @@
 // The start: plays Unity's part for the game. It creates the start scene's object (a GameObject with
 // StartScene), runs the frame loop and reads typed commands from standard input, one a line:
 //   frames N      run N frames
-//   click PATH    invoke the onClick of the Button whose object path ends with PATH
+//   click PATH    invoke the onClick of the shown Button whose object path ends with PATH
+//   drag PATH X1 Y1 X2 Y2   press the shown object whose path ends with PATH at screen point (X1, Y1),
+//                 drag it to (X2, Y2) and let go, as Unity's EventSystem calls its handlers
 //   quit          stop (so does the end of input)
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Miroza.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -17,6 +20,7 @@ public static class Program
 
     public static void Main()
     {
+        GameServer.Start();
         Start();
         Frames(1);
         string line;
@@ -42,6 +46,14 @@ public static class Program
                         button.onClick.Invoke();
                         Frames(1);
                     }
+                    break;
+                case "drag":
+                    string[] a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Transform dragged = Find(a[0]);
+                    if (dragged == null)
+                        Console.WriteLine("nothing at " + a[0]);
+                    else
+                        Drag(dragged.gameObject, new Vector2(float.Parse(a[1]), float.Parse(a[2])), new Vector2(float.Parse(a[3]), float.Parse(a[4])));
                     break;
                 default:
                     Console.WriteLine("unknown command: " + words[0]);
@@ -77,11 +89,46 @@ public static class Program
     }
 
     /// <summary>
-    /// The Button whose object path ends with the given path, inactive ones too.
+    /// The shown Button whose object path ends with the given path.
     /// </summary>
     public static Button FindButton(string path)
     {
-        return UnityEngine.Object.FindObjectsOfType<Button>(true).FirstOrDefault(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
+        return UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
+    }
+
+    /// <summary>
+    /// The shown object whose path ends with the given path.
+    /// </summary>
+    public static Transform Find(string path)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => ("/" + PathOf(t)).EndsWith("/" + path));
+    }
+
+    /// <summary>
+    /// Presses the object at from, drags it to to and lets go, calling its handlers as Unity's EventSystem does.
+    /// </summary>
+    public static void Drag(GameObject go, Vector2 from, Vector2 to)
+    {
+        PointerEventData e = new PointerEventData(EventSystem.current) { position = from };
+        Input.SetMousePosition(from);
+        Input.SetMouseButton(0, true);
+        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())
+            h.OnPointerDown(e);
+        Frames(1);
+        Input.SetMousePosition(to);
+        e.position = to;
+        e.delta = to - from;
+        foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>())
+            h.OnBeginDrag(e);
+        foreach (IDragHandler h in go.GetComponents<IDragHandler>())
+            h.OnDrag(e);
+        Frames(1);
+        foreach (IEndDragHandler h in go.GetComponents<IEndDragHandler>())
+            h.OnEndDrag(e);
+        Input.SetMouseButton(0, false);
+        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>())
+            h.OnPointerUp(e);
+        Frames(1);
     }
 
     static string PathOf(Transform t)

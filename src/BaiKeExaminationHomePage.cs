@@ -74,11 +74,13 @@ public class BaiKeExaminationHomePage : Page
     {
         if (_questions.Count == 0)
         {
-            // The Test point is finished only when every question was answered right.
+            // The Test point is finished only when every question was answered right; the reopened
+            // page's score is refreshed to count it.
             PageManager.Instance.OpenLastPage();
             if (ExaminationConfig.Instance.IsQuestionsComplete(_item.param))
             {
                 ModuleController.Instance.FinishStepByOtherPage(_item);
+                ModulePage.Instance.ModuleTitleNode.Refresh();
             }
             return;
         }

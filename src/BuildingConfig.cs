@@ -51,7 +51,7 @@ public class BuildingConfig : IConfig
 	{
 		if(_items.ContainsKey(index))
 			return _items[index];
-		// An unknown id returns null, since the item type is a class created with new.
+		// An unknown id returns an empty item, since the item type is a struct.
 		return default(BuildingConfigItem);
 	}
 }

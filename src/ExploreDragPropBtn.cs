@@ -483,7 +483,7 @@ public class ExploreDragPropBtn : PropBtnBase,
                     {
                         case BuildType.Building:
                             // A building clears decorations it covers.
-                            ExploreGroundManager.Instance.ClearCoverDecorate(_buildId, pos);
+                            ExploreGroundManager.Instance.ClearCoverDecorate(_buildId, bdPut._obj.transform.position);
 
                             ExplorePage.Instance._exploreInfoNode.DragEndBuilding(bdPut._obj);
                             break;

@@ -1327,7 +1327,7 @@ public class ExploreOperateNode : Node, IGearOperateBase
                 switch (_dragBuildingItem._buildingType)
                 {
                     case BuildType.Building:
-                        ExploreGroundManager.Instance.ClearCoverDecorate(_dragBuildingId, pos);
+                        ExploreGroundManager.Instance.ClearCoverDecorate(_dragBuildingId, nbd._obj.transform.position);
                         ExplorePage.Instance._exploreInfoNode.DragEndBuilding(nbd._obj);
                         break;
                     case BuildType.Decorate:

@@ -29,11 +29,12 @@ public class ModuleGetReadyNode : Node
     }
 
     /// <summary>
-    /// The Play scene opens the level named by the item's param.
+    /// The Play scene opens the level named by the item's param; the board is remembered, as the
+    /// Play page's return and continue buttons go back to it.
     /// </summary>
     void StartPlay()
     {
         ModuleInfo.InitItemData(_item);
-        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage", false);
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage");
     }
 }

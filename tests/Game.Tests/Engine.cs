@@ -15,5 +15,6 @@ public static class Engine
         System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
         Player.Reset();
         PlayerPrefs.DeleteAll();
+        Miroza.SaveData.SaveDataUtils.ClearAll();
     }
 }

@@ -138,6 +138,7 @@ namespace UnityEngine.SceneManagement
         {
             s_pending.Clear();
             s_active = new Scene("");
+            sceneLoaded = null;
         }
     }
 }

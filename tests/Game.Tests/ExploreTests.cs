@@ -1,0 +1,249 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using Miroza.SaveData;
+using Miroza.Tutorial;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The park: opened as the Module board's terminal opens it, buildings, gears and a motor dragged out
+/// of the bottom bar the way the EventSystem drives a drag, against the game-server stand-in.
+/// </summary>
+[Collection("Engine")]
+public class ExploreTests : IDisposable
+{
+    readonly GameServer _server = GameServer.Start();
+
+    public void Dispose()
+    {
+        _server.Stop();
+    }
+
+    static ExploreDataBase Data
+    {
+        get { return ExploreDataBase.Instance; }
+    }
+
+    static ExploreOperateNode Operate
+    {
+        get { return ExplorePage.Instance._exploreOperateNode; }
+    }
+
+    /// <summary>
+    /// A fresh program opens the Explore scene and its page.
+    /// </summary>
+    static void Open()
+    {
+        Engine.Reset();
+        TutorialManager.Instance.StopTutorial();
+        ExplorePage._json = null;
+        GearDelArea._delete = false;
+        GearUIUtils.ClearCustomClickAction();
+        typeof(SceneManager).GetField("sceneLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
+        Load();
+    }
+
+    static void Load()
+    {
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Explore", "ExplorePage");
+        Program.Frames(5);
+    }
+
+    /// <summary>
+    /// A new player takes the daily gift (one windmill, dated by the server) and enters the park,
+    /// where the first lesson puts a twelve gear on an axle at the centre.
+    /// </summary>
+    static GameObject EnterAsNewPlayer()
+    {
+        Open();
+        Program.FindButton("BtnReceive").onClick.Invoke();
+        for (int i = 0; i < 300 && Program.FindButton("goOn") == null; i++)
+        {
+            Thread.Sleep(5);
+            Program.Frames(1);
+        }
+        Program.FindButton("goOn").onClick.Invoke();
+        Program.FindButton("BtnEnter").onClick.Invoke();
+        Program.Frames(2);
+        return Data.GetGearAxisDataByIndex(Data.GetAllGearAxis()[0])._relaAxisGo;
+    }
+
+    /// <summary>
+    /// Presses the bar's button, drags straight up out of the bar and lets go with the finger at the screen
+    /// point under which the dragged thing sits at target (the code lifts it DragOffsetUp above the finger).
+    /// </summary>
+    static void Drag(string button, Vector3 target)
+    {
+        Transform t = Operate.transform.Find("BottomBar");
+        PropBtnBase btn = Array.Find(t.GetComponentsInChildren<PropBtnBase>(true), b => b.name == button);
+        Vector2 to = Camera.main.WorldToScreenPoint(target) - new Vector3(0, Screen.height * ExploreConstantData.Instance.DragOffsetUp);
+        Program.Drag(btn.gameObject, new Vector2(to.x, 40), to);
+    }
+
+    static Vector3 Ground(float x, float z)
+    {
+        return new Vector3(x, ExploreManager.Instance._buildLayer.transform.position.y, z);
+    }
+
+    /// <summary>
+    /// The floating tip shown (then taken away), or null.
+    /// </summary>
+    static string Tip()
+    {
+        PromptNode tip = UnityEngine.Object.FindObjectOfType<PromptNode>();
+        if (tip == null)
+            return null;
+        string text = tip.transform.Find("Text").GetComponent<Text>().text;
+        UnityEngine.Object.DestroyImmediate(tip.gameObject);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PromptNode>());
+        return text;
+    }
+
+    static ExploreDataBase.BuildData Only(int buildId)
+    {
+        ExploreDataBase.BuildData found = null;
+        foreach (ExploreDataBase.BuildData bd in Data.GetBuildDataDic().Values)
+        {
+            if (bd._buildId == buildId)
+            {
+                Assert.Null(found);
+                found = bd;
+            }
+        }
+        return found;
+    }
+
+    [Fact]
+    public void WindmillDraggedOntoTheAxleStandsThereIsSavedAndComesBackOnTheNextLoad()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Assert.Equal(1, Data.GetBuildCount(1));
+
+        Drag("1", axle.transform.position);
+
+        ExploreDataBase.BuildData mill = Only(1);
+        Assert.Equal(Data.GetGearAxisIndexByGameObject(axle), mill._relaAxis);
+        Assert.Same(ExploreManager.Instance._buildLayer.transform, mill._obj.transform.parent);
+        Vector3 at = mill._obj.transform.position;
+        Assert.Equal(axle.transform.position.x, at.x, 3);
+        Assert.Equal(axle.transform.position.z, at.z, 3);
+        Assert.InRange(mill._obj.transform.localPosition.y, -0.2f, 0f);
+        Assert.Equal(0, Data.GetBuildCount(1));
+        Assert.False(Operate._buildingBtnParent.Find("1").gameObject.activeSelf);
+        // Putting the building down was the first lesson.
+        Assert.Equal(1, Data.TutorialStep);
+        Assert.Contains("\"buildCountData\":\"1,0\"", PlayerPrefs.GetString("ExploreData"));
+
+        // The next launch: nothing in memory, the park comes from the save.
+        SaveDataUtils.ClearAll();
+        Load();
+        mill = Only(1);
+        Assert.InRange((mill._obj.transform.position - at).magnitude, 0f, 0.001f);
+        Assert.Equal("Build", mill._obj.transform.parent.name);
+        Assert.Equal(Vector3.zero, Data.GetGearAxisDataByIndex(mill._relaAxis)._axisPos);
+        Assert.Single(Data.GetAllGearWheel());
+        Assert.Equal(1, Data.TutorialStep);
+    }
+
+    [Fact]
+    public void MotorGearedUpToTheWindmillsAxleScoresItsBestSpeedAndLevelsThePark()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        float layerY = ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y;
+        float apart = (GearModuleManager.GetExternalRadiusByGear(GearData.GearType.TwelveGear) + GearModuleManager.GetExternalRadiusByGear(GearData.GearType.TwentyFourGear)) * GearModuleManager._RadiusScale;
+
+        Drag("TwentyFourGear", new Vector3(apart, layerY, 0));
+        Assert.Equal(2, Data.GetAllGearWheel().Count);
+        GameObject big = Data.GetGearAxisDataByIndex(Data.GetAllGearAxis()[1])._relaAxisGo;
+        // Nothing turns yet: the windmill stands still and scores nothing.
+        Assert.Equal(0f, GearModuleManager.GetSpeedByGameObject(axle)._floatVal);
+        Assert.Equal(0, Data.Score);
+
+        Drag("Motor", big.transform.position);
+        Assert.Equal(1, Data.GetMotorCount());
+        float motor = ExploreConstantData.Instance.MotorSpeed / 6f;
+        Assert.Equal(motor, GearModuleManager.GetSpeedByGameObject(big)._floatVal, 3);
+        // 24 teeth drive 12: the windmill's axle turns twice as fast, the other way, in its best band.
+        Assert.Equal(-2 * motor, GearModuleManager.GetSpeedByGameObject(axle)._floatVal, 3);
+        Assert.Equal(100, Data.Score);
+        Animator model = Only(1)._obj.transform.GetChild(0).GetComponent<Animator>();
+        BuildingConfigItem cfg = BuildingConfig.Instance.Get(1);
+        Assert.Equal(-2 * motor / ((cfg._minSpeed + cfg._maxSpeed) * 0.5f) * cfg._speedCe, model.speed, 3);
+        Assert.Equal(-1f, Only(1)._obj.transform.localScale.x);
+
+        Program.FindButton("ExploreOperateNode/Buttons/Pause").onClick.Invoke();
+        Assert.Equal(0f, model.speed);
+
+        // The score meets level 1's demand: the level-up button opens level 2 and its gift.
+        Program.FindButton("SwitchBuild").onClick.Invoke();
+        Assert.True(Operate._levelUp.activeSelf);
+        Program.FindButton("TopPanel/LevelUp").onClick.Invoke();
+        Program.Frames(90);
+        Assert.Equal(2, Data.Level);
+        Assert.Equal(1, Data.GetBuildCount(1));
+        Assert.Equal(1f, GameObject.Find("CL_EXP_LeveUp").transform.Find("2").localPosition.y);
+        Assert.Contains("\"parkData\":\"2_100_2_1_", PlayerPrefs.GetString("ExploreData"));
+    }
+
+    [Fact]
+    public void GroundRefusesWhatLiesOffAnAxleOverlapsOrLeavesTheOpenRingAndBuildingsClearDecorations()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Operate._selectDecorateTog.isOn = true;
+
+        Drag("2", Ground(2.5f, 0));
+        Vector3 tree = Only(2)._obj.transform.position;
+        Drag("2", Ground(3f, 0.5f));
+        Assert.Equal(LocalizationConfig.Instance.GetStringById(30101), Tip());
+        Drag("2", Ground(29.5f, 0));
+        Assert.Equal(LocalizationConfig.Instance.GetStringById(30102), Tip());
+        Assert.Equal(tree, Only(2)._obj.transform.position);
+
+        Operate._selectBuildTog.isOn = true;
+        Drag("1", Ground(10, 10));
+        Assert.Equal(LocalizationConfig.Instance.GetStringById(30100), Tip());
+        Assert.Null(Only(1));
+
+        // A building may stand over a decoration, which it then clears away.
+        Drag("1", axle.transform.position);
+        Assert.NotNull(Only(1));
+        Assert.Null(Only(2));
+    }
+
+    [Fact]
+    public void AVisitedParkShowsItsOwnLayoutWithoutTouchingTheSaveAndReturnBringsTheOwnParkBack()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        string own = PlayerPrefs.GetString("ExploreData");
+
+        // What a shared park's entry in the works list hands the page.
+        ExplorePage.Instance.ShowOtherExplore("{\"buildData\":\"4_2_(5,0,0)_(0,0,0,1)_0|9_2_(-5,0,0)_(0,0,0,1)_0\",\"parkData\":\"3_250_3_2_\"}");
+        Program.Frames(2);
+        Assert.Equal(ExploreManager.ExploreMode.Other, ExploreManager.Instance.Mode);
+        Assert.Null(Only(1));
+        Assert.Equal(2, Data.GetBuildDataDic().Count);
+        Assert.Equal("3", Operate._levelText.text);
+        Assert.Equal(1f, GameObject.Find("CL_EXP_LeveUp").transform.Find("3").localPosition.y);
+        Assert.False(Operate._delBuildBtn.activeSelf);
+        Data.Save();
+        Assert.Equal(own, PlayerPrefs.GetString("ExploreData"));
+
+        Program.FindButton("Buttons/Return").onClick.Invoke();
+        Program.FindButton("PromptNode/OK").onClick.Invoke();
+        Program.Frames(2);
+        Assert.Equal(ExploreManager.ExploreMode.Own, ExploreManager.Instance.Mode);
+        Assert.Equal(Vector3.zero, Data.GetGearAxisDataByIndex(Only(1)._relaAxis)._axisPos);
+        Assert.Null(Only(2));
+        Assert.Equal(1, Data.Level);
+        Assert.Equal(-1f, GameObject.Find("CL_EXP_LeveUp").transform.Find("3").localPosition.y);
+        Assert.Equal(own, PlayerPrefs.GetString("ExploreData"));
+    }
+}

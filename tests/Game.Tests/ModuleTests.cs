@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using Miroza.SaveData;
+using Miroza.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Engine")]
+public class ModuleTests
+{
+    static readonly StringWriter _log = new StringWriter();
+
+    /// <summary>
+    /// A fresh engine and the statics a fresh program starts with, the board saved by setUp (if any),
+    /// then the start and StartGame into the Module scene.
+    /// </summary>
+    static ModuleLocalData Open(Action<ModuleLocalData> setUp = null)
+    {
+        Fresh();
+        if (setUp != null)
+            setUp(ModuleLocalData.Instance);
+        Console.SetOut(_log);
+        _log.GetStringBuilder().Clear();
+        Program.Start();
+        Program.Frames(10);
+        Program.FindButton("StartGame").onClick.Invoke();
+        Program.Frames(30);
+        return ModuleLocalData.Instance;
+    }
+
+    static void Fresh()
+    {
+        Engine.Reset();
+        // Objects that Engine.Reset dropped got no OnDestroy, so their static subscriptions stay.
+        ModuleInfo.isOpenedApplication = false;
+        ModuleInfo.ResetOnceItem();
+        ModuleController.SetExtraArtCallback = null;
+        ModuleController.StartModuleCallback = null;
+        ModuleController.BeginTipBallMoveCallback = null;
+        ModuleController.TipBallMoveDoneCallback = null;
+        ModuleCameraAnimation.m_StartCameraCallback = null;
+        ModuleCameraAnimation.m_EndEnterAnimationCallback = null;
+        ExploreDataUtils.InitHasGotTodayPropFunc(null);
+        ExploreDataUtils.InitExploreGetDataFunc(null, null);
+        // What ModuleCalculateScore's [RuntimeInitializeOnLoadMethod] binds at a program's start.
+        ModuleLocalData.Instance.CalcScoreAction = ModuleCalculateScore.CalcScore;
+    }
+
+    static void Click(string path, int frames)
+    {
+        Program.FindButton(path).onClick.Invoke();
+        Program.Frames(frames);
+    }
+
+    static bool Shown(string path)
+    {
+        return Program.FindButton(path) != null;
+    }
+
+    static Transform Square(int id)
+    {
+        return ModuleDataBase.Instance.transform.Find("Grid/" + id);
+    }
+
+    [Fact]
+    public void WalkFromStartStopsOnPlaySquareAndItsReadyNodeStartsTheLevel()
+    {
+        ModuleLocalData data = Open();
+        Assert.Equal(1, data.Step);
+        Assert.True(Shown("Other/Walk"));
+        Assert.False(Shown("Other/Enter"));
+        Assert.False(Shown("GetReady/Start"));
+
+        Click("Other/Walk", 150);
+        Assert.Equal(2, data.Step);
+        Assert.Equal(StepPointState.Ready, data.GetStepPointState(2));
+        Assert.Equal(StepPointState.Unpass, data.GetStepPointState(3));
+        Assert.Equal(Square(2).position.x, ModuleController.Instance.tipBall.transform.position.x, 3);
+        Assert.True(Shown("GetReady/Start"));
+        Assert.True(Shown("Other/Enter"));
+        Assert.Equal("0", ModulePage.Instance.ModuleTitleNode._score.text);
+
+        Click("GetReady/Close", 60);
+        Assert.False(Shown("GetReady/Start"));
+        Click("Other/Enter", 1);
+        Assert.True(Shown("GetReady/Start"));
+        Click("GetReady/Start", 2);
+        Assert.Equal("1", ModuleInfo.GetLevelItem().param);
+        Assert.Equal("Play", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void BoardStatesOnlyMoveForwardAndProgressSurvivesAReload()
+    {
+        Fresh();
+        ModuleLocalData data = ModuleLocalData.Instance;
+        StepPointConfigItem play = StepPointConfig.Instance.Get(2);
+        data.MoveStep(1);
+        data.ChangeStep(play, StepPointState.Ready);
+        data.ChangeStep(play, StepPointState.Pass);
+        Assert.Equal(StepPointState.Ready, data.GetStepPointState(2));
+        Assert.False(data.IsItemFinish(play));
+        data.UpdatePlayData(1, "1", 2, "r", true, play.belong);
+        Assert.True(data.IsItemFinish(play));
+        data.ShareNotes["QQ"] = 3;
+        data.FinishModuleTutorial();
+        data.MoveStep(3);
+        Assert.Equal(5, data.Step);
+        Assert.Equal(StepPointState.Pass, data.GetStepPointState(3));
+        Assert.False(data.IsFinish);
+
+        SaveDataUtils.ClearAll();
+        ModuleLocalData loaded = ModuleLocalData.Instance;
+        Assert.NotSame(data, loaded);
+        Assert.Equal(5, loaded.Step);
+        Assert.Equal(StepPointState.Ready, loaded.GetStepPointState(2));
+        Assert.Equal(StepPointState.Pass, loaded.GetStepPointState(4));
+        Assert.Equal(2, loaded.GetPlayData[1]["1"].Rank);
+        Assert.True(loaded.IsItemFinish(play));
+        Assert.Equal(3, loaded.ShareNotes["QQ"]);
+        Assert.True(loaded.IsFinishTutorial);
+        loaded.MoveStep(1);
+        Assert.True(loaded.IsFinish);
+    }
+
+    [Fact]
+    public void ScoreSumsFinishedSquaresSharesTodaysAnswersAndExplore()
+    {
+        Fresh();
+        ModuleLocalData data = ModuleLocalData.Instance;
+        Assert.Equal(0, (int)ModuleCalculateScore.CalcScore());
+        data.ChangeStep(StepPointConfig.Instance.Get(2), StepPointState.Finish);
+        data.ChangeStep(StepPointConfig.Instance.Get(4), StepPointState.Ready);
+        data.ShareNotes["Wechat"] = 2;
+        data.ShareNotes["QZone"] = 1;
+        CompleteBaiKeExamination.Instance.CompleteQuestion("1", 5);
+        ExploreDataUtils.InitExploreGetDataFunc(() => 7, null, () => 2);
+        // square 2: 10; shares: 2 x 5 + 1 x 10; answer: 5; explore: 7 x 1 + 2 x 10
+        Assert.Equal(62, (int)ModuleCalculateScore.CalcScore());
+        Assert.Equal(62, (int)data.FenlatixScore);
+        ExploreDataUtils.InitExploreGetDataFunc(null, null);
+    }
+
+    [Fact]
+    public void FinishedLevelLightsItsRankStarsAndWikiAndTestSquaresFinishThroughTheirPage()
+    {
+        ModuleLocalData data = Open(d =>
+        {
+            d.MoveStep(1);
+            d.UpdatePlayData(1, "1", 2, "", true, 1);
+        });
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(2));
+        for (int i = 0; i < 3; i++)
+            Assert.Equal(i < 2, Square(2).Find("BlackStar" + i + "/YellowStar").gameObject.activeSelf);
+
+        // Over the Empty square (rate 0) to the Wiki square, whose page opens its entry.
+        Click("Other/Walk", 150);
+        Assert.Equal(4, data.Step);
+        Assert.Equal(StepPointState.Pass, data.GetStepPointState(3));
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(4));
+        Assert.IsType<BaiKeExaminationHomePage>(PageManager.Instance.CurrentPage);
+        Assert.Contains(BaiKeEntryConfig.Instance.Get("1")._title, BaiKeExaminationHomePage.Instance._entryText.text);
+        Click("BaiKeExaminationHomePage/Close", 30);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+
+        // A wrong answer leaves the Test square ready; answering both right finishes it.
+        Click("Other/Walk", 150);
+        Click("Option0", 1);
+        Click("Option1", 30);
+        Assert.Equal(StepPointState.Ready, data.GetStepPointState(5));
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+        Click("Other/Enter", 1);
+        Click("Option1", 1);
+        Click("Option1", 30);
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(5));
+        Assert.Equal("30", ModulePage.Instance.ModuleTitleNode._score.text);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void WalkIntoTheTerminalFinishesItAndLoadsExploreAndAReloadKeepsTheBallThere()
+    {
+        ModuleLocalData data = Open(d => d.MoveStep(4));
+        Click("Other/Walk", 250);
+        Assert.True(data.IsFinish);
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(6));
+        Assert.Equal("Explore", SceneManager.GetActiveScene().name);
+
+        data = Open(d => d.MoveStep(5));
+        Assert.Equal(GameObject.Find("Terminal").transform.position, ModuleController.Instance.tipBall.transform.position);
+        Assert.False(Shown("Other/Walk"));
+        Assert.True(Shown("Other/Enter"));
+        Click("Other/Enter", 2);
+        Assert.Equal("Explore", SceneManager.GetActiveScene().name);
+    }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Miroza.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Fraction = GearMiscUtils.Fraction;
+
+[Collection("Engine")]
+public class PlayTests
+{
+    static readonly StringWriter _log = new StringWriter();
+
+    /// <summary>
+    /// A fresh engine and the Play statics a fresh program starts with, then the level as the Module
+    /// board's Play square opens it (square 2 names level 1).
+    /// </summary>
+    static PlayOperateNode Open()
+    {
+        Engine.Reset();
+        // Objects that Engine.Reset dropped got no OnDestroy, so the statics they clear stay.
+        PlayTaskData.Instance.Clear();
+        PlayTipBallMove.ClearAllTipball();
+        GearUIUtils.ClearCustomClickAction();
+        Console.SetOut(_log);
+        _log.GetStringBuilder().Clear();
+        SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
+        ModuleInfo.InitItemData(StepPointConfig.Instance.Get(2));
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage", false);
+        Program.Frames(10);
+        return PageManager.Instance.CurrentPage.GetNode<PlayOperateNode>();
+    }
+
+    static GearPropOperateBtn Prop(PlayOperateNode op)
+    {
+        return op._propBtnScroll.content.Find("TwelveGear").GetComponent<GearPropOperateBtn>();
+    }
+
+    static GameObject Axis(int id)
+    {
+        return PlayGearData.Instance.GetGearAxisDataByIndex(id)._relaAxisGo;
+    }
+
+    /// <summary>
+    /// Drags the prop button's gear from the button to the screen point where it lands on world, as
+    /// the EventSystem calls the handlers; the gear is drawn DragOffsetUp above the finger.
+    /// </summary>
+    static void DragGear(GearPropOperateBtn btn, Vector3 world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        Vector2 to = new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp);
+        PointerEventData e = new PointerEventData(null) { position = new Vector2(640, 40), delta = new Vector2(0, 12) };
+        Input.SetMousePosition(e.position);
+        btn.OnBeginDrag(e);
+        Program.Frames(1);
+        e.position = to;
+        Input.SetMousePosition(to);
+        btn.OnDrag(e);
+        Program.Frames(1);
+        btn.OnEndDrag(e);
+        Program.Frames(1);
+    }
+
+    /// <summary>
+    /// Whether a prompt shows the localized text id.
+    /// </summary>
+    static bool Prompted(int id)
+    {
+        return Array.Exists(UnityEngine.Object.FindObjectsOfType<PromptNode>(),
+            p => p.transform.Find("Text").GetComponent<Text>().text == LocalizationConfig.Instance.GetStringById(id));
+    }
+
+    static float Speed(GameObject go)
+    {
+        return GearModuleManager.AutoRotateDic[go]._floatVal;
+    }
+
+    [Fact]
+    public void PlacingTheGearOnTheTargetAxleTurnsTheLiftAndTheBallReachesItsGoal()
+    {
+        PlayOperateNode op = Open();
+        PlayGearData data = PlayGearData.Instance;
+        GameObject motorAxis = Axis(1), target = Axis(2);
+        Transform baffle = UnityEngine.Object.FindObjectOfType<GearCapstanUD>().transform.Find("Obj/Baffle");
+        float top = baffle.position.y;
+        // The motor turns its own gear from the start; the lift's axle stands.
+        Assert.Equal(-30f, Speed(motorAxis));
+        Assert.False(GearModuleManager.AutoRotateDic.ContainsKey(target));
+        Transform prop = Prop(op).transform;
+        Assert.Equal("1", prop.Find("number/Text").GetComponent<Text>().text);
+
+        DragGear(prop.GetComponent<GearPropOperateBtn>(), target.transform.position);
+        List<int> onTarget = data.GetGearAxisDataByIndex(2)._relaWheelList;
+        Assert.Single(onTarget);
+        Assert.Equal(new List<int> { 3 }, data.GetGearWheelDataByIndex(onTarget[0])._nearGearList);
+        Assert.False(prop.gameObject.activeSelf);
+        Program.Frames(15);
+        Assert.True(op._playBtn.activeSelf);
+        Assert.Equal(top, baffle.position.y);
+
+        Program.FindButton("PlayGroup/Play").onClick.Invoke();
+        Program.Frames(1);
+        // 24 teeth driving 12: twice the speed, the other way round.
+        Assert.Equal(60f, Speed(target));
+        float a = target.transform.eulerAngles.z, m = motorAxis.transform.eulerAngles.z;
+        Program.Frames(1);
+        Assert.Equal(2f, Mathf.DeltaAngle(a, target.transform.eulerAngles.z), 3);
+        Assert.Equal(-1f, Mathf.DeltaAngle(m, motorAxis.transform.eulerAngles.z), 3);
+        for (int i = 0; i < 100 && !op._finishBtn.activeSelf; i++)
+            Program.Frames(1);
+        Assert.True(op._finishBtn.activeSelf);
+        Assert.True(baffle.position.y < top - 1f);
+        Assert.True(op.ParentPage.GetNode<PlayInfoNode>()._starParent.GetChild(2).gameObject.activeSelf);
+
+        Program.FindButton("PlayGroup/Finish").onClick.Invoke();
+        Assert.NotNull(Program.FindButton("GameSuccessNode/BtnGroup/BtnContinue"));
+        Assert.True(ModuleLocalData.Instance.GetPlayData[1]["1"].IsFinish);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void DropsOffAFreeMeshingSpotAreRefusedAndAPlacedGearCanBeTakenBack()
+    {
+        PlayOperateNode op = Open();
+        PlayGearData data = PlayGearData.Instance;
+        GearData.GearAxisData near = new GearData.GearAxisData { _axisPos = new Vector3(-6.5f, 4, 0), _axisRot = Quaternion.identity };
+        data.AddGearAxis(near);
+        // The motor's axle already carries a gear on this layer; the new axle is too close to that gear.
+        DragGear(Prop(op), Axis(1).transform.position);
+        DragGear(Prop(op), near._relaAxisGo.transform.position);
+        Assert.Equal(1, data.GetGearWheelCount());
+        // Open space needs a new axle, and the level allows none.
+        DragGear(Prop(op), new Vector3(0, 10, 0));
+        Assert.Equal(1, data.GetGearWheelCount());
+        Assert.True(Prompted(10079));
+
+        DragGear(Prop(op), Axis(2).transform.position);
+        Assert.Equal(2, data.GetGearWheelCount());
+        Assert.True(PlayTaskData.Instance.IsWheelCountLimitInValid(GearData.GearType.TwelveGear)._item1);
+        Program.FindButton("Edit/DrawChain").onClick.Invoke();
+        Assert.True(Prompted(10080));
+        Assert.False(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
+
+        // The placed gear is selected: deleting it gives the allowance back.
+        Assert.True(op._delBtn.activeSelf);
+        Program.FindButton("Edit/Delete").onClick.Invoke();
+        Assert.Equal(1, data.GetGearWheelCount());
+        Assert.NotNull(Axis(2));
+        Assert.True(Prop(op).gameObject.activeSelf);
+        Assert.Equal("1", Prop(op).transform.Find("number/Text").GetComponent<Text>().text);
+        // The level's own gear cannot be deleted.
+        op.SetNewSelectObj(data.GetGearWheelDataByIndex(3)._relaWheelGo);
+        Assert.False(op._delBtn.activeSelf);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    static GearData.GearWheelData AddWheel(GearData.GearType type, int axis, params GameObject[] near)
+    {
+        PlayGearData data = PlayGearData.Instance;
+        GearData.GearWheelData wd = new GearData.GearWheelData { _gearType = type, _layer = 2, _gearRot = Quaternion.identity };
+        data.AddGearWheel(wd);
+        data.AddGearToAxis(wd, data.GetGearAxisDataByIndex(axis));
+        data.AddNearGear(wd, new List<GameObject>(near));
+        return wd;
+    }
+
+    static int AddAxis(float x, float y)
+    {
+        GearData.GearAxisData ad = new GearData.GearAxisData { _axisPos = new Vector3(x, y, 0), _axisRot = Quaternion.identity };
+        PlayGearData.Instance.AddGearAxis(ad);
+        return PlayGearData.Instance.GetGearAxisIndexByGameObject(ad._relaAxisGo);
+    }
+
+    [Fact]
+    public void MeshedGearsTurnTheOtherWayByTheToothRatioAndAnOddLoopJams()
+    {
+        Open();
+        GameObject g1 = PlayGearData.Instance.GetGearWheelDataByIndex(3)._relaWheelGo;
+        GearData.GearWheelData w2 = AddWheel(GearData.GearType.TwelveGear, 2, g1);
+        GearData.GearWheelData w3 = AddWheel(GearData.GearType.TwentyFourGear, AddAxis(6.5f, 0), w2._relaWheelGo);
+        Assert.True(GearModuleManager.ResetAutoRotDic());
+        Assert.Equal(-30f, Speed(g1));
+        Assert.Equal(60f, Speed(w2._relaWheelGo));
+        Assert.Equal(60f, Speed(Axis(2)));
+        Assert.Equal(-30f, Speed(w3._relaWheelGo));
+        Assert.Equal(-60f, GearModuleManager.GetShowSpeed(Axis(2)));
+        Fraction rpm = GearModuleManager.GetSpeedByGameObject(Axis(2));
+        Assert.Equal(10, rpm._numerator);
+        Assert.Equal(1, rpm._denominator);
+        // The capstan on the driven axle turns with it.
+        Assert.Equal(60f, Speed(UnityEngine.Object.FindObjectOfType<GearCapstanUD>().gameObject));
+
+        // Three gears meshing in a ring cannot turn.
+        PlayGearData.Instance.AddNearGear(w3, new List<GameObject> { g1 });
+        Assert.False(GearModuleManager.ResetAutoRotDic());
+        Assert.Empty(GearModuleManager.AutoRotateDic);
+        Assert.True(Prompted(10048));
+    }
+
+    [Fact]
+    public void AChainKeepsTheTurnCrossedItReversesAndItsGeometryTests()
+    {
+        Open();
+        PlayGearData data = PlayGearData.Instance;
+        GameObject g1 = data.GetGearWheelDataByIndex(3)._relaWheelGo;
+        GearData.GearWheelData open = AddWheel(GearData.GearType.TwelveGear, AddAxis(0, 12));
+        GearData.GearWheelData crossed = AddWheel(GearData.GearType.TwelveGear, AddAxis(12, 0));
+        data.AddGearChain(new List<GearData.ChainData>
+        {
+            new GearData.ChainData { _gear = g1, _tangentType = GearData.CommonTangentType.OuterLeft },
+            new GearData.ChainData { _gear = open._relaWheelGo, _tangentType = GearData.CommonTangentType.OuterRight }
+        });
+        data.AddGearChain(new List<GearData.ChainData>
+        {
+            new GearData.ChainData { _gear = g1, _tangentType = GearData.CommonTangentType.InnerLeft },
+            new GearData.ChainData { _gear = crossed._relaWheelGo, _tangentType = GearData.CommonTangentType.InnerRight }
+        });
+        Assert.True(GearModuleManager.ResetAutoRotDic());
+        Assert.Equal(-60f, Speed(open._relaWheelGo));
+        Assert.Equal(60f, Speed(crossed._relaWheelGo));
+
+        Vector3 o = Vector3.zero;
+        Assert.Equal(90f, ChainUtils.GetAngle(Vector3.right, Vector3.up), 3);
+        Assert.Equal(270f, ChainUtils.GetAngle(Vector3.up, Vector3.right), 3);
+        Assert.Equal(CircleRelaLine.Leave, ChainUtils.CircleInSegment(o, 1, new Vector3(-2, 2, 0), new Vector3(2, 2, 0)));
+        Assert.Equal(CircleRelaLine.Tangent, ChainUtils.CircleInSegment(o, 1, new Vector3(-2, 1, 0), new Vector3(2, 1, 0)));
+        Assert.Equal(CircleRelaLine.Intersect, ChainUtils.CircleInSegment(o, 1, new Vector3(-2, 0.5f, 0), new Vector3(2, 0.5f, 0)));
+        Assert.Equal(CircleRelaLine.Leave, ChainUtils.CircleInSegment(o, 1, new Vector3(2, 0, 0), new Vector3(3, 0, 0)));
+        Assert.True(ChainUtils.SegMentIntersect(new Vector3(-1, -1, 0), new Vector3(1, 1, 0), new Vector3(-1, 1, 0), new Vector3(1, -1, 0)));
+        Assert.False(ChainUtils.SegMentIntersect(new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(-1, 1, 0), new Vector3(1, 1, 0)));
+        Assert.False(ChainUtils.SegMentIntersect(new Vector3(-1, -1, 0), new Vector3(1, 1, 0), new Vector3(-1, 1, 2), new Vector3(1, -1, 2)));
+        Assert.Equal(-1, ChainUtils.GetPointAsLinePosition(Vector3.up, new Vector3(-1, 0, 0), Vector3.right));
+        Assert.Equal(1, ChainUtils.GetPointAsLinePosition(Vector3.down, new Vector3(-1, 0, 0), Vector3.right));
+    }
+
+    [Fact]
+    public void FractionsReduceAndFloatsConvert()
+    {
+        Fraction f = new Fraction(-720, 12);
+        Assert.Equal(-60, f._numerator);
+        Assert.Equal(1, f._denominator);
+        Fraction h = new Fraction(7, 2);
+        Assert.Equal(3, h._integer);
+        Assert.Equal(1f, h._properNumerator);
+        Assert.Equal(3.5f, h._floatVal);
+        Assert.Equal(-1f, new Fraction(-7, 2)._properNumerator);
+        Fraction tenth = GearMiscUtils.ConvertFloatToFraction(0.1f);
+        Assert.Equal(1, tenth._numerator);
+        Assert.Equal(10, tenth._denominator);
+        Fraction q = GearMiscUtils.ConvertFloatToFraction(-0.75f);
+        Assert.Equal(-3, q._numerator);
+        Assert.Equal(4, q._denominator);
+        Assert.Equal(6, GearMiscUtils.GetCommonDivisor(12, 18));
+        Assert.Equal(1, GearMiscUtils.GetCommonDivisor(0, 5));
+    }
+}
