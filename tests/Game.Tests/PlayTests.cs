@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Miroza.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -29,7 +28,7 @@ public class PlayTests
         _log.GetStringBuilder().Clear();
         SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
         ModuleInfo.InitItemData(StepPointConfig.Instance.Get(2));
-        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage", false);
+        LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage");
         Program.Frames(10);
         return PageManager.Instance.CurrentPage.GetNode<PlayOperateNode>();
     }
@@ -45,23 +44,13 @@ public class PlayTests
     }
 
     /// <summary>
-    /// Drags the prop button's gear from the button to the screen point where it lands on world, as
-    /// the EventSystem calls the handlers; the gear is drawn DragOffsetUp above the finger.
+    /// Drags the prop button's gear from the button to where it lands on world; the gear is drawn
+    /// DragOffsetUp above the finger.
     /// </summary>
     static void DragGear(GearPropOperateBtn btn, Vector3 world)
     {
         Vector3 s = Camera.main.WorldToScreenPoint(world);
-        Vector2 to = new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp);
-        PointerEventData e = new PointerEventData(null) { position = new Vector2(640, 40), delta = new Vector2(0, 12) };
-        Input.SetMousePosition(e.position);
-        btn.OnBeginDrag(e);
-        Program.Frames(1);
-        e.position = to;
-        Input.SetMousePosition(to);
-        btn.OnDrag(e);
-        Program.Frames(1);
-        btn.OnEndDrag(e);
-        Program.Frames(1);
+        Program.Drag(btn.gameObject, new Vector2(640, 40), new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp));
     }
 
     /// <summary>
@@ -144,7 +133,13 @@ public class PlayTests
         Assert.True(Prompted(10080));
         Assert.False(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
 
-        // The placed gear is selected: deleting it gives the allowance back.
+        // A tap selects the placed gear; deleting it gives the allowance back.
+        Vector3 g = Camera.main.WorldToScreenPoint(Axis(2).transform.position);
+        Input.SetMousePosition(g);
+        Input.SetMouseButton(0, true);
+        Program.Frames(1);
+        Input.SetMouseButton(0, false);
+        Program.Frames(1);
         Assert.True(op._delBtn.activeSelf);
         Program.FindButton("Edit/Delete").onClick.Invoke();
         Assert.Equal(1, data.GetGearWheelCount());
