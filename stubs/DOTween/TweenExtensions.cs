@@ -18,16 +18,11 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // With complete true the tween first jumps to its end, running OnComplete if it had not yet.
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
             if (!t.active)
             {
                 return;
-            }
-            if (complete)
-            {
-                t.Goto(t.delay + t.Duration);
             }
             t.DoKill();
         }

@@ -1,37 +1,27 @@
-// Stand-in for the Highlighting System plug-in (no rendering): HighlightableObject holds its
-// highlight state, HighlightingEffect the blur settings of the camera's highlight pass.
+// Stand-in for the Highlighting System plug-in (no rendering): HighlightableObject's highlight calls do
+// nothing; HighlightingEffect holds the blur settings of the camera's highlight pass.
 using UnityEngine;
 
 public class HighlightableObject : MonoBehaviour
 {
-    private bool _constantly;
-    private bool _flashing;
-    private Color _constantColor;
-
     public void ConstantOn(Color color)
     {
-        _constantColor = color;
-        _constantly = true;
     }
 
     public void ConstantOnImmediate()
     {
-        _constantly = true;
     }
 
     public void ConstantOffImmediate()
     {
-        _constantly = false;
     }
 
     public void FlashingOn()
     {
-        _flashing = true;
     }
 
     public void FlashingOff()
     {
-        _flashing = false;
     }
 }
 

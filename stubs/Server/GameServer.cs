@@ -14,7 +14,6 @@ public class GameServer
     private class Work
     {
         public string Data;
-        public int Score;
         public HashSet<string> Likers = new HashSet<string>();
     }
 
@@ -40,17 +39,6 @@ public class GameServer
     public void Stop()
     {
         _listener.Close();
-    }
-
-    /// <summary>
-    /// The verification code last texted to phone (the stand-in prints it instead), or null.
-    /// </summary>
-    public string SentCode(string phone)
-    {
-        lock (_codes)
-        {
-            return _codes.TryGetValue(phone, out string code) ? code : null;
-        }
     }
 
     private void Serve()
@@ -146,7 +134,6 @@ public class GameServer
                 _works[phone].Data = param0;
                 return Ok();
             case "/explore/updatescore":
-                _works[phone].Score = int.Parse(param0);
                 return Ok();
             case "/explore/like":
                 if (!_works.TryGetValue(param0, out Work work) || work.Data == null)

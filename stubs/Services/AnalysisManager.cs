@@ -1,10 +1,8 @@
-// Stand-in for the game's analytics service: no analytics is sent; it only keeps the account it is handed.
+// Stand-in for the game's analytics service: no analytics is sent and nothing is kept.
 
 public class AnalysisManager
 {
     private static AnalysisManager _instance;
-
-    private string _account;
 
     public static AnalysisManager Instance
     {
@@ -18,11 +16,7 @@ public class AnalysisManager
         }
     }
 
-    /// <summary>
-    /// src calls it with no account, so the kept account stays null there.
-    /// </summary>
-    public void SetAccount(string account = null)
+    public void SetAccount()
     {
-        _account = account;
     }
 }

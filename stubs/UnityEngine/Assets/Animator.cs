@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object
     {
-        RuntimeAnimatorController()
-        {
-        }
     }
 
     public struct AnimatorStateInfo

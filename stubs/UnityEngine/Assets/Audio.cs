@@ -4,9 +4,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        AudioClip()
-        {
-        }
     }
 
     public class AudioSource : Behaviour

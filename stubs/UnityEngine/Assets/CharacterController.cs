@@ -67,7 +67,7 @@ namespace UnityEngine
             transform.position = pos;
             isGrounded = (flags & CollisionFlags.Below) != 0;
             foreach (ControllerColliderHit hit in hits)
-                gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("OnControllerColliderHit", hit);
             UpdateTriggers(others);
             return flags;
         }
@@ -91,8 +91,8 @@ namespace UnityEngine
 
         void Touch(Collider trigger, string message)
         {
-            trigger.gameObject.SendMessage(message, this, SendMessageOptions.DontRequireReceiver);
-            gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
+            trigger.gameObject.SendMessage(message, this);
+            gameObject.SendMessage(message, trigger);
         }
 
         Bounds BoundsAt(Vector3 position)

@@ -33,7 +33,6 @@ namespace UnityEngine
                     Own(i);
                 return (Material[])_shared.Clone();
             }
-            set { sharedMaterials = value; }
         }
 
         Material Own(int i)

@@ -9,8 +9,6 @@ namespace UnityEngine
 
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
         Trilinear = 2
     }
 
@@ -45,20 +43,12 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        RenderTexture()
-        {
-        }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.ARGB32)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public bool useMipMap { get; set; }
         public int antiAliasing { get; set; }
 
@@ -67,7 +57,7 @@ namespace UnityEngine
             return true;
         }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
         {
             return new RenderTexture(width, height, depthBuffer);
         }
@@ -79,9 +69,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        Sprite()
-        {
-        }
     }
 
     public static class Graphics
@@ -90,7 +77,7 @@ namespace UnityEngine
         {
         }
 
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
         {
         }
     }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Component (plain C#): a part of a GameObject, forwarding to it.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -17,12 +16,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return _gameObject.transform; }
-        }
-
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
         }
 
         internal override string GetNameInternal()
@@ -55,11 +48,6 @@ namespace UnityEngine
             return _gameObject.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>(false);
@@ -70,11 +58,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>(includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentInChildren(type, includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>(false);
@@ -83,21 +66,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return _gameObject.GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInParent<T>(includeInactive);
         }
     }
 }

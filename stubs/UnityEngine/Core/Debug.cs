@@ -10,11 +10,6 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);
@@ -30,11 +25,7 @@ namespace UnityEngine
             Console.WriteLine("Exception: " + exception);
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
         {
         }
     }

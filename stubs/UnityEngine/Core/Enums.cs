@@ -5,20 +5,12 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
         Self
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
     }
 
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         DontSave = 52
     }
 }

@@ -171,13 +171,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            Collect(type, false, true, list);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -188,11 +181,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
@@ -200,47 +188,11 @@ namespace UnityEngine
             return list.Count > 0 ? list[0] : null;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
             Collect(typeof(T), true, includeInactive, list);
             return list.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            Collect(type, true, includeInactive, list);
-            return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
-        {
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                GameObject go = t._gameObject;
-                if (!includeInactive && !go.activeInHierarchy)
-                    continue;
-                Component c = go.GetComponent(type);
-                if (c != null)
-                    return c;
-            }
-            return null;
         }
 
         // Depth-first, this object first; inactive objects only when includeInactive.
@@ -259,16 +211,14 @@ namespace UnityEngine
                 child._gameObject.Collect(type, true, includeInactive, list);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        // As with SendMessageOptions.DontRequireReceiver: no receiver is no error.
+        public void SendMessage(string methodName, object value)
         {
-            bool received = false;
             foreach (Component c in _components.ToArray())
             {
                 if (c is MonoBehaviour && !c._destroyed)
-                    received |= Lifecycle.Send(c, methodName, value);
+                    Lifecycle.Send(c, methodName, value);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         public static GameObject Find(string name)
@@ -291,28 +241,6 @@ namespace UnityEngine
                     return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in s_sceneObjects)
-            {
-                if (!go._destroyed && go.activeInHierarchy && go._tag == tag)
-                    list.Add(go);
-            }
-            return list.ToArray();
         }
     }
 }

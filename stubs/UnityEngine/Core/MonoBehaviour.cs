@@ -12,24 +12,9 @@ namespace UnityEngine
             return Scheduler.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            Scheduler.Stop(this, routine, null);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Scheduler.Stop(this, null, routine);
-        }
-
         public void StopAllCoroutines()
         {
             Scheduler.StopAll(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

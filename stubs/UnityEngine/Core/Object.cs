@@ -37,11 +37,6 @@ namespace UnityEngine
                 list.RemoveAt(i);
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         public override int GetHashCode()
         {
             return _instanceId;
@@ -52,11 +47,6 @@ namespace UnityEngine
             if (other != null && !(other is Object))
                 return false;
             return this == (Object)other;
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
         }
 
         public static bool operator ==(Object x, Object y)
@@ -80,27 +70,17 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return ObjectCloner.Clone(original, null, false, true, false, default(Vector3), default(Quaternion));
+            return ObjectCloner.Clone(original, null, false, false, default(Vector3), default(Quaternion));
         }
 
         public static Object Instantiate(Object original, Transform parent)
         {
-            return ObjectCloner.Clone(original, parent, true, false, false, default(Vector3), default(Quaternion));
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return ObjectCloner.Clone(original, parent, true, instantiateInWorldSpace, false, default(Vector3), default(Quaternion));
+            return ObjectCloner.Clone(original, parent, true, false, default(Vector3), default(Quaternion));
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return ObjectCloner.Clone(original, null, false, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return ObjectCloner.Clone(original, parent, true, true, true, position, rotation);
+            return ObjectCloner.Clone(original, null, false, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -113,39 +93,20 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
+        // At the end of the frame.
         public static void Destroy(Object obj)
-        {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
         {
             if (!obj)
                 return;
-            Player.QueueDestroy(obj, Time.time + t);
+            Player.QueueDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
-        {
-            Player.DestroyNow(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             Player.DestroyNow(obj);
         }
@@ -160,36 +121,32 @@ namespace UnityEngine
             go.transform.root.gameObject._dontDestroyOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object
+        public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T), includeInactive);
+            return (T)FindObjectOfType(typeof(T));
         }
 
-        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
+        public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> list = new List<T>();
-            foreach (Object o in FindAll(typeof(T), includeInactive))
+            foreach (Object o in FindAll(typeof(T)))
                 list.Add((T)o);
             return list.ToArray();
         }
 
-        public static Object FindObjectOfType(Type type, bool includeInactive = false)
+        public static Object FindObjectOfType(Type type)
         {
-            List<Object> all = FindAll(type, includeInactive);
+            List<Object> all = FindAll(type);
             return all.Count > 0 ? all[0] : null;
         }
 
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
-        {
-            return FindAll(type, includeInactive).ToArray();
-        }
-
-        static List<Object> FindAll(Type type, bool includeInactive)
+        // Active objects only.
+        static List<Object> FindAll(Type type)
         {
             List<Object> found = new List<Object>();
             foreach (GameObject go in GameObject.s_sceneObjects)
             {
-                if (go._destroyed || (!includeInactive && !go.activeInHierarchy))
+                if (go._destroyed || !go.activeInHierarchy)
                     continue;
                 if (type.IsInstanceOfType(go))
                     found.Add(go);

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Clone(Object original, Transform parent, bool hasParent, bool worldSpace, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, Transform parent, bool hasParent, bool placed, Vector3 position, Quaternion rotation)
         {
             if (ReferenceEquals(original, null) || original._destroyed)
                 throw new ArgumentException("Instantiate: the original is null or destroyed.");
@@ -35,7 +35,7 @@ namespace UnityEngine
                 if (pair.Key is Component)
                     CopyFields(pair.Key, pair.Value, pair.Key is Transform ? typeof(Transform) : typeof(Component), map);
             }
-            bool intoAsset = hasParent && parent != null && parent.gameObject._isAsset;
+            bool intoAsset = parent != null && parent.gameObject._isAsset;
             foreach (KeyValuePair<object, object> pair in map)
             {
                 GameObject copy = pair.Value as GameObject;
@@ -47,21 +47,19 @@ namespace UnityEngine
             Transform source = go.transform;
             if (placed)
             {
-                t.SetParent(hasParent ? parent : null, false);
+                t.SetParent(null, false);
                 t.position = position;
                 t.rotation = rotation;
             }
-            else if (hasParent && !worldSpace)
+            else if (hasParent)
             {
                 t.SetParent(parent, false);
             }
             else
             {
-                t.SetParent(hasParent ? parent : null, false);
+                t.SetParent(null, false);
                 t.position = source.position;
                 t.rotation = source.rotation;
-                if (hasParent && parent != null)
-                    t.localScale = Vector3.Scale(source.lossyScale, new Vector3(1f / parent.lossyScale.x, 1f / parent.lossyScale.y, 1f / parent.lossyScale.z));
             }
             if (root.IsLive)
                 Lifecycle.Activation(root, true);

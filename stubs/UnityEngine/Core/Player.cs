@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static bool s_inFrame;
         internal static bool s_endOfFrame;
         static bool s_initialized;
-        static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_destroyQueue = new List<Object>();
 
         public static void Step(int frames = 1)
         {
@@ -122,17 +122,17 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueDestroy(Object obj, float time)
+        internal static void QueueDestroy(Object obj)
         {
-            s_destroyQueue.Add(new KeyValuePair<Object, float>(obj, time));
+            s_destroyQueue.Add(obj);
         }
 
         static void ProcessDestroyQueue()
         {
-            List<KeyValuePair<Object, float>> due = s_destroyQueue.FindAll(item => item.Value <= Time.time);
-            s_destroyQueue.RemoveAll(item => item.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> item in due)
-                DestroyNow(item.Key);
+            Object[] due = s_destroyQueue.ToArray();
+            s_destroyQueue.Clear();
+            foreach (Object obj in due)
+                DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)

@@ -1,24 +1,11 @@
-// Stand-in for UnityEngine's RectTransform (plain C#, no layout pass): anchors, pivot and size; rect from them.
+// Stand-in for UnityEngine's RectTransform (plain C#, no layout pass): pivot and size, anchored at the parent's
+// centre (Unity's default anchors); rect from them.
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f);
         Vector2 _pivot = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { _anchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { _anchorMax = value; }
-        }
 
         public Vector2 sizeDelta
         {
@@ -34,23 +21,10 @@ namespace UnityEngine
 
         public Rect rect
         {
-            get
-            {
-                Vector2 size = _sizeDelta + Vector2.Scale(ParentSize, _anchorMax - _anchorMin);
-                return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
-            }
+            get { return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y); }
         }
 
-        Vector2 ParentSize
-        {
-            get
-            {
-                RectTransform p = _parent as RectTransform;
-                return p == null ? Vector2.zero : p.rect.size;
-            }
-        }
-
-        // The point in the parent's space that anchoredPosition is measured from.
+        // The point in the parent's space that anchoredPosition is measured from: the centre of its rect.
         Vector2 AnchorReference
         {
             get
@@ -59,8 +33,7 @@ namespace UnityEngine
                 if (p == null)
                     return Vector2.zero;
                 Rect r = p.rect;
-                Vector2 a = new Vector2(Mathf.Lerp(_anchorMin.x, _anchorMax.x, _pivot.x), Mathf.Lerp(_anchorMin.y, _anchorMax.y, _pivot.y));
-                return new Vector2(r.x + a.x * r.width, r.y + a.y * r.height);
+                return new Vector2(r.x + 0.5f * r.width, r.y + 0.5f * r.height);
             }
         }
 
@@ -77,42 +50,5 @@ namespace UnityEngine
                 _localPosition = new Vector3(value.x + reference.x, value.y + reference.y, _localPosition.z);
             }
         }
-
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, _localPosition.z);
-            }
-            set
-            {
-                anchoredPosition = new Vector2(value.x, value.y);
-                _localPosition.z = value.z;
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(_sizeDelta, _pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                _sizeDelta -= offset;
-                anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                _sizeDelta += offset;
-                anchoredPosition += Vector2.Scale(offset, _pivot);
-            }
-        }
-
     }
 }

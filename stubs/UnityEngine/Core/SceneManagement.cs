@@ -2,31 +2,18 @@
 // but the DontDestroyOnLoad ones at the start of the next frame, then raises sceneLoaded.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
         internal bool _isDone;
-        bool _allowSceneActivation = true;
 
         public event Action<AsyncOperation> completed;
 
         public bool isDone
         {
             get { return _isDone; }
-        }
-
-        public float progress
-        {
-            get { return _isDone ? 1f : 0.9f; }
-        }
-
-        public bool allowSceneActivation
-        {
-            get { return _allowSceneActivation; }
-            set { _allowSceneActivation = value; }
         }
 
         internal void Complete()
@@ -42,8 +29,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -59,36 +45,6 @@ namespace UnityEngine.SceneManagement
         {
             get { return _name; }
         }
-
-        public bool isLoaded
-        {
-            get { return _name != null; }
-        }
-
-        public bool IsValid()
-        {
-            return _name != null;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a._name == b._name;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a._name != b._name;
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Scene && (Scene)other == this;
-        }
-
-        public override int GetHashCode()
-        {
-            return _name == null ? 0 : _name.GetHashCode();
-        }
     }
 
     public static class SceneManager
@@ -103,11 +59,6 @@ namespace UnityEngine.SceneManagement
             return s_active;
         }
 
-        public static void LoadScene(string sceneName)
-        {
-            LoadSceneAsync(sceneName);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             AsyncOperation op = new AsyncOperation();
@@ -118,7 +69,7 @@ namespace UnityEngine.SceneManagement
         // At the start of a frame: the asked scenes load, in order.
         internal static void LoadPending()
         {
-            while (s_pending.Count > 0 && s_pending[0].Value.allowSceneActivation)
+            while (s_pending.Count > 0)
             {
                 KeyValuePair<string, AsyncOperation> item = s_pending[0];
                 s_pending.RemoveAt(0);

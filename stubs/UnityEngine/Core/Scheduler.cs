@@ -20,7 +20,6 @@ namespace UnityEngine
             }
             Coroutine co = new Coroutine();
             co._owner = owner;
-            co._root = routine;
             co._stack.Push(routine);
             s_coroutines.Add(co);
             Advance(co);
@@ -112,17 +111,6 @@ namespace UnityEngine
             {
                 if (!co._done && co._wait is WaitForEndOfFrame && Time.frameCount >= co._waitFrame)
                     Advance(co);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, Coroutine routine, IEnumerator enumerator)
-        {
-            foreach (Coroutine co in s_coroutines.ToArray())
-            {
-                if (!ReferenceEquals(co._owner, owner))
-                    continue;
-                if ((routine != null && co == routine) || (enumerator != null && co._root == enumerator))
-                    Finish(co);
             }
         }
 

@@ -6,7 +6,6 @@ namespace UnityEngine
         internal const float FrameLength = 1f / 30f;
 
         public static float deltaTime { get; private set; } = FrameLength;
-        public static float unscaledDeltaTime { get; private set; } = FrameLength;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
@@ -16,7 +15,6 @@ namespace UnityEngine
 
         internal static void Advance()
         {
-            unscaledDeltaTime = FrameLength;
             deltaTime = FrameLength * timeScale;
             time += deltaTime;
             unscaledTime += FrameLength;
@@ -27,7 +25,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             deltaTime = FrameLength;
-            unscaledDeltaTime = FrameLength;
             time = 0f;
             unscaledTime = 0f;
             realtimeSinceStartup = 0f;

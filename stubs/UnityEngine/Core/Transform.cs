@@ -76,16 +76,6 @@ namespace UnityEngine
             return Find(n);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == parent)
-                    return true;
-            }
-            return false;
-        }
-
         List<Transform> Siblings
         {
             get
@@ -170,12 +160,6 @@ namespace UnityEngine
             return b == 0f ? 0f : a / b;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in _children.ToArray())
-                c.SetParent(null, true);
-        }
-
         // Swaps this Transform for another (RectTransform) on the same GameObject, keeping place and hierarchy.
         internal void ReplaceWith(Transform t)
         {
@@ -249,28 +233,17 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
             set { rotation = Quaternion.LookRotation(value); }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 m = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-                return _parent == null ? m : _parent.localToWorldMatrix * m;
-            }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -290,68 +263,25 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
-            return _parent == null ? v : _parent.TransformVector(v);
-        }
-
         static Vector3 InverseScale(Vector3 v, Vector3 s)
         {
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
+        // Only Space.Self exists: the move is along this transform's own axes.
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            if (relativeTo == Space.World)
-                position += translation;
-            else
-                position += TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
+            position += TransformDirection(translation);
         }
 
         public void Rotate(Vector3 eulers)
         {
-            Rotate(eulers, Space.Self);
+            _localRotation = _localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo)
+        public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            Quaternion q = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
-            if (relativeTo == Space.Self)
-                _localRotation = _localRotation * q;
-            else
-                rotation = rotation * (Quaternion.Inverse(rotation) * q * rotation);
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            Rotate(axis, angle, Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
-            rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
+            Rotate(new Vector3(xAngle, yAngle, zAngle));
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -364,11 +294,6 @@ namespace UnityEngine
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
         }
 
         public void LookAt(Vector3 worldPosition)

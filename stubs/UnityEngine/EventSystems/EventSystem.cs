@@ -13,11 +13,6 @@ namespace UnityEngine.EventSystems
             get { return _currentSelected; }
         }
 
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            _currentSelected = selected;
-        }
-
         protected virtual void OnEnable()
         {
             if (current == null)

@@ -1,14 +1,9 @@
-// Stand-in for UnityEngine's Random (seedable, over System.Random).
+// Stand-in for UnityEngine's Random (over System.Random).
 namespace UnityEngine
 {
     public static class Random
     {
         private static System.Random s_Random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_Random = new System.Random(seed);
-        }
 
         // 0..1, both inclusive.
         public static float value

@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.Networking's UnityWebRequest over System.Net.Http.HttpClient (no proxy,
-// cookies only as headers). The exchange runs in the background; the frame loop takes its outcome
-// and then completes the request's UnityWebRequestAsyncOperation, so it ends on the main thread.
+// Stand-in for UnityEngine.Networking's UnityWebRequest over System.Net.Http.HttpClient (POST only,
+// no proxy, cookies only as headers). The exchange runs in the background; the frame loop takes its
+// outcome and then completes the request's UnityWebRequestAsyncOperation, so it ends on the main thread.
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -35,8 +34,6 @@ namespace UnityEngine.Networking
 
         public string url;
 
-        public string method;
-
         public DownloadHandler downloadHandler;
 
         public UploadHandler uploadHandler;
@@ -45,31 +42,17 @@ namespace UnityEngine.Networking
 
         public bool isDone { get; private set; }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        public UnityWebRequest(string url, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
             this.url = url;
-            this.method = method;
             this.downloadHandler = downloadHandler;
             this.uploadHandler = uploadHandler;
-        }
-
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
         }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
             UploadHandlerRaw upload = new UploadHandlerRaw(formData.data) { contentType = formData.headers["Content-Type"] };
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), upload);
-        }
-
-        // As in Unity, postData is URL-escaped before it is sent.
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            byte[] body = Encoding.UTF8.GetBytes(System.Uri.EscapeDataString(postData ?? ""));
-            UploadHandlerRaw upload = new UploadHandlerRaw(body) { contentType = "application/x-www-form-urlencoded" };
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), upload);
+            return new UnityWebRequest(uri, new DownloadHandlerBuffer(), upload);
         }
 
         public void SetRequestHeader(string name, string value)
@@ -92,18 +75,12 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             _operation = new UnityWebRequestAsyncOperation();
-            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), url);
-            if (uploadHandler != null)
-            {
-                message.Content = new ByteArrayContent(uploadHandler._data ?? new byte[0]);
-                if (uploadHandler.contentType != null)
-                {
-                    message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
-                }
-            }
+            HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, url);
+            message.Content = new ByteArrayContent(uploadHandler._data);
+            message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
             foreach (KeyValuePair<string, string> pair in _requestHeaders)
             {
-                if (!message.Headers.TryAddWithoutValidation(pair.Key, pair.Value) && message.Content != null)
+                if (!message.Headers.TryAddWithoutValidation(pair.Key, pair.Value))
                 {
                     message.Content.Headers.Remove(pair.Key);
                     message.Content.Headers.TryAddWithoutValidation(pair.Key, pair.Value);
@@ -178,10 +155,7 @@ namespace UnityEngine.Networking
                 return;
             }
             _responseHeaders = response.headers;
-            if (downloadHandler != null)
-            {
-                downloadHandler._data = response.body;
-            }
+            downloadHandler._data = response.body;
             error = response.error;
             isDone = true;
             _operation.Complete();

@@ -21,7 +21,7 @@ namespace UnityEngine
             Add(fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, "text/plain; charset=\"utf-8\"");
         }
 
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             _multipart = true;
             Add(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream");

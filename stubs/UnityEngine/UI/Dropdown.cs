@@ -10,7 +10,6 @@ namespace UnityEngine.UI
         [System.Serializable]
         public class OptionData
         {
-            public string text;
         }
 
         [System.Serializable]

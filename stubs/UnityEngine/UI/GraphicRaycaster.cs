@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI's GraphicRaycaster on a screen-space overlay canvas: the active,
-// enabled raycast targets under the canvas whose rect holds the screen point, topmost first.
+// Stand-in for UnityEngine.UI's GraphicRaycaster on a screen-space overlay canvas: a result for each
+// active, enabled raycast target under the canvas whose rect holds the screen point.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -9,10 +9,8 @@ namespace UnityEngine.UI
     {
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
-            Graphic[] graphics = GetComponentsInChildren<Graphic>();
-            for (int i = graphics.Length - 1; i >= 0; i--)
+            foreach (Graphic graphic in GetComponentsInChildren<Graphic>())
             {
-                Graphic graphic = graphics[i];
                 RectTransform rt = graphic.rectTransform;
                 if (!graphic.raycastTarget || !graphic.IsActive() || rt == null)
                 {
@@ -23,7 +21,7 @@ namespace UnityEngine.UI
                 Rect r = rt.rect;
                 if (local.x >= r.x && local.x <= r.x + r.width && local.y >= r.y && local.y <= r.y + r.height)
                 {
-                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
+                    resultAppendList.Add(new RaycastResult());
                 }
             }
         }

@@ -1,24 +1,14 @@
-// Stand-in for UnityEngine.Video's VideoPlayer (no decoding): Play runs a clip of a set length on
-// the frame loop (VideoPlayer.SetClipLength, default 0: it ends on the next frame), then stops and
-// raises loopPointReached.
+// Stand-in for UnityEngine.Video's VideoPlayer (no decoding): Play runs a clip of length 0 on the
+// frame loop: on the next frame it stops and raises loopPointReached.
 namespace UnityEngine.Video
 {
     public sealed class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
 
-        private static double s_ClipLength;
-
-        public static void SetClipLength(double seconds)
-        {
-            s_ClipLength = seconds;
-        }
-
         public event EventHandler loopPointReached;
 
         public string url;
-
-        private double _time;
 
         public bool isPlaying { get; private set; }
 
@@ -39,7 +29,6 @@ namespace UnityEngine.Video
                 isPlaying = false;
                 Player.AfterUpdate -= Tick;
             }
-            _time = 0;
         }
 
         private void Tick()
@@ -47,11 +36,6 @@ namespace UnityEngine.Video
             if (this == null)
             {
                 Player.AfterUpdate -= Tick;
-                return;
-            }
-            _time += Time.deltaTime;
-            if (_time < s_ClipLength)
-            {
                 return;
             }
             Stop();
