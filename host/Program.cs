@@ -49,7 +49,7 @@ public static class Program
                     break;
                 case "drag":
                     string[] a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Transform dragged = Find(a[0]);
+                    Transform dragged = Find<Transform>(a[0]);
                     if (dragged == null)
                         Console.WriteLine("nothing at " + a[0]);
                     else
@@ -93,15 +93,15 @@ public static class Program
     /// </summary>
     public static Button FindButton(string path)
     {
-        return UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => ("/" + PathOf(b.transform)).EndsWith("/" + path));
+        return Find<Button>(path);
     }
 
     /// <summary>
-    /// The shown object whose path ends with the given path.
+    /// The component of the shown object whose path ends with the given path.
     /// </summary>
-    public static Transform Find(string path)
+    public static T Find<T>(string path) where T : Component
     {
-        return UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => ("/" + PathOf(t)).EndsWith("/" + path));
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + path));
     }
 
     /// <summary>
