@@ -1,9 +1,14 @@
 // The start: plays Unity's part for the game. It creates the start scene's object (a GameObject with
 // StartScene), runs the frame loop and reads typed commands from standard input, one a line:
 //   frames N      run N frames
-//   click PATH    invoke the onClick of the shown Button whose object path ends with PATH
-//   drag PATH X1 Y1 X2 Y2   press the shown object whose path ends with PATH at screen point (X1, Y1),
-//                 drag it to (X2, Y2) and let go, as Unity's EventSystem calls its handlers
+//   click PATH    invoke the onClick of the shown Button whose object path ends with PATH, or flip
+//                 the shown Toggle there
+//   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
+//   tap X Y       press and release the left mouse button at screen point (X, Y)
+//   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS]]   press at (X1, Y1), hold HOLD frames, move to (X2, Y2)
+//                 over STEPS frames and let go; with PATH the shown object there gets its pointer and
+//                 drag handlers as from Unity's EventSystem; with right, the right mouse button
+//   scroll D      turn the mouse wheel by D for one frame
 //   quit          stop (so does the end of input)
 using System;
 using System.Collections.Generic;
@@ -39,21 +44,46 @@ public static class Program
                     break;
                 case "click":
                     Button button = FindButton(arg);
-                    if (button == null)
-                        Console.WriteLine("no button at " + arg);
-                    else
-                    {
+                    Toggle toggle = Find<Toggle>(arg);
+                    if (button != null)
                         button.onClick.Invoke();
-                        Frames(1);
-                    }
+                    else if (toggle != null)
+                        toggle.isOn = !toggle.isOn;
+                    else
+                        Console.WriteLine("no button at " + arg);
+                    Frames(1);
+                    break;
+                case "type":
+                    string[] t = arg.Split(' ', 2);
+                    InputField field = Find<InputField>(t[0]);
+                    if (field == null)
+                        Console.WriteLine("no input field at " + t[0]);
+                    else
+                        field.text = t.Length > 1 ? t[1] : "";
+                    break;
+                case "tap":
+                    float[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+                    Drag(null, 0, new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), 0, 0);
                     break;
                 case "drag":
-                    string[] a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Transform dragged = Find<Transform>(a[0]);
-                    if (dragged == null)
-                        Console.WriteLine("nothing at " + a[0]);
-                    else
-                        Drag(dragged.gameObject, new Vector2(float.Parse(a[1]), float.Parse(a[2])), new Vector2(float.Parse(a[3]), float.Parse(a[4])));
+                    List<string> a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
+                    int mouse = a[0] == "right" ? 1 : 0;
+                    Transform dragged = null;
+                    if (!float.TryParse(a[0], out _))
+                    {
+                        if (mouse == 0 && (dragged = Find<Transform>(a[0])) == null)
+                        {
+                            Console.WriteLine("nothing at " + a[0]);
+                            break;
+                        }
+                        a.RemoveAt(0);
+                    }
+                    float[] d = a.Select(float.Parse).ToArray();
+                    Drag(dragged == null ? null : dragged.gameObject, mouse, new Vector2(d[0], d[1]), new Vector2(d[2], d[3]), d.Length > 4 ? (int)d[4] : 0, d.Length > 5 ? (int)d[5] : 1);
+                    break;
+                case "scroll":
+                    Input.SetMouseScroll(float.Parse(arg));
+                    Frames(1);
                     break;
                 default:
                     Console.WriteLine("unknown command: " + words[0]);
@@ -105,30 +135,39 @@ public static class Program
     }
 
     /// <summary>
-    /// Presses the object at from, drags it to to and lets go, calling its handlers as Unity's EventSystem does.
+    /// Presses the mouse button at from, holds it still for hold frames, moves it to to over steps frames and
+    /// lets go. A given object gets its pointer and drag handlers as Unity's EventSystem calls them.
     /// </summary>
-    public static void Drag(GameObject go, Vector2 from, Vector2 to)
+    public static void Drag(GameObject go, int mouse, Vector2 from, Vector2 to, int hold, int steps)
     {
         PointerEventData e = new PointerEventData(EventSystem.current) { position = from };
         Input.SetMousePosition(from);
-        Input.SetMouseButton(0, true);
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())
-            h.OnPointerDown(e);
+        Input.SetMouseButton(mouse, true);
+        Handle<IPointerDownHandler>(go, h => h.OnPointerDown(e));
+        Frames(1 + hold);
+        for (int i = 1; i <= steps; i++)
+        {
+            Vector2 at = from + (to - from) * ((float)i / steps);
+            e.delta = at - e.position;
+            e.position = at;
+            Input.SetMousePosition(at);
+            if (i == 1)
+                Handle<IBeginDragHandler>(go, h => h.OnBeginDrag(e));
+            Handle<IDragHandler>(go, h => h.OnDrag(e));
+            Frames(1);
+        }
+        if (steps > 0)
+            Handle<IEndDragHandler>(go, h => h.OnEndDrag(e));
+        Input.SetMouseButton(mouse, false);
+        Handle<IPointerUpHandler>(go, h => h.OnPointerUp(e));
         Frames(1);
-        Input.SetMousePosition(to);
-        e.position = to;
-        e.delta = to - from;
-        foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>())
-            h.OnBeginDrag(e);
-        foreach (IDragHandler h in go.GetComponents<IDragHandler>())
-            h.OnDrag(e);
-        Frames(1);
-        foreach (IEndDragHandler h in go.GetComponents<IEndDragHandler>())
-            h.OnEndDrag(e);
-        Input.SetMouseButton(0, false);
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>())
-            h.OnPointerUp(e);
-        Frames(1);
+    }
+
+    static void Handle<T>(GameObject go, Action<T> call)
+    {
+        if (go != null)
+            foreach (T h in go.GetComponents<T>())
+                call(h);
     }
 
     static string PathOf(Transform t)

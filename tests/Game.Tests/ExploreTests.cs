@@ -82,7 +82,7 @@ public class ExploreTests : IDisposable
         Transform t = Operate.transform.Find("BottomBar");
         PropBtnBase btn = Array.Find(t.GetComponentsInChildren<PropBtnBase>(true), b => b.name == button);
         Vector2 to = Camera.main.WorldToScreenPoint(target) - new Vector3(0, Screen.height * ExploreConstantData.Instance.DragOffsetUp);
-        Program.Drag(btn.gameObject, new Vector2(to.x, 40), to);
+        Program.Drag(btn.gameObject, 0, new Vector2(to.x, 40), to, 0, 1);
     }
 
     static Vector3 Ground(float x, float z)

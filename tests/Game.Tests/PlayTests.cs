@@ -50,7 +50,7 @@ public class PlayTests
     static void DragGear(GearPropOperateBtn btn, Vector3 world)
     {
         Vector3 s = Camera.main.WorldToScreenPoint(world);
-        Program.Drag(btn.gameObject, new Vector2(640, 40), new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp));
+        Program.Drag(btn.gameObject, 0, new Vector2(640, 40), new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp), 0, 1);
     }
 
     /// <summary>

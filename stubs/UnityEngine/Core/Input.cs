@@ -10,7 +10,7 @@ namespace UnityEngine
         static readonly Touch[] s_touches = new Touch[0];
 
         public static Vector3 mousePosition { get; private set; }
-        public static Vector2 mouseScrollDelta { get; }
+        public static Vector2 mouseScrollDelta { get; private set; }
 
         public static bool GetMouseButton(int button)
         {
@@ -53,9 +53,15 @@ namespace UnityEngine
                 s_mouseUp[button] = true;
         }
 
-        // After each frame: Down and Up end.
+        public static void SetMouseScroll(float delta)
+        {
+            mouseScrollDelta = new Vector2(0, delta);
+        }
+
+        // After each frame: Down and Up end, and so does a wheel turn.
         internal static void EndFrame()
         {
+            mouseScrollDelta = Vector2.zero;
             for (int i = 0; i < 3; i++)
             {
                 s_mouseDown[i] = false;
