@@ -91,6 +91,28 @@ public class ModuleTests
         Assert.DoesNotContain("Exception", _log.ToString());
     }
 
+    static string Look(int id, string part)
+    {
+        return Square(id).Find(part).GetComponent<MeshRenderer>().sharedMaterial.name;
+    }
+
+    [Fact]
+    public void SquaresShowTheirStateAndAPassedSquareNoStarsAfterARestart()
+    {
+        ModuleLocalData data = Open(d => d.MoveStep(3));
+        Assert.Equal("PlayMaterial", Look(2, "body"));
+        Assert.False(Square(2).Find("Texture").gameObject.activeSelf);
+        Assert.Equal("EmptyMaterial", Look(3, "body"));
+        Assert.Equal("WikiMaterial", Look(4, "body"));
+        Assert.Equal("WikiTexture", Look(4, "Texture"));
+        Assert.Equal("PlayMaterial", Look(5, "body"));
+        Assert.Equal("UnpassTexture", Look(5, "Texture"));
+        for (int i = 0; i < 3; i++)
+            Assert.False(Square(2).Find("BlackStar" + i).gameObject.activeSelf);
+        // The board tutorial App/APP is not shipped: the end of the enter animation marks it finished.
+        Assert.True(data.IsFinishTutorial);
+    }
+
     [Fact]
     public void BoardStatesOnlyMoveForwardAndProgressSurvivesAReload()
     {
@@ -121,7 +143,8 @@ public class ModuleTests
         Assert.True(loaded.IsItemFinish(play));
         Assert.Equal(3, loaded.ShareNotes["QQ"]);
         Assert.True(loaded.IsFinishTutorial);
-        loaded.MoveStep(1);
+        loaded.MoveStep(2);
+        Assert.Equal(33, loaded.Step);
         Assert.True(loaded.IsFinish);
     }
 
@@ -180,15 +203,26 @@ public class ModuleTests
     }
 
     [Fact]
-    public void WalkIntoTheTerminalFinishesItAndLoadsExploreAndAReloadKeepsTheBallThere()
+    public void WalkIntoTheExploreSquareFinishesItAndLoadsExploreAndAReloadKeepsTheBallThereAndTurnsItsGear()
     {
         ModuleLocalData data = Open(d => d.MoveStep(4));
         Click("Other/Walk", 250);
         Assert.True(data.IsFinish);
-        Assert.Equal(StepPointState.Finish, data.GetStepPointState(6));
+        Assert.Equal(33, data.Step);
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(33));
         Assert.Equal("Explore", SceneManager.GetActiveScene().name);
 
-        data = Open(d => d.MoveStep(5));
+        // The centre building's first part, once built, shows and turns with the Explore square's gear.
+        data = Open(d =>
+        {
+            d.MoveStep(6);
+            ModuleCenterBuildingSaveData.Instance.m_AlreadyDoneList.Add(1);
+        });
+        Transform gear = Square(33).Find("CenterBuilding/Zhongxin_01");
+        float angle = gear.eulerAngles.z;
+        Program.Frames(15);
+        Assert.Equal(30f, gear.eulerAngles.z - angle, 2);
+        Assert.DoesNotContain("the empty step", _log.ToString());
         Assert.Equal(GameObject.Find("Terminal").transform.position, ModuleController.Instance.tipBall.transform.position);
         Assert.False(Shown("Other/Walk"));
         Assert.True(Shown("Other/Enter"));
