@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using DG.Tweening;
+using Miroza.UI;
 using UnityEngine;
 
 /// <summary>
@@ -55,6 +57,12 @@ public class ModuleCameraAnimation : MonoBehaviour
     /// </summary>
     private Transform CameraOverallTransform;
 
+    /// <summary>
+    /// 按下的位置：松开时离它不到TapDistance像素才算点击，否则是拖动旋转
+    /// </summary>
+    private Vector2 _pressPosition;
+    private const float TapDistance = 10f;
+
     private void Awake()
     {
         _instance = this;
@@ -77,6 +85,63 @@ public class ModuleCameraAnimation : MonoBehaviour
         if (!ModuleInfo.isOpenedApplication)
         {
             StartCoroutine(EnterAnimation());
+        }
+    }
+
+    /// <summary>
+    /// Takes taps on the board's squares in the overall view while touch is enabled.
+    /// </summary>
+    private void Update()
+    {
+        if (!isEnableTouch || cameraState != CameraState.Overall || PageManager.Instance.CurrentPage != ModulePage.Instance)
+        {
+            return;
+        }
+        if (InputUtils.OnPressed())
+        {
+            _pressPosition = InputUtils.GetTouchPosition();
+        }
+        if (InputUtils.OnReleased() && Vector2.Distance(InputUtils.GetTouchPosition(), _pressPosition) < TapDistance)
+        {
+            ClickStep(InputUtils.GetTouchPosition());
+        }
+    }
+
+    /// <summary>
+    /// A passed or finished square under the tap shakes, then runs again by its state.
+    /// </summary>
+    private void ClickStep(Vector2 position)
+    {
+        RaycastHit hit;
+        if (!Physics.Raycast(Camera.main.ScreenPointToRay(position), out hit, Camera.main.farClipPlane, 1 << LayerMask.NameToLayer("Default")))
+        {
+            return;
+        }
+        foreach (KeyValuePair<int, Transform> pair in ModuleController.Instance.GetStepTrans)
+        {
+            // A square's own transform, or its body (Start) or TipballPosition (Explore) child.
+            if (pair.Value == hit.transform.parent || pair.Value.parent == hit.transform.parent)
+            {
+                StepPointConfigItem item = StepPointConfig.Instance.Get(pair.Key);
+                StepPointState state = ModuleLocalData.Instance.GetStepPointState(item.id);
+                if (state == StepPointState.Unpass)
+                {
+                    return;
+                }
+                CurrentClickItem = item;
+                ModuleController.Instance.ClickStepShock(pair.Value, () =>
+                {
+                    if (state == StepPointState.Finish)
+                    {
+                        ModuleController.Instance.ClickFinishStep(item);
+                    }
+                    else
+                    {
+                        ModuleController.Instance.ClickPassStep(item);
+                    }
+                });
+                return;
+            }
         }
     }
 

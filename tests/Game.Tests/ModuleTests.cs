@@ -113,6 +113,53 @@ public class ModuleTests
         Assert.True(data.IsFinishTutorial);
     }
 
+    static void Tap(int id, int frames)
+    {
+        Vector2 at = Camera.main.WorldToScreenPoint(Square(id).position);
+        Program.Drag(null, 0, at, at, 0, 0);
+        Program.Frames(frames);
+    }
+
+    static bool Current(int id)
+    {
+        return Square(id).Find("CurrentEffect").gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void TappingAPassedOrFinishedSquareShakesItAndRunsItAgainWithTheCurrentEffect()
+    {
+        ModuleLocalData data = Open(d => d.MoveStep(3));
+        Tap(5, 30);
+        Assert.Equal(0, ModuleCameraAnimation.Instance.CurrentClickItem.id);
+
+        Tap(2, 0);
+        Assert.True(Square(2).position.y < 0);
+        Program.Frames(10);
+        Assert.Equal(0, Square(2).position.y);
+        Assert.True(Shown("GetReady/Start"));
+        Assert.Equal(2, ModuleCameraAnimation.Instance.CurrentClickItem.id);
+        Assert.True(Current(2));
+        Click("GetReady/Close", 60);
+
+        // A swipe over a square is no tap; a tapped Wiki square opens its page and takes the effect.
+        Vector2 at = Camera.main.WorldToScreenPoint(Square(4).position);
+        Program.Drag(null, 0, at, at + new Vector2(100, 0), 0, 3);
+        Program.Frames(30);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+        Tap(4, 30);
+        Assert.IsType<BaiKeExaminationHomePage>(PageManager.Instance.CurrentPage);
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(4));
+        Assert.True(Current(4));
+        Assert.False(Current(2));
+        // Under a page the board takes no taps.
+        Tap(2, 30);
+        Assert.Equal(4, ModuleCameraAnimation.Instance.CurrentClickItem.id);
+        Click("BaiKeExaminationHomePage/Close", 30);
+        Tap(4, 30);
+        Assert.IsType<BaiKeExaminationHomePage>(PageManager.Instance.CurrentPage);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
     [Fact]
     public void BoardStatesOnlyMoveForwardAndProgressSurvivesAReload()
     {
