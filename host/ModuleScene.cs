@@ -5,7 +5,7 @@ using UnityEngine;
 public static partial class SceneRoots
 {
     /// <summary>
-    /// The Module scene's roots: the camera rig behind the board's centre, the board with its squares 1-6
+    /// The Module scene's roots: the camera rig behind the board's centre, the board with its squares 1-7
     /// on a ring around the Explore square 33 and its centre building, the squares' blank materials, and
     /// the objects that ModuleController finds by name.
     /// </summary>
@@ -37,7 +37,7 @@ public static partial class SceneRoots
         board.AddComponent<ModuleCameraShake>();
 
         Transform grid = ModuleChild(board.transform, "Grid");
-        for (int id = 1; id <= 6; id++)
+        for (int id = 1; id <= 7; id++)
         {
             Transform square = ModuleChild(grid, id.ToString());
             square.position = Quaternion.Euler(0, id * 45, 0) * new Vector3(0, 0, 10);

@@ -4,6 +4,7 @@ using Miroza.SaveData;
 using Miroza.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Video;
 using Xunit;
 
 [Collection("Engine")]
@@ -161,6 +162,32 @@ public class ModuleTests
     }
 
     [Fact]
+    public void TheClassSquarePlaysItsVideoWithTouchOffUntilItEndsAndFinishesWithItsScore()
+    {
+        ModuleLocalData data = Open(d => d.MoveStep(4));
+        Click("Other/Walk", 150);
+        VideoPlayer video = UnityEngine.Object.FindObjectOfType<VideoPlayer>();
+        Assert.Equal(6, data.Step);
+        Assert.Equal("Video/Class1.mp4", video.url);
+        Assert.True(video.isPlaying);
+        Assert.False(ModuleCameraAnimation.Instance.isEnableTouch);
+        Assert.Equal(StepPointState.Finish, data.GetStepPointState(6));
+        Tap(4, 10);
+        Assert.IsType<ModulePage>(PageManager.Instance.CurrentPage);
+        Assert.Equal("0", ModulePage.Instance.ModuleTitleNode._score.text);
+
+        Program.Frames(50);
+        Assert.False(video.isPlaying);
+        Assert.True(ModuleCameraAnimation.Instance.isEnableTouch);
+        Assert.Equal("5", ModulePage.Instance.ModuleTitleNode._score.text);
+        // Tapped, the finished square plays its video again.
+        Tap(6, 10);
+        Assert.True(video.isPlaying);
+        Assert.True(Current(6));
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
     public void BoardStatesOnlyMoveForwardAndProgressSurvivesAReload()
     {
         Fresh();
@@ -190,7 +217,7 @@ public class ModuleTests
         Assert.True(loaded.IsItemFinish(play));
         Assert.Equal(3, loaded.ShareNotes["QQ"]);
         Assert.True(loaded.IsFinishTutorial);
-        loaded.MoveStep(2);
+        loaded.MoveStep(3);
         Assert.Equal(33, loaded.Step);
         Assert.True(loaded.IsFinish);
     }
@@ -252,7 +279,7 @@ public class ModuleTests
     [Fact]
     public void WalkIntoTheExploreSquareFinishesItAndLoadsExploreAndAReloadKeepsTheBallThereAndTurnsItsGear()
     {
-        ModuleLocalData data = Open(d => d.MoveStep(4));
+        ModuleLocalData data = Open(d => d.MoveStep(5));
         Click("Other/Walk", 250);
         Assert.True(data.IsFinish);
         Assert.Equal(33, data.Step);
@@ -262,7 +289,7 @@ public class ModuleTests
         // The centre building's first part, once built, shows and turns with the Explore square's gear.
         data = Open(d =>
         {
-            d.MoveStep(6);
+            d.MoveStep(7);
             ModuleCenterBuildingSaveData.Instance.m_AlreadyDoneList.Add(1);
         });
         Transform gear = Square(33).Find("CenterBuilding/Zhongxin_01");
