@@ -98,7 +98,7 @@ public class ModuleTests
     }
 
     [Fact]
-    public void SquaresShowTheirStateAndAPassedSquareNoStarsAfterARestart()
+    public void SquaresShowTheirStateAndAPassedSquareShowsNoStars()
     {
         ModuleLocalData data = Open(d => d.MoveStep(3));
         Assert.Equal("PlayMaterial", Look(2, "body"));
