@@ -1,9 +1,10 @@
 // The start: plays Unity's part for the game. It creates the start scene's object (a GameObject with
 // StartScene), runs the frame loop and reads typed commands from standard input, one a line:
 //   frames N      run N frames
-//   click PATH    invoke the onClick of the shown Button whose object path ends with PATH, or flip
-//                 the shown Toggle there
+//   click PATH    invoke the onClick of the shown, interactable Button whose object path ends with PATH,
+//                 or flip the shown Toggle there
 //   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
+//   text PATH     print the text of the shown Text whose object path ends with PATH
 //   tap X Y       press and release the left mouse button at screen point (X, Y)
 //   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS]]   press at (X1, Y1), hold HOLD frames, move to (X2, Y2)
 //                 over STEPS frames and let go; with PATH the shown object there gets its pointer and
@@ -25,7 +26,15 @@ public static class Program
 
     public static void Main()
     {
-        GameServer.Start();
+        try
+        {
+            GameServer.Start();
+        }
+        catch (System.Net.HttpListenerException)
+        {
+            // Another host runs the server: this one is a second player of it.
+            Console.WriteLine("server already running: using it");
+        }
         Start();
         Frames(1);
         string line;
@@ -45,8 +54,10 @@ public static class Program
                 case "click":
                     Button button = FindButton(arg);
                     Toggle toggle = Find<Toggle>(arg);
-                    if (button != null)
+                    if (button != null && button.interactable)
                         button.onClick.Invoke();
+                    else if (button != null)
+                        Console.WriteLine("not interactable: " + arg);
                     else if (toggle != null)
                         toggle.isOn = !toggle.isOn;
                     else
@@ -60,6 +71,10 @@ public static class Program
                         Console.WriteLine("no input field at " + t[0]);
                     else
                         field.text = t.Length > 1 ? t[1] : "";
+                    break;
+                case "text":
+                    Text text = Find<Text>(arg);
+                    Console.WriteLine(text == null ? "no text at " + arg : arg + ": " + text.text);
                     break;
                 case "tap":
                     float[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();

@@ -2,7 +2,7 @@ using System;
 using Miroza.UI;
 
 /// <summary>
-/// The page holding the LoginPanel, which it shows on open.
+/// The login's page: what the LoginPanel reads of it.
 /// </summary>
 public class LoginPage : Page
 {
@@ -10,10 +10,4 @@ public class LoginPage : Page
     /// Run once after the next successful login, then cleared by the panel.
     /// </summary>
     public static Action _initExploreDataCallback;
-
-    public override void Open()
-    {
-        base.Open();
-        GetComponentInChildren<LoginPanel>(true).show();
-    }
 }

@@ -14,6 +14,7 @@ public class GameServer
     private class Work
     {
         public string Data;
+        public int Score;
         public HashSet<string> Likers = new HashSet<string>();
     }
 
@@ -111,6 +112,7 @@ public class GameServer
                     {
                         { "phone", pair.Key },
                         { "data", pair.Value.Data },
+                        { "score", pair.Value.Score },
                         { "likes", pair.Value.Likers.Count },
                         { "liked", phone != null && pair.Value.Likers.Contains(phone) },
                         { "mine", pair.Key == phone }
@@ -134,6 +136,7 @@ public class GameServer
                 _works[phone].Data = param0;
                 return Ok();
             case "/explore/updatescore":
+                _works[phone].Score = int.Parse(param0);
                 return Ok();
             case "/explore/like":
                 if (!_works.TryGetValue(param0, out Work work) || work.Data == null)
