@@ -1,5 +1,6 @@
 // The start: plays Unity's part for the game. It creates the start scene's object (a GameObject with
-// StartScene), runs the frame loop and reads typed commands from standard input, one a line:
+// StartScene, or with the scene-start class named as the first argument, e.g. AssetBundleDownload), runs the
+// frame loop and reads typed commands from standard input, one a line:
 //   frames N      run N frames
 //   click PATH    invoke the onClick of the shown, interactable Button whose object path ends with PATH,
 //                 or flip the shown Toggle there
@@ -24,7 +25,7 @@ public static class Program
 {
     static readonly HashSet<Component> _shown = new HashSet<Component>();
 
-    public static void Main()
+    public static void Main(string[] args)
     {
         try
         {
@@ -35,7 +36,7 @@ public static class Program
             // Another host runs the server: this one is a second player of it.
             Console.WriteLine("server already running: using it");
         }
-        Start();
+        Start(args.Length > 0 ? args[0] : "StartScene");
         Frames(1);
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -108,12 +109,13 @@ public static class Program
     }
 
     /// <summary>
-    /// Creates the start scene's object and, as each scene loads, the root objects that its scene file holds.
+    /// Creates the start scene's object, with the scene-start class of that name, and, as each scene loads,
+    /// the root objects that its scene file holds.
     /// </summary>
-    public static void Start()
+    public static void Start(string startClass = "StartScene")
     {
         SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
-        new GameObject("StartScene").AddComponent<StartScene>();
+        new GameObject(startClass).AddComponent(typeof(StartScene).Assembly.GetType(startClass));
     }
 
     /// <summary>

@@ -24,4 +24,16 @@ public class StartTests
         Program.Frames(10);
         Assert.Equal("Module", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void AssetBundleDownloadStartGoesOnToSelectScenePage()
+    {
+        Engine.Reset();
+        Program.Start("AssetBundleDownload");
+        Program.Frames(10);
+
+        Assert.Equal("SelectScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("SelectScenePage", PageManager.Instance.CurrentPage.name);
+        Assert.NotNull(Program.FindButton("StartGame"));
+    }
 }
