@@ -195,10 +195,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        // Depth-first, this object first; inactive objects only when includeInactive.
-        void Collect<T>(Type type, bool children, bool includeInactive, List<T> list)
+        // Depth-first, this object first and always, as in Unity; inactive children only when includeInactive.
+        void Collect<T>(Type type, bool children, bool includeInactive, List<T> list, bool self = true)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!self && !includeInactive && !activeInHierarchy)
                 return;
             foreach (Component c in _components)
             {
@@ -208,7 +208,7 @@ namespace UnityEngine
             if (!children)
                 return;
             foreach (Transform child in _transform._children)
-                child._gameObject.Collect(type, true, includeInactive, list);
+                child._gameObject.Collect(type, true, includeInactive, list, false);
         }
 
         // As with SendMessageOptions.DontRequireReceiver: no receiver is no error.
