@@ -288,6 +288,8 @@ public class PlayTipBallMove : MonoBehaviour
     /// </summary>
     public static void Reset5Orgin()
     {
+        if (_allTipball == null)
+            return;
         foreach (PlayTipBallMove p in _allTipball)
         {
             // A reset is only triggered when at least one ball is a Spring plus StandMotorFollow

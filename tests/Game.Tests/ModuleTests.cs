@@ -103,7 +103,7 @@ public class ModuleTests
         ModuleLocalData data = Open(d => d.MoveStep(3));
         Assert.Equal("PlayMaterial", Look(2, "body"));
         Assert.False(Square(2).Find("Texture").gameObject.activeSelf);
-        Assert.Equal("EmptyMaterial", Look(3, "body"));
+        Assert.Equal("PlayMaterial", Look(3, "body"));
         Assert.Equal("WikiMaterial", Look(4, "body"));
         Assert.Equal("WikiTexture", Look(4, "Texture"));
         Assert.Equal("PlayMaterial", Look(5, "body"));
@@ -245,14 +245,14 @@ public class ModuleTests
     {
         ModuleLocalData data = Open(d =>
         {
-            d.MoveStep(1);
+            d.MoveStep(2);
             d.UpdatePlayData(1, "1", 2, "", true, 1);
         });
         Assert.Equal(StepPointState.Finish, data.GetStepPointState(2));
         for (int i = 0; i < 3; i++)
             Assert.Equal(i < 2, Square(2).Find("BlackStar" + i + "/YellowStar").gameObject.activeSelf);
 
-        // Over the Empty square (rate 0) to the Wiki square, whose page opens its entry.
+        // From the free build's Play square to the Wiki square, whose page opens its entry.
         Click("Other/Walk", 150);
         Assert.Equal(4, data.Step);
         Assert.Equal(StepPointState.Pass, data.GetStepPointState(3));

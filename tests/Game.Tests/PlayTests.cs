@@ -14,12 +14,19 @@ public class PlayTests
     static readonly StringWriter _log = new StringWriter();
 
     /// <summary>
-    /// A fresh engine and the Play statics a fresh program starts with, then the level as the Module
-    /// board's Play square opens it (square 2 names level 1).
+    /// A fresh engine (or, with restart, a fresh program over the saved progress) and the Play statics a
+    /// fresh program starts with, then the Play page as the Module board's Play square opens it (square 2
+    /// names level 1; square 3 names none, so its picker shows).
     /// </summary>
-    static PlayOperateNode Open()
+    static PlayOperateNode Open(int square = 2, bool restart = false)
     {
-        Engine.Reset();
+        if (restart)
+        {
+            Player.Reset();
+            Miroza.SaveData.SaveDataUtils.ClearAll();
+        }
+        else
+            Engine.Reset();
         // Objects that Engine.Reset dropped got no OnDestroy, so the statics they clear stay.
         PlayTaskData.Instance.Clear();
         PlayTipBallMove.ClearAllTipball();
@@ -27,15 +34,26 @@ public class PlayTests
         Console.SetOut(_log);
         _log.GetStringBuilder().Clear();
         SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
-        ModuleInfo.InitItemData(StepPointConfig.Instance.Get(2));
+        ModuleInfo.InitItemData(StepPointConfig.Instance.Get(square));
         LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage");
         Program.Frames(10);
         return PageManager.Instance.CurrentPage.GetNode<PlayOperateNode>();
     }
 
-    static GearPropOperateBtn Prop(PlayOperateNode op)
+    static GearPropOperateBtn Prop(PlayOperateNode op, string type = "TwelveGear")
     {
-        return op._propBtnScroll.content.Find("TwelveGear").GetComponent<GearPropOperateBtn>();
+        return op._propBtnScroll.content.Find(type).GetComponent<GearPropOperateBtn>();
+    }
+
+    /// <summary>
+    /// The picker's button (level_N or Parent/free), clicked.
+    /// </summary>
+    static PlayOperateNode Pick(string button, int square = 3, bool restart = false)
+    {
+        PlayOperateNode op = Open(square, restart);
+        Program.FindButton(button).onClick.Invoke();
+        Program.Frames(10);
+        return op;
     }
 
     static GameObject Axis(int id)
@@ -47,10 +65,15 @@ public class PlayTests
     /// Drags the prop button's gear from the button to where it lands on world; the gear is drawn
     /// DragOffsetUp above the finger.
     /// </summary>
-    static void DragGear(GearPropOperateBtn btn, Vector3 world)
+    static void DragGear(Component btn, Vector3 world)
     {
         Vector3 s = Camera.main.WorldToScreenPoint(world);
         Program.Drag(btn.gameObject, 0, new Vector2(640, 40), new Vector2(s.x, s.y - Screen.height * PlayConstantData.Instance.DragOffsetUp), 0, 1);
+    }
+
+    static Vector2 Screen2(float x, float y)
+    {
+        return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
     }
 
     /// <summary>
@@ -149,6 +172,130 @@ public class PlayTests
         // The level's own gear cannot be deleted.
         op.SetNewSelectObj(data.GetGearWheelDataByIndex(3)._relaWheelGo);
         Assert.False(op._delBtn.activeSelf);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void ThePickerListsTheShippedLevelsAndEachOpensItsOwnLayout()
+    {
+        PlayOperateNode op = Open(3);
+        PlaySelectLevelNode picker = op.ParentPage.GetNode<PlaySelectLevelNode>();
+        Assert.True(picker.transform.Find("Parent").gameObject.activeSelf);
+        Assert.Equal(GearLevelConfig.Instance.items.Count - 1, picker._parent.content.childCount);
+        foreach (int level in new[] { 1, 2 })
+        {
+            op = Pick("level_" + level);
+            Assert.Equal((Level)level, PlaySelectLevelNode.CurrentLevel);
+            Assert.False(op.ParentPage.GetNode<PlaySelectLevelNode>().gameObject.activeSelf);
+            // Each level's own motor axle, its one gear to place, no motor or held turn of the free build.
+            Assert.Equal(level == 1 ? -6.5008f : -13f, Axis(1).transform.localPosition.x, 3);
+            Assert.Equal("1", Prop(op).transform.Find("number/Text").GetComponent<Text>().text);
+            Assert.False(Prop(op, "TwentyFourGear").gameObject.activeSelf);
+            Assert.False(op.transform.Find("ShowGroup/Motor").gameObject.activeInHierarchy);
+            Assert.Equal(level == 2, !PlayTaskData.Instance.GetChainCountLimitValid()._item1);
+        }
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    /// <summary>
+    /// The free build's motor with a 24-tooth gear on its axle and a 12-tooth gear meshing beside it.
+    /// </summary>
+    static PlayOperateNode FreeMachine()
+    {
+        PlayOperateNode op = Pick("Parent/free");
+        DragGear(op.transform.Find("ShowGroup/Motor"), new Vector3(-5, 0, 0));
+        DragGear(Prop(op, "TwentyFourGear"), new Vector3(-5, 0, 0));
+        DragGear(Prop(op), new Vector3(1.5f, 0, 0));
+        return op;
+    }
+
+    static GameObject Wheel(GearData.GearType type)
+    {
+        PlayGearData data = PlayGearData.Instance;
+        return data.GetGearWheelDataByIndex(data.GetAllGearWheel().Find(i => data.GetGearWheelDataByIndex(i)._gearType == type))._relaWheelGo;
+    }
+
+    [Fact]
+    public void TheFreeBuildTakesGearsAndAMotorTurnsThemWhileHeldBothWaysAndKeepsTheLayout()
+    {
+        PlayOperateNode op = FreeMachine();
+        PlayGearData data = PlayGearData.Instance;
+        Assert.Single(data.GetAllMotor());
+        GameObject big = Wheel(GearData.GearType.TwentyFourGear), small = Wheel(GearData.GearType.TwelveGear);
+        Assert.Equal(data.GetGearAxisIndexByGameObject(data.GetAxisObjByGearObj(big)), data.GetGearSpecialDataByIndex(data.GetAllMotor()[0])._relaAxis);
+        Assert.Equal(new List<int> { data.GetGearWheelIndexByGameObject(big) }, data.GetGearWheelDataByGameObject(small)._nearGearList);
+        // A second motor on the first is refused with its tip.
+        DragGear(op.transform.Find("ShowGroup/Motor"), new Vector3(-5, 0, 0));
+        Assert.Single(data.GetAllMotor());
+        Assert.True(Prompted(10071));
+
+        // Play does nothing here; holding turns the machine, the small gear twice as far the other way.
+        float b = big.transform.eulerAngles.z, s = small.transform.eulerAngles.z;
+        Program.FindButton("PlayGroup/Play").onClick.Invoke();
+        Program.Frames(5);
+        Assert.Equal(b, big.transform.eulerAngles.z);
+        Program.Drag(op.transform.Find("ShowGroup/HeldRot/Forward").gameObject, 0, Vector2.zero, Vector2.zero, 10, 0);
+        float turned = Mathf.DeltaAngle(b, big.transform.eulerAngles.z);
+        Assert.True(turned < -10f);
+        Assert.Equal(-2 * turned, Mathf.DeltaAngle(s, small.transform.eulerAngles.z), 2);
+        Program.Frames(5);
+        Assert.Equal(turned, Mathf.DeltaAngle(b, big.transform.eulerAngles.z), 3);
+        Program.Drag(op.transform.Find("ShowGroup/HeldRot/Backward").gameObject, 0, Vector2.zero, Vector2.zero, 10, 0);
+        Assert.Equal(0f, Mathf.DeltaAngle(b, big.transform.eulerAngles.z), 2);
+        Assert.Equal(0f, Mathf.DeltaAngle(s, small.transform.eulerAngles.z), 2);
+        Assert.DoesNotContain("Exception", _log.ToString());
+
+        // Quit and start again: the free build brings the layout back.
+        op = Pick("Parent/free", 3, true);
+        data = PlayGearData.Instance;
+        Assert.Single(data.GetAllMotor());
+        Assert.Equal(1.5f, Wheel(GearData.GearType.TwelveGear).transform.localPosition.x, 2);
+        Assert.Single(data.GetGearWheelDataByGameObject(Wheel(GearData.GearType.TwentyFourGear))._nearGearList);
+    }
+
+    static Material[] Shown(GameObject gear)
+    {
+        return Array.ConvertAll(gear.transform.Find("Obj").GetComponentsInChildren<MeshRenderer>(), r => r.sharedMaterial);
+    }
+
+    [Fact]
+    public void ADraggedOrAutoMatchedGearShowsTheErrorColourWhereItIsRefused()
+    {
+        PlayOperateNode op = FreeMachine();
+        GearMatUse mats = Wheel(GearData.GearType.TwelveGear).transform.Find("Obj").GetComponent<GearMatUse>();
+        Material error = mats._specialMatAry[(int)GearMatUse.MatType.ErrorColor], fits = mats._specialMatAry[(int)GearMatUse.MatType.LightColor];
+        Assert.NotSame(error, fits);
+        // A 12-tooth gear held over the 24's axle, which has a gear on this layer, then over open space (the
+        // gear is drawn a unit above the finger here); the shadow shows the layer's one model.
+        GearPropOperateBtn btn = Prop(op);
+        Input.SetMousePosition(Screen2(-5, -1));
+        btn.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = Vector2.up });
+        btn.OnDrag(null);
+        GameObject shadow = GameObject.Find("TwelveGear(Clone)Shadow");
+        Assert.Same(error, Assert.Single(Shown(shadow)));
+        Input.SetMousePosition(Screen2(-5, -4));
+        btn.OnDrag(null);
+        Assert.Same(fits, Assert.Single(Shown(shadow)));
+        Input.SetMousePosition(Screen2(-5, -1));
+        btn.OnDrag(null);
+        btn.OnEndDrag(null);
+        Assert.Equal(2, PlayGearData.Instance.GetGearWheelCount());
+
+        // A long press on the 12-tooth gear and a drag out grows a meshing gear: refused over the 24.
+        Input.SetMousePosition(Screen2(1.5f, 0));
+        Input.SetMouseButton(0, true);
+        Program.Frames(10);
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.SetMousePosition(Screen2(1.5f - i, 0));
+            Program.Frames(1);
+        }
+        // The shadow is named after its type, placed gears after their prefab.
+        CylinderMeshGenerator grown = Array.Find(UnityEngine.Object.FindObjectsOfType<CylinderMeshGenerator>(), c => c.name == c._type.ToString());
+        Assert.Same(error, Assert.Single(Shown(grown.gameObject)));
+        Input.SetMouseButton(0, false);
+        Program.Frames(1);
+        Assert.Equal(2, PlayGearData.Instance.GetGearWheelCount());
         Assert.DoesNotContain("Exception", _log.ToString());
     }
 
