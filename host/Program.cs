@@ -7,9 +7,10 @@
 //   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
 //   text PATH     print the text of the shown Text whose object path ends with PATH
 //   tap X Y       press and release the left mouse button at screen point (X, Y)
-//   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS]]   press at (X1, Y1), hold HOLD frames, move to (X2, Y2)
-//                 over STEPS frames and let go; with PATH the shown object there gets its pointer and
-//                 drag handlers as from Unity's EventSystem; with right, the right mouse button
+//   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS [X Y]...]]   press at (X1, Y1), hold HOLD frames, move
+//                 to (X2, Y2) and on through each further point, over STEPS frames each, and let go;
+//                 with PATH the shown object there gets its pointer and drag handlers as from Unity's
+//                 EventSystem; with right, the right mouse button
 //   scroll D      turn the mouse wheel by D for one frame
 //   quit          stop (so does the end of input)
 using System;
@@ -95,7 +96,8 @@ public static class Program
                         a.RemoveAt(0);
                     }
                     float[] d = a.Select(float.Parse).ToArray();
-                    Drag(dragged == null ? null : dragged.gameObject, mouse, new Vector2(d[0], d[1]), new Vector2(d[2], d[3]), d.Length > 4 ? (int)d[4] : 0, d.Length > 5 ? (int)d[5] : 1);
+                    Vector2[] more = Enumerable.Range(0, Math.Max(0, d.Length - 6) / 2).Select(i => new Vector2(d[6 + 2 * i], d[7 + 2 * i])).ToArray();
+                    Drag(dragged == null ? null : dragged.gameObject, mouse, new Vector2(d[0], d[1]), new Vector2(d[2], d[3]), d.Length > 4 ? (int)d[4] : 0, d.Length > 5 ? (int)d[5] : 1, more);
                     break;
                 case "scroll":
                     Input.SetMouseScroll(float.Parse(arg));
@@ -152,19 +154,22 @@ public static class Program
     }
 
     /// <summary>
-    /// Presses the mouse button at from, holds it still for hold frames, moves it to to over steps frames and
-    /// lets go. A given object gets its pointer and drag handlers as Unity's EventSystem calls them.
+    /// Presses the mouse button at from, holds it still for hold frames, moves it to to and on through the
+    /// further points, over steps frames each, and lets go. A given object gets its pointer and drag handlers
+    /// as Unity's EventSystem calls them.
     /// </summary>
-    public static void Drag(GameObject go, int mouse, Vector2 from, Vector2 to, int hold, int steps)
+    public static void Drag(GameObject go, int mouse, Vector2 from, Vector2 to, int hold, int steps, params Vector2[] more)
     {
+        Vector2[] path = new[] { from, to }.Concat(more).ToArray();
         PointerEventData e = new PointerEventData(EventSystem.current) { position = from };
         Input.SetMousePosition(from);
         Input.SetMouseButton(mouse, true);
         Handle<IPointerDownHandler>(go, h => h.OnPointerDown(e));
         Frames(1 + hold);
-        for (int i = 1; i <= steps; i++)
+        for (int i = 1; i <= steps * (path.Length - 1); i++)
         {
-            Vector2 at = from + (to - from) * ((float)i / steps);
+            int leg = (i - 1) / steps;
+            Vector2 at = path[leg] + (path[leg + 1] - path[leg]) * ((float)(i - leg * steps) / steps);
             e.delta = at - e.position;
             e.position = at;
             Input.SetMousePosition(at);

@@ -253,6 +253,54 @@ public class PlayTests
         Assert.Single(data.GetGearWheelDataByGameObject(Wheel(GearData.GearType.TwentyFourGear))._nearGearList);
     }
 
+    [Fact]
+    public void AChainDrawnBetweenTwoGearsDrivesTheSecondAndCancelLeavesChainMode()
+    {
+        PlayOperateNode op = Pick("level_2");
+        PlayGearData data = PlayGearData.Instance;
+        DragGear(Prop(op), Axis(2).transform.position);
+        GameObject motorGear = data.GetGearWheelDataByIndex(3)._relaWheelGo;
+        GameObject placed = data.GetGearWheelDataByIndex(data.GetGearAxisDataByIndex(2)._relaWheelList[0])._relaWheelGo;
+        Transform edit = op.transform.Find("ShowGroup/Edit");
+        Vector3 editAt = edit.position;
+
+        // Chain mode moves the controls away but brings Cancel back, which leaves it.
+        Program.FindButton("Edit/DrawChain").onClick.Invoke();
+        Program.Frames(40);
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
+        Assert.NotEqual(editAt, edit.position);
+        Assert.True(op._cancelDrawChainBtn.activeSelf);
+        Assert.True(op._cancelDrawChainBtn.transform.position.x > -1000);
+        Program.FindButton("ShowGroup/CancelDrawChain").onClick.Invoke();
+        Program.Frames(40);
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.OperateGear));
+        Assert.False(op._cancelDrawChainBtn.activeSelf);
+        Assert.Equal(editAt, edit.position);
+
+        // From the motor's gear round the placed one and back; the drawn end is 10% of the screen above the finger.
+        Program.FindButton("Edit/DrawChain").onClick.Invoke();
+        Program.Frames(40);
+        Program.Drag(null, 0, Screen2(-13, 0), Screen2(0, -5.7f), 0, 10, Screen2(-13, -0.2f));
+        Program.Frames(30);
+        Assert.Equal(1, data.GetGearChainCount());
+        List<GearData.ChainData> chain = data.GetGearChainDataByIndex(data.GetGearWheelDataByGameObject(placed)._relaChainList[0]);
+        Assert.Equal(new[] { motorGear, placed }, chain.ConvertAll(c => c._gear));
+        Assert.All(chain, c => Assert.NotNull(c._chainModle));
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.OperateGear));
+
+        // The chain keeps the turn: 24 teeth driving 12 twice as fast the same way, and the lift takes the ball down.
+        for (int i = 0; i < 60 && !op._playBtn.activeSelf; i++)
+            Program.Frames(1);
+        Program.FindButton("PlayGroup/Play").onClick.Invoke();
+        Program.Frames(1);
+        Assert.Equal(30f, Speed(Axis(1)));
+        Assert.Equal(60f, Speed(Axis(2)));
+        for (int i = 0; i < 100 && !op._finishBtn.activeSelf; i++)
+            Program.Frames(1);
+        Assert.True(op._finishBtn.activeSelf);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
     static Material[] Shown(GameObject gear)
     {
         return Array.ConvertAll(gear.transform.Find("Obj").GetComponentsInChildren<MeshRenderer>(), r => r.sharedMaterial);
