@@ -2,10 +2,11 @@
 // StartScene, or with the scene-start class named as the first argument, e.g. AssetBundleDownload), runs the
 // frame loop and reads typed commands from standard input, one a line:
 //   frames N      run N frames
-//   click PATH    invoke the onClick of the shown, interactable Button whose object path ends with PATH,
-//                 or flip the shown Toggle there
+//   click PATH [N]  invoke the onClick of the shown, interactable Button whose object path ends with
+//                 PATH, flip the shown Toggle there, or else call the pointer-click handlers there; N
+//                 picks the Nth such object (default the first)
 //   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
-//   text PATH     print the text of the shown Text whose object path ends with PATH
+//   text PATH [N] print the text of the (Nth) shown Text whose object path ends with PATH
 //   tap X Y       press and release the left mouse button at screen point (X, Y)
 //   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS [X Y]...]]   press at (X1, Y1), hold HOLD frames, move
 //                 to (X2, Y2) and on through each further point, over STEPS frames each, and let go;
@@ -54,14 +55,19 @@ public static class Program
                     Frames(int.Parse(arg));
                     break;
                 case "click":
-                    Button button = FindButton(arg);
-                    Toggle toggle = Find<Toggle>(arg);
+                    string[] c = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    int nth = c.Length > 1 ? int.Parse(c[1]) : 1;
+                    Button button = Find<Button>(c[0], nth);
+                    Toggle toggle = Find<Toggle>(c[0], nth);
+                    Transform clicked = Find<Transform>(c[0], nth);
                     if (button != null && button.interactable)
                         button.onClick.Invoke();
                     else if (button != null)
                         Console.WriteLine("not interactable: " + arg);
                     else if (toggle != null)
                         toggle.isOn = !toggle.isOn;
+                    else if (clicked != null && clicked.GetComponent<IPointerClickHandler>() != null)
+                        Handle<IPointerClickHandler>(clicked.gameObject, h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
                     else
                         Console.WriteLine("no button at " + arg);
                     Frames(1);
@@ -75,7 +81,8 @@ public static class Program
                         field.text = t.Length > 1 ? t[1] : "";
                     break;
                 case "text":
-                    Text text = Find<Text>(arg);
+                    string[] tx = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Text text = Find<Text>(tx[0], tx.Length > 1 ? int.Parse(tx[1]) : 1);
                     Console.WriteLine(text == null ? "no text at " + arg : arg + ": " + text.text);
                     break;
                 case "tap":
@@ -146,11 +153,11 @@ public static class Program
     }
 
     /// <summary>
-    /// The component of the shown object whose path ends with the given path.
+    /// The component of the nth shown object whose path ends with the given path.
     /// </summary>
-    public static T Find<T>(string path) where T : Component
+    public static T Find<T>(string path, int nth = 1) where T : Component
     {
-        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + path));
+        return UnityEngine.Object.FindObjectsOfType<T>().Where(c => ("/" + PathOf(c.transform)).EndsWith("/" + path)).Skip(nth - 1).FirstOrDefault();
     }
 
     /// <summary>

@@ -301,6 +301,37 @@ public class PlayTests
         Assert.DoesNotContain("Exception", _log.ToString());
     }
 
+    static string Texts(Component c)
+    {
+        return string.Join("|", Array.ConvertAll(c.GetComponentsInChildren<Text>(), t => t.text));
+    }
+
+    [Fact]
+    public void AnAxlesSpeedBoxOpensItsFormulaViewWithTheToothRatio()
+    {
+        FreeMachine();
+        Program.FindButton("CloseSpeed").onClick.Invoke();
+        Program.Frames(10);
+        TDRAxisRotateSpeedBoxNode[] boxes = UnityEngine.Object.FindObjectsOfType<TDRAxisRotateSpeedBoxNode>();
+        // 96 degrees a second is 16 rpm at the motor; the 12-tooth gear's axle turns at 16 x 24 / 12.
+        Assert.Equal(new[] { "16", "32" }, Array.ConvertAll(boxes, Texts));
+        Assert.True(boxes[0].transform.Find("BG/Motor").gameObject.activeSelf);
+        Assert.False(boxes[1].transform.Find("BG/Motor").gameObject.activeSelf);
+
+        boxes[0].OnPointerClick(null);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FormulaBoxNode>());
+        boxes[1].OnPointerClick(null);
+        Program.Frames(200);
+        Assert.Equal("16|24|12|16|2|32", Texts(UnityEngine.Object.FindObjectOfType<FormulaBoxNode>()));
+        // A tap on nothing closes the formula view, Return the speed boxes.
+        Program.Drag(null, 0, new Vector2(640, 650), new Vector2(640, 650), 0, 0);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FormulaBoxNode>());
+        Program.FindButton("Return").onClick.Invoke();
+        Program.Frames(1);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<TDRAxisRotateSpeedBoxNode>());
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
     static Material[] Shown(GameObject gear)
     {
         return Array.ConvertAll(gear.transform.Find("Obj").GetComponentsInChildren<MeshRenderer>(), r => r.sharedMaterial);
