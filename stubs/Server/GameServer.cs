@@ -46,10 +46,19 @@ public class GameServer
     {
         while (_listener.IsListening)
         {
-            HttpListenerContext context;
+            // A stop closes the listener, also while a request is being answered.
             try
             {
-                context = _listener.GetContext();
+                HttpListenerContext context = _listener.GetContext();
+                Dictionary<string, object> answer;
+                lock (_codes)
+                {
+                    answer = Answer(context.Request, context.Response);
+                }
+                byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer));
+                context.Response.ContentType = "application/json; charset=utf-8";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
             }
             catch (HttpListenerException)
             {
@@ -59,15 +68,6 @@ public class GameServer
             {
                 return;
             }
-            Dictionary<string, object> answer;
-            lock (_codes)
-            {
-                answer = Answer(context.Request, context.Response);
-            }
-            byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer));
-            context.Response.ContentType = "application/json; charset=utf-8";
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
         }
     }
 
