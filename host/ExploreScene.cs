@@ -5,7 +5,8 @@ public static partial class SceneRoots
     /// <summary>
     /// The Explore scene's roots: the camera (ExploreManager takes it over in its Awake, so it comes
     /// first), the ground pieces ExploreGroundManager finds by name, with the level areas 2-13, and
-    /// the scene's managers. ExploreManager builds the gear and building layers itself.
+    /// the scene's managers and its start, which plays the park's music. ExploreManager builds the gear
+    /// and building layers itself.
     /// </summary>
     static void CreateExplore()
     {
@@ -20,5 +21,6 @@ public static partial class SceneRoots
             new GameObject(level.ToString()).transform.SetParent(areas, false);
         }
         new GameObject("ExploreManager", typeof(ExploreManager), typeof(ExploreGroundManager), typeof(ChainManager), typeof(GearUIUtils));
+        new GameObject("ExploreStart", typeof(ExploreStart));
     }
 }

@@ -26,6 +26,7 @@ using UnityEngine.UI;
 public static class Program
 {
     static readonly HashSet<Component> _shown = new HashSet<Component>();
+    static string _music;
 
     public static void Main(string[] args)
     {
@@ -128,7 +129,7 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs frames, printing each page and node that opens.
+    /// Runs frames, printing each page and node that opens and the music that starts or stops.
     /// </summary>
     public static void Frames(int count)
     {
@@ -141,6 +142,12 @@ public static class Program
                     Console.WriteLine(c is Page ? "page opened: " + c.name.Replace("(Clone)", "") : "node opened: " + c.GetType().Name);
             }
             _shown.RemoveWhere(c => c == null || !c.gameObject.activeInHierarchy);
+            AudioManager audio = UnityEngine.Object.FindObjectOfType<AudioManager>();
+            AudioSource source = audio == null ? null : audio.GetComponent<AudioSource>();
+            string music = source != null && source.isPlaying ? source.clip.name : null;
+            if (music != _music)
+                Console.WriteLine(music == null ? "music stops" : "music: " + music);
+            _music = music;
         }
     }
 

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Threading;
 using Miroza.SaveData;
 using Miroza.Tutorial;
+using Miroza.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -56,11 +57,14 @@ public class ExploreTests : IDisposable
 
     /// <summary>
     /// A new player takes the daily gift (one windmill, dated by the server) and enters the park,
-    /// where the first lesson puts a twelve gear on an axle at the centre.
+    /// where the first lesson puts a twelve gear on an axle at the centre. Reopened, the page is opened
+    /// once more first, the first one going with its operate node never opened.
     /// </summary>
-    static GameObject EnterAsNewPlayer()
+    static GameObject EnterAsNewPlayer(bool reopened = false)
     {
         Open();
+        if (reopened)
+            Load();
         Program.FindButton("BtnReceive").onClick.Invoke();
         for (int i = 0; i < 300 && Program.FindButton("goOn") == null; i++)
         {
@@ -83,6 +87,15 @@ public class ExploreTests : IDisposable
         PropBtnBase btn = Array.Find(t.GetComponentsInChildren<PropBtnBase>(true), b => b.name == button);
         Vector2 to = Camera.main.WorldToScreenPoint(target) - new Vector3(0, Screen.height * ExploreConstantData.Instance.DragOffsetUp);
         Program.Drag(btn.gameObject, 0, new Vector2(to.x, 40), to, 0, 1);
+    }
+
+    /// <summary>
+    /// Presses and lets go of the mouse at the screen point over the given world point.
+    /// </summary>
+    static void Tap(Vector3 world)
+    {
+        Vector2 at = Camera.main.WorldToScreenPoint(world);
+        Program.Drag(null, 0, at, at, 0, 0);
     }
 
     static Vector3 Ground(float x, float z)
@@ -116,6 +129,40 @@ public class ExploreTests : IDisposable
             }
         }
         return found;
+    }
+
+    [Fact]
+    public void TheScenesStartPlaysTheParksMusicAndKeepsThePageThatTheLoadOpenedUntilTheNextLoad()
+    {
+        Open();
+        Page page = PageManager.Instance.CurrentPage;
+        Assert.Same(ExplorePage.Instance, page);
+        AudioSource music = AudioManager.Instance.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        Assert.Equal("Explore", music.clip.name);
+        // What the scene's start asks for, once the load has opened the page.
+        PageManager.Instance.OpenPage("ExplorePage");
+        Assert.Same(page, PageManager.Instance.CurrentPage);
+
+        // The editor's load and a level's retry load the scene and open the same page again.
+        Load();
+        Assert.NotSame(page, PageManager.Instance.CurrentPage);
+        Assert.Same(ExplorePage.Instance, PageManager.Instance.CurrentPage);
+        Assert.NotNull(ExplorePage.Instance._exploreStartNode);
+    }
+
+    [Fact]
+    public void AGearTappedInAParkOpenedAgainIsSelectedAndDeleted()
+    {
+        EnterAsNewPlayer(true);
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        Program.Frames(1);
+        GameObject gear = Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[0])._relaWheelGo;
+
+        Tap(gear.transform.position);
+        Assert.Same(gear, GearHelpManager.Instance._select);
+        Program.FindButton("Buttons/DelGear").onClick.Invoke();
+        Assert.Empty(Data.GetAllGearWheel());
     }
 
     [Fact]

@@ -31,9 +31,13 @@ namespace Miroza.UI
             }
         }
 
+        /// <summary>
+        /// The page goes at once, so that its nodes let go of what they hold before the next page's
+        /// nodes take it.
+        /// </summary>
         public virtual void Close()
         {
-            Destroy(gameObject);
+            DestroyImmediate(gameObject);
         }
 
         /// <summary>
@@ -60,6 +64,11 @@ namespace Miroza.UI
             GameObject go = Instantiate(ResourceLoadUtils.Load<GameObject>("UI/Nodes/" + type.Name));
             go.name = type.Name;
             go.transform.SetParent(transform, false);
+            // Unity sends OnDestroy only to an object that woke: the node wakes now, shown or not, so
+            // that one never opened still lets go of what its Init takes when the page goes.
+            bool shown = go.activeSelf;
+            go.SetActive(true);
+            go.SetActive(shown);
             Node node = go.GetComponent<Node>();
             node.ParentPage = this;
             _nodes.Add(node);

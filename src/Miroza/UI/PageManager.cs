@@ -18,6 +18,7 @@ namespace Miroza.UI
         private string _currentSceneName;
         private string _lastPageName;
         private string _lastSceneName;
+        private bool _sceneLoaded;
 
         /// <summary>
         /// Made on first use: a canvas with a 1280 x 720 reference resolution and a raycaster.
@@ -34,6 +35,7 @@ namespace Miroza.UI
                     go.AddComponent<GraphicRaycaster>();
                     DontDestroyOnLoad(go);
                     _instance = go.AddComponent<PageManager>();
+                    SceneManager.sceneLoaded += (scene, mode) => _instance._sceneLoaded = true;
                 }
                 return _instance;
             }
@@ -45,10 +47,15 @@ namespace Miroza.UI
         }
 
         /// <summary>
-        /// A missing page is logged and the current page stays open.
+        /// A missing page is logged and the current page stays open. The page that is open already and
+        /// was opened since the last scene load stays as it is: a scene's own start asks for it again.
         /// </summary>
         public void OpenPage(string name, bool recordLast = false)
         {
+            if (name == _currentPageName && !_sceneLoaded)
+            {
+                return;
+            }
             GameObject prefab = ResourceLoadUtils.Load<GameObject>("UI/Pages/" + name);
             if (prefab == null || prefab.GetComponent<Page>() == null)
             {
@@ -115,6 +122,7 @@ namespace Miroza.UI
             }
             _currentPage = page;
             _currentPageName = name;
+            _sceneLoaded = false;
             _currentSceneName = SceneManager.GetActiveScene().name;
             page.Open();
         }
