@@ -239,6 +239,54 @@ public class ExploreTests : IDisposable
         Assert.Contains("\"parkData\":\"2_100_2_1_", PlayerPrefs.GetString("ExploreData"));
     }
 
+    /// <summary>
+    /// In gear mode, a twenty-four gear beside the centre's twelve (on an axle of its own) and a motor on it.
+    /// </summary>
+    static GameObject GearUpTheCentre()
+    {
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        float layerY = ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y;
+        float apart = (GearModuleManager.GetExternalRadiusByGear(GearData.GearType.TwelveGear) + GearModuleManager.GetExternalRadiusByGear(GearData.GearType.TwentyFourGear)) * GearModuleManager._RadiusScale;
+        Drag("TwentyFourGear", new Vector3(apart, layerY, 0));
+        GameObject big = Data.GetGearAxisDataByIndex(Data.GetAllGearAxis()[1])._relaAxisGo;
+        Drag("Motor", big.transform.position);
+        return big;
+    }
+
+    [Fact]
+    public void ABuildingHeldThenMovedGoesOntoTheAxleUnderTheFinger()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        GameObject other = GearUpTheCentre();
+        Program.FindButton("SwitchBuild").onClick.Invoke();
+
+        // Held still past the hold time, then moved: the finger is the point under which the building's
+        // shadow sits at the other axle, less the lift that the drag adds.
+        Vector2 from = Camera.main.WorldToScreenPoint(Only(1)._obj.transform.position);
+        Vector2 to = Camera.main.WorldToScreenPoint(other.transform.position) - new Vector3(0, Screen.height * 0.05f);
+        Program.Drag(null, 0, from, to, 10, 5);
+        ExploreDataBase.BuildData mill = Only(1);
+        Assert.Equal(Data.GetGearAxisIndexByGameObject(other), mill._relaAxis);
+        Assert.Equal(other.transform.position.x, mill._obj.transform.position.x, 3);
+        Assert.Contains("_1_(" + mill._obj.transform.localPosition.x.ToString("0.000"), PlayerPrefs.GetString("ExploreData"));
+    }
+
+    [Fact]
+    public void APlacedMotorTappedIsSelectedAndLetGoWhenBuildingsAreShown()
+    {
+        EnterAsNewPlayer();
+        GearUpTheCentre();
+        GameObject motor = Data.GetGearSpecialDataByIndex(Data.GetAllMotor()[0])._relaObj;
+
+        Tap(motor.transform.position);
+        Assert.Same(motor, GearHelpManager.Instance._select);
+        Assert.True(Operate._delBtn.activeSelf);
+        Program.FindButton("SwitchBuild").onClick.Invoke();
+        Assert.Null(GearHelpManager.Instance._select);
+        Assert.False(Operate._delBtn.activeSelf);
+    }
+
     [Fact]
     public void GroundRefusesWhatLiesOffAnAxleOverlapsOrLeavesTheOpenRingAndBuildingsClearDecorations()
     {
