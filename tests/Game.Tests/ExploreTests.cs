@@ -288,6 +288,26 @@ public class ExploreTests : IDisposable
     }
 
     [Fact]
+    public void DrawChainSwapsTheBarForItsCancelWhichBringsTheGearsBack()
+    {
+        EnterAsNewPlayer();
+        Program.FindButton("SwitchGear").onClick.Invoke();
+
+        Program.FindButton("GearPanel/DrawChain").onClick.Invoke();
+        Program.Frames(30);
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
+        Assert.False(Operate._bottomBar.gameObject.activeSelf);
+        Assert.False(Operate._returnBtn.activeSelf);
+        Assert.Equal(Vector2.zero, Operate._cancelDrawChainBtn.GetComponent<RectTransform>().anchoredPosition);
+
+        Program.FindButton("CancelDrawChain").onClick.Invoke();
+        Program.Frames(30);
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.OperateGear));
+        Assert.True(Operate._bottomBar.gameObject.activeSelf);
+        Assert.True(Operate._returnBtn.activeSelf);
+    }
+
+    [Fact]
     public void GroundRefusesWhatLiesOffAnAxleOverlapsOrLeavesTheOpenRingAndBuildingsClearDecorations()
     {
         GameObject axle = EnterAsNewPlayer();
