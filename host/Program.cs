@@ -178,8 +178,10 @@ public static class Program
         PointerEventData e = new PointerEventData(EventSystem.current) { position = from };
         Input.SetMousePosition(from);
         Input.SetMouseButton(mouse, true);
+        Frames(1);
+        // The EventSystem hands the press on after the scripts that read the button in that frame.
         Handle<IPointerDownHandler>(go, h => h.OnPointerDown(e));
-        Frames(1 + hold);
+        Frames(hold);
         for (int i = 1; i <= steps * (path.Length - 1); i++)
         {
             int leg = (i - 1) / steps;

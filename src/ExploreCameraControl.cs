@@ -1056,6 +1056,8 @@ public class ExploreCameraControl : MonoBehaviour,ICameraOperateBase {
         _focusTargetSize = _lastFocusSize;
         // On return, the camera looks at the parent transform instead of the gear.
         _focusTransform = _cameraParentTransform;
+        // A focus let go before the camera got there does not call back on the way back.
+        _focusAxisCallback = null;
         _isMoveFocusAxis = true;
     }
 

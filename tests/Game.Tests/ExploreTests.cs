@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using Miroza.SaveData;
@@ -305,6 +306,113 @@ public class ExploreTests : IDisposable
         Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.OperateGear));
         Assert.True(Operate._bottomBar.gameObject.activeSelf);
         Assert.True(Operate._returnBtn.activeSelf);
+    }
+
+    static Transform CameraParent
+    {
+        get { return Camera.main.transform.parent; }
+    }
+
+    [Fact]
+    public void SwipesTurnAndTiltTheCameraARightDragPansItAndTheWheelZooms()
+    {
+        EnterAsNewPlayer();
+        Vector3 at = CameraParent.position;
+        float pitch = Camera.main.transform.localEulerAngles.x;
+
+        Program.Drag(null, 0, new Vector2(900, 500), new Vector2(1100, 500), 0, 10);
+        float yaw = CameraParent.eulerAngles.y;
+        Assert.InRange(yaw, 300f, 359f);
+        Assert.Equal(pitch, Camera.main.transform.localEulerAngles.x, 3);
+
+        Program.Drag(null, 0, new Vector2(900, 300), new Vector2(900, 500), 0, 10);
+        Assert.InRange(Camera.main.transform.localEulerAngles.x, 1f, pitch - 10);
+        Assert.Equal(yaw, CameraParent.eulerAngles.y, 3);
+
+        at = CameraParent.position;
+        Program.Drag(null, 1, new Vector2(640, 500), new Vector2(740, 500), 0, 10);
+        Assert.NotEqual(at.x, CameraParent.position.x, 1);
+        Assert.Equal(yaw, CameraParent.eulerAngles.y, 3);
+
+        float size = Camera.main.orthographicSize;
+        Input.SetMouseScroll(1);
+        Program.Frames(1);
+        Assert.Equal(size - ExploreConstantData.Instance.CameraZoomSpeed, Camera.main.orthographicSize, 3);
+    }
+
+    [Fact]
+    public void HeldCameraButtonsTurnAndTiltTheCamera()
+    {
+        EnterAsNewPlayer();
+        float pitch = Camera.main.transform.localEulerAngles.x;
+        Transform buttons = Operate.transform.Find("RotateCamera");
+
+        // A second's hold turns the camera by the button speed, to its left.
+        Program.Drag(buttons.Find("Left").gameObject, 0, new Vector2(40, 400), new Vector2(40, 400), 30, 0);
+        Assert.Equal(ExploreConstantData.Instance.CameraButtonRotateSpeed, CameraParent.eulerAngles.y, 0);
+        Program.Drag(buttons.Find("Down").gameObject, 0, new Vector2(40, 300), new Vector2(40, 300), 30, 0);
+        Assert.True(Camera.main.transform.localEulerAngles.x < pitch - 5);
+        // Let go, swipes turn it again.
+        Program.Drag(null, 0, new Vector2(900, 500), new Vector2(1100, 500), 0, 10);
+        Assert.NotEqual(ExploreConstantData.Instance.CameraButtonRotateSpeed, CameraParent.eulerAngles.y, 0);
+    }
+
+    [Fact]
+    public void AGearHeldOverAnAxleFocusesTheCameraThereAndGoesOnTheLayerUnderTheFinger()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        Vector3 from = Camera.main.transform.position;
+        GameObject button = Program.Find<ExploreDragGearBtn>("Content/TwelveGear").gameObject;
+
+        // For four seconds the finger creeps up along the axle: held over it, the camera comes close, and
+        // the finger's height picks the top layer.
+        Program.Drag(button, 0, new Vector2(640, 40), new Vector2(640, 200), 0, 120);
+        Assert.Equal(2, Data.GetAllGearWheel().Count);
+        GearData.GearWheelData put = Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[1]);
+        Assert.Equal(6, put._layer);
+        Assert.Equal(Data.GetGearAxisIndexByGameObject(axle), put._relaAxis);
+        // Let go, the camera goes back to where it was.
+        Program.Frames(30);
+        Assert.InRange((Camera.main.transform.position - from).magnitude, 0f, 1f);
+    }
+
+    [Fact]
+    public void AGearLetGoWhileTheCameraIsStillOnItsWayToTheAxleBringsTheCameraBack()
+    {
+        EnterAsNewPlayer();
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        Vector3 from = Camera.main.transform.position;
+        GameObject button = Program.Find<ExploreDragGearBtn>("Content/TwelveGear").gameObject;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+
+        Program.Drag(button, 0, new Vector2(640, 40), new Vector2(640, 200), 0, 80);
+        Program.Frames(30);
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.InRange((Camera.main.transform.position - from).magnitude, 0f, 1f);
+        Assert.Equal(ExploreConstantData.Instance.GetDefaultCameraSize(), Camera.main.orthographicSize, 3);
+    }
+
+    [Fact]
+    public void TheLayerButtonsStepThroughTheThreeLayersAndStopAtTheEnds()
+    {
+        EnterAsNewPlayer();
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        Program.Frames(1);
+        ICameraOperateBase camera = GearHelpManager.Instance.CameraOperateBase;
+        Assert.Equal(2, camera.GetCurrentLayerIndex());
+
+        Program.FindButton("Layer/Up").onClick.Invoke();
+        Assert.Equal(2, camera.GetCurrentLayerIndex());
+        Program.FindButton("Layer/Down").onClick.Invoke();
+        Assert.Equal(4, camera.GetCurrentLayerIndex());
+        Assert.True(Operate._upLayerBtn.transform.parent.Find("Show/1").gameObject.activeSelf);
+        Program.FindButton("Layer/Down").onClick.Invoke();
+        Program.FindButton("Layer/Down").onClick.Invoke();
+        Assert.Equal(6, camera.GetCurrentLayerIndex());
+        Program.FindButton("Layer/Up").onClick.Invoke();
+        Assert.Equal(4, camera.GetCurrentLayerIndex());
     }
 
     [Fact]
