@@ -295,6 +295,7 @@ public class ExploreEditorNode : Node
         name = name + ".txt";
         string path = _path + name;
         string str = GearHelpManager.Instance.GearDataBase.SaveAsJson();
+        Directory.CreateDirectory(_path);
         if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
         {
             path = path.Replace("/", "\\");

@@ -416,6 +416,50 @@ public class ExploreTests : IDisposable
     }
 
     [Fact]
+    public void WithDebugOnTheEditorGrantsItemsAndSavesTheParkToFilesOneOfWhichLoadsBack()
+    {
+        DebugConfigController.Instance._Debug = true;
+        try
+        {
+            GameObject axle = EnterAsNewPlayer();
+            string folder = Path.Combine(Application.persistentDataPath, "Explore");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Program.Find<InputField>("Buttons/Id").text = "1";
+            Program.Find<InputField>("Buttons/Count").text = "2";
+            Program.FindButton("Buttons/AddItem").onClick.Invoke();
+            Assert.Equal(3, Data.GetBuildCount(1));
+            Drag("1", axle.transform.position);
+            string park = GearHelpManager.Instance.GearDataBase.SaveAsJson();
+
+            // The quick export makes the folder that it writes into.
+            Program.FindButton("ExploreEditorNode/Buttons/ExportTxt").onClick.Invoke();
+            Assert.Single(Directory.GetFiles(folder));
+
+            Program.FindButton("Buttons/SaveFile").onClick.Invoke();
+            Program.Frames(1);
+            Program.FindButton("SavePanel/Grid/Slot(Clone)").onClick.Invoke();
+            Program.Find<InputField>("InputNamePanel/Name").text = "park";
+            Program.FindButton("InputNamePanel/OK").onClick.Invoke();
+            Assert.Equal(park, File.ReadAllText(Path.Combine(folder, "park.txt")));
+
+            Program.FindButton("Buttons/LoadFile").onClick.Invoke();
+            Program.Frames(1);
+            Transform slot = Array.Find(Program.Find<Transform>("LoadPanel/Grid").GetComponentsInChildren<Text>(), t => t.text == "park.txt").transform.parent;
+            Page page = PageManager.Instance.CurrentPage;
+            slot.GetComponent<Button>().onClick.Invoke();
+            Program.Frames(5);
+            Assert.NotSame(page, PageManager.Instance.CurrentPage);
+            Assert.Equal(ExploreManager.ExploreMode.Other, ExploreManager.Instance.Mode);
+            Assert.Equal(Vector3.zero, Data.GetGearAxisDataByIndex(Only(1)._relaAxis)._axisPos);
+        }
+        finally
+        {
+            DebugConfigController.Instance._Debug = false;
+        }
+    }
+
+    [Fact]
     public void GroundRefusesWhatLiesOffAnAxleOverlapsOrLeavesTheOpenRingAndBuildingsClearDecorations()
     {
         GameObject axle = EnterAsNewPlayer();
