@@ -459,6 +459,88 @@ public class ExploreTests : IDisposable
         }
     }
 
+    /// <summary>
+    /// The lesson's pointer when it is shown, or null.
+    /// </summary>
+    static Transform Pointer()
+    {
+        foreach (Transform t in TutorialUIManager.Instance.SwitchTransform)
+        {
+            if (t.gameObject.activeSelf && t.GetComponent<Image>() != null && t.GetComponent<Image>().color.a > 0)
+                return t;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void TheFirstLessonPointsAtTheWindmillAgainAfterAMissAndEndsWithItOnTheAxle()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Assert.NotNull(Pointer());
+
+        Drag("1", Ground(10, 10));
+        Assert.Null(Only(1));
+        Assert.NotNull(Pointer());
+        Assert.Equal(0, Data.TutorialStep);
+
+        Drag("1", axle.transform.position);
+        Assert.NotNull(Only(1));
+        Assert.Null(Pointer());
+        Assert.Equal(1, Data.TutorialStep);
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
+    }
+
+    [Fact]
+    public void TheSecondLessonAfterTheLevelUpTakesAGearOnlyInTheNewAreaThenWaitsForAChain()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        GearUpTheCentre();
+        Program.FindButton("SwitchBuild").onClick.Invoke();
+        Program.FindButton("TopPanel/LevelUp").onClick.Invoke();
+        Program.Frames(90);
+        Program.FindButton("goOn").onClick.Invoke();
+        Program.Frames(2);
+        // The park is cleared down to the centre gear, and the lesson points at the twelve gear.
+        Assert.Single(Data.GetAllGearWheel());
+        Assert.Null(Only(1));
+        Assert.NotNull(Pointer());
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        float layerY = ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y;
+
+        // Short of the new ring, the gear is taken away and the lesson points again.
+        Drag("TwelveGear", new Vector3(0, layerY, -20));
+        Assert.Single(Data.GetAllGearWheel());
+        Assert.NotNull(Pointer());
+
+        Drag("TwelveGear", new Vector3(32, layerY, 32));
+        Assert.Equal(2, Data.GetAllGearWheel().Count);
+        Assert.Null(Pointer());
+        // Now the lesson waits for a chain.
+        Assert.Equal(1, Data.TutorialStep);
+        Assert.NotNull(Operate._drawChainSucceed);
+    }
+
+    [Fact]
+    public void ALessonEndingOnAPutGearEndsOnceTheGearIsOnItsAxleAndSavesTheStep()
+    {
+        // The second lesson as it shipped before: one step that waits for a gear put on a new axle.
+        string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Tutorial", "Test");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "PutGear.json"), "{\"steps\":[{\"event\":{\"type\":\"ExplorePutGearEvent\"}}]}");
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        TutorialManager.Instance.StartTutorial("Test/PutGear", ExploreManager.Instance.FinishTutorialAction);
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        float layerY = ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y;
+
+        Drag("TwentyFourGear", new Vector3(20, layerY, 0));
+        Assert.Equal(2, Data.TutorialStep);
+        int put = Data.GetAllGearWheel()[1];
+        Assert.Contains(put, Data.GetGearAxisDataByIndex(Data.GetGearWheelDataByIndex(put)._relaAxis)._relaWheelList);
+        Assert.Contains("\"parkData\":\"1_0_1_2_", PlayerPrefs.GetString("ExploreData"));
+    }
+
     [Fact]
     public void GroundRefusesWhatLiesOffAnAxleOverlapsOrLeavesTheOpenRingAndBuildingsClearDecorations()
     {

@@ -75,9 +75,12 @@ public class FrameworkTests
         PlayTutorialManager.Instance.CompleteOneEvent(true);
         Assert.Equal(0, ended);
 
+        // The script is over at once; its end callback runs on the next frame.
         RegisterGeneralTutorialEvent.GeneralShoot(false);
-        Assert.Equal(1, ended);
         Assert.Null(TutorialManager.Instance.GetCurrentScript());
+        Assert.Equal(0, ended);
+        Player.Step();
+        Assert.Equal(1, ended);
         Assert.Null(RegisterGeneralTutorialEvent.GeneralShoot);
     }
 

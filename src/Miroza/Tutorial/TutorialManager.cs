@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
@@ -12,7 +13,9 @@ namespace Miroza.Tutorial
     /// {"steps":[{"event":{"type":"PlayMouseEvent",...},"actions":[{"type":"MaskWaitTutorialAction",...}]}]}.
     /// "type" names a TutorialEvent or TutorialAction class; the other keys fill its [Json] fields.
     /// A step's actions start, then its event waits; when the event shoots, both are cancelled and
-    /// the next step starts. After the last step the end callback runs.
+    /// the next step starts. A step may also wait for a "fail" event: when that shoots, the script
+    /// goes "back" steps (1 unless given) and runs on from there. After the last step the end callback
+    /// runs on the next frame, once the game has done with the operation that ended the script.
     /// </summary>
     public class TutorialManager : Manager
     {
@@ -24,6 +27,7 @@ namespace Miroza.Tutorial
         private JsonData _script;
         private int _step;
         private TutorialEvent _event;
+        private TutorialEvent _failEvent;
         private List<TutorialAction> _actions = new List<TutorialAction>();
         private Action _onEnd;
 
@@ -78,7 +82,7 @@ namespace Miroza.Tutorial
                 _onEnd = null;
                 if (onEnd != null)
                 {
-                    onEnd();
+                    TutorialUIManager.Instance.StartCoroutine(EndNextFrame(onEnd));
                 }
                 return;
             }
@@ -94,22 +98,40 @@ namespace Miroza.Tutorial
             }
             _event = (TutorialEvent)Create(steps[step]["event"]);
             _event.Init(this, OnShoot);
+            if (steps[step].ContainsKey("fail"))
+            {
+                _failEvent = (TutorialEvent)Create(steps[step]["fail"]);
+                _failEvent.Init(this, OnShoot);
+            }
+        }
+
+        private IEnumerator EndNextFrame(Action onEnd)
+        {
+            yield return null;
+            onEnd();
         }
 
         private void OnShoot(TutorialEvent tutorialEvent)
         {
-            if (tutorialEvent != _event)
+            if (tutorialEvent != _event && tutorialEvent != _failEvent)
             {
                 return;
             }
+            JsonData step = _script["steps"][_step];
+            int next = tutorialEvent == _event ? _step + 1 : Math.Max(0, _step - (step.ContainsKey("back") ? (int)step["back"] : 1));
             CancelStep();
-            StartStep(_step + 1);
+            StartStep(next);
         }
 
         private void CancelStep()
         {
             _event.Cancel();
             _event = null;
+            if (_failEvent != null)
+            {
+                _failEvent.Cancel();
+                _failEvent = null;
+            }
             foreach (TutorialAction action in _actions)
             {
                 action.Stop();
