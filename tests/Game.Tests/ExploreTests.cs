@@ -266,11 +266,14 @@ public class ExploreTests : IDisposable
         // shadow sits at the other axle, less the lift that the drag adds.
         Vector2 from = Camera.main.WorldToScreenPoint(Only(1)._obj.transform.position);
         Vector2 to = Camera.main.WorldToScreenPoint(other.transform.position) - new Vector3(0, Screen.height * 0.05f);
+        int axis = Data.GetGearAxisIndexByGameObject(other);
         Program.Drag(null, 0, from, to, 10, 5);
-        ExploreDataBase.BuildData mill = Only(1);
-        Assert.Equal(Data.GetGearAxisIndexByGameObject(other), mill._relaAxis);
-        Assert.Equal(other.transform.position.x, mill._obj.transform.position.x, 3);
-        Assert.Contains("_1_(" + mill._obj.transform.localPosition.x.ToString("0.000"), PlayerPrefs.GetString("ExploreData"));
+        Assert.Equal(axis, Only(1)._relaAxis);
+        Assert.Equal(other.transform.position.x, Only(1)._obj.transform.position.x, 3);
+        // Saved there, it stands there after the next load.
+        SaveDataUtils.ClearAll();
+        Load();
+        Assert.Equal(axis, Only(1)._relaAxis);
     }
 
     [Fact]
@@ -317,7 +320,6 @@ public class ExploreTests : IDisposable
     public void SwipesTurnAndTiltTheCameraARightDragPansItAndTheWheelZooms()
     {
         EnterAsNewPlayer();
-        Vector3 at = CameraParent.position;
         float pitch = Camera.main.transform.localEulerAngles.x;
 
         Program.Drag(null, 0, new Vector2(900, 500), new Vector2(1100, 500), 0, 10);
@@ -329,7 +331,7 @@ public class ExploreTests : IDisposable
         Assert.InRange(Camera.main.transform.localEulerAngles.x, 1f, pitch - 10);
         Assert.Equal(yaw, CameraParent.eulerAngles.y, 3);
 
-        at = CameraParent.position;
+        Vector3 at = CameraParent.position;
         Program.Drag(null, 1, new Vector2(640, 500), new Vector2(740, 500), 0, 10);
         Assert.NotEqual(at.x, CameraParent.position.x, 1);
         Assert.Equal(yaw, CameraParent.eulerAngles.y, 3);
