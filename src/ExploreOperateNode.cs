@@ -2031,6 +2031,8 @@ public class ExploreOperateNode : Node, IGearOperateBase
 
     void DrawChainSucceedCallback()
     {
+        // The park keeps the new chain, as it keeps a deleted one.
+        GearHelpManager.Instance.GearDataBase.Save();
         // One-shot callback, cleared after it fires.
         if(_drawChainSucceed != null)
         {

@@ -311,6 +311,59 @@ public class ExploreTests : IDisposable
         Assert.True(Operate._returnBtn.activeSelf);
     }
 
+    /// <summary>
+    /// In draw-chain mode, draws from gear a round gear b: the finger leaves a on one side, and the chain's
+    /// end, drawn a tenth of the screen above the finger, comes onto b's rim on that side, round b's far
+    /// side and, when closed, back onto a's rim on the other side.
+    /// </summary>
+    static void DrawChain(GameObject a, GameObject b, bool closed = true)
+    {
+        Vector2 from = Camera.main.WorldToScreenPoint(a.transform.position);
+        Vector2 to = Camera.main.WorldToScreenPoint(b.transform.position);
+        // One unit of the layer on the screen, along the line between the gears and across it.
+        float unit = (to - from).magnitude / (Data.GetGearWheelDataByGameObject(b)._gearPos - Data.GetGearWheelDataByGameObject(a)._gearPos).magnitude;
+        Vector2 along = (to - from) * (unit / (to - from).magnitude);
+        Vector2 across = new Vector2(-along.y, along.x);
+        Vector2 up = new Vector2(0, Screen.height * 0.1f);
+        Vector2[] round = { to + across * 1.6f - up, to + along * 2 - up, to - across * 1.6f - up, from - across * 1.6f - up };
+        Program.Drag(null, 0, from, from + across * 2.8f, 0, 5, closed ? round : new[] { round[0] });
+    }
+
+    [Fact]
+    public void AChainRoundTheWindmillsGearAndAMotoredOneTurnsItAndStaysAfterALoadALooseOneIsRefused()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        float layerY = ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y;
+        Drag("TwelveGear", new Vector3(20, layerY, 0));
+        GameObject other = Data.GetGearAxisDataByIndex(Data.GetAllGearAxis()[1])._relaAxisGo;
+        Drag("Motor", other.transform.position);
+        GameObject centre = Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[0])._relaWheelGo;
+        GameObject driven = Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[1])._relaWheelGo;
+        Assert.Equal(0f, GearModuleManager.GetSpeedByGameObject(axle)._floatVal);
+        Program.FindButton("GearPanel/DrawChain").onClick.Invoke();
+        Program.Frames(30);
+
+        // Let go before it comes back round: no chain, and the mode stays for another go.
+        DrawChain(centre, driven, false);
+        Assert.Equal(0, Data.GetGearChainCount());
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
+
+        DrawChain(centre, driven);
+        Assert.Equal(1, Data.GetGearChainCount());
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.OperateGear));
+        // The chain turns the windmill's axle as fast as the motor's, the same way.
+        float motor = GearModuleManager.GetSpeedByGameObject(other)._floatVal;
+        Assert.NotEqual(0f, motor);
+        Assert.Equal(motor, GearModuleManager.GetSpeedByGameObject(axle)._floatVal, 3);
+        Assert.Equal(50, Data.Score);
+        SaveDataUtils.ClearAll();
+        Load();
+        Assert.Equal(1, Data.GetGearChainCount());
+        Assert.Equal(50, Data.Score);
+    }
+
     static Transform CameraParent
     {
         get { return Camera.main.transform.parent; }
@@ -493,7 +546,7 @@ public class ExploreTests : IDisposable
     }
 
     [Fact]
-    public void TheSecondLessonAfterTheLevelUpTakesAGearOnlyInTheNewAreaThenWaitsForAChain()
+    public void TheSecondLessonAfterTheLevelUpTakesAGearOnlyInTheNewAreaThenAChainAndLeavesTheParkAlone()
     {
         GameObject axle = EnterAsNewPlayer();
         Drag("1", axle.transform.position);
@@ -518,9 +571,24 @@ public class ExploreTests : IDisposable
         Drag("TwelveGear", new Vector3(32, layerY, 32));
         Assert.Equal(2, Data.GetAllGearWheel().Count);
         Assert.Null(Pointer());
-        // Now the lesson waits for a chain.
+        // Now the lesson waits for a chain, which ends it.
         Assert.Equal(1, Data.TutorialStep);
         Assert.NotNull(Operate._drawChainSucceed);
+        Program.FindButton("GearPanel/DrawChain").onClick.Invoke();
+        Program.Frames(30);
+        DrawChain(Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[0])._relaWheelGo, Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[1])._relaWheelGo);
+        Program.Frames(1);
+        Assert.Equal(2, Data.TutorialStep);
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
+
+        // Entered again, the park keeps its gears and chain.
+        SaveDataUtils.ClearAll();
+        Load();
+        Program.FindButton("BtnEnter").onClick.Invoke();
+        Program.Frames(2);
+        Assert.Equal(2, Data.GetAllGearWheel().Count);
+        Assert.Equal(1, Data.GetGearChainCount());
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
     }
 
     [Fact]
