@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
+using LitJson;
 using Miroza.SaveData;
 using Miroza.Tutorial;
 using Miroza.UI;
@@ -36,9 +38,10 @@ public class ExploreTests : IDisposable
     }
 
     /// <summary>
-    /// A fresh program opens the Explore scene and its page.
+    /// A fresh program opens the Explore scene and its page; given a phone, it first logs in on the start
+    /// screen with the code that the server sends.
     /// </summary>
-    static void Open()
+    static void Open(string phone = null)
     {
         Engine.Reset();
         TutorialManager.Instance.StopTutorial();
@@ -46,8 +49,41 @@ public class ExploreTests : IDisposable
         GearDelArea._delete = false;
         GearUIUtils.ClearCustomClickAction();
         typeof(SceneManager).GetField("sceneLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
+        if (phone == null)
+            SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
+        else
+            LogIn(phone);
         Load();
+    }
+
+    static void LogIn(string phone)
+    {
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        Program.Start();
+        Program.Frames(10);
+        Program.FindButton("Login").onClick.Invoke();
+        Program.Frames(1);
+        Program.Find<InputField>("LoginPanel/Phone").text = phone;
+        Program.FindButton("LoginPanel/SendCode").onClick.Invoke();
+        Match code = null;
+        Until(() => (code = Regex.Match(log.ToString(), "verification code for " + phone + ": (\\d+)")).Success);
+        Program.Find<InputField>("LoginPanel/Code").text = code.Groups[1].Value;
+        Program.FindButton("LoginPanel/Confirm").onClick.Invoke();
+        Until(() => SceneManager.GetActiveScene().name == "Module");
+    }
+
+    /// <summary>
+    /// Runs frames until the server's answer has done what is awaited.
+    /// </summary>
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++)
+        {
+            Thread.Sleep(5);
+            Program.Frames(1);
+        }
+        Assert.True(done());
     }
 
     static void Load()
@@ -61,17 +97,13 @@ public class ExploreTests : IDisposable
     /// where the first lesson puts a twelve gear on an axle at the centre. Reopened, the page is opened
     /// once more first, the first one going with its operate node never opened.
     /// </summary>
-    static GameObject EnterAsNewPlayer(bool reopened = false)
+    static GameObject EnterAsNewPlayer(bool reopened = false, string phone = null)
     {
-        Open();
+        Open(phone);
         if (reopened)
             Load();
         Program.FindButton("BtnReceive").onClick.Invoke();
-        for (int i = 0; i < 300 && Program.FindButton("goOn") == null; i++)
-        {
-            Thread.Sleep(5);
-            Program.Frames(1);
-        }
+        Until(() => Program.FindButton("goOn") != null);
         Program.FindButton("goOn").onClick.Invoke();
         Program.FindButton("BtnEnter").onClick.Invoke();
         Program.Frames(2);
@@ -664,5 +696,38 @@ public class ExploreTests : IDisposable
         Assert.Equal(1, Data.Level);
         Assert.Equal(-1f, GameObject.Find("CL_EXP_LeveUp").transform.Find("3").localPosition.y);
         Assert.Equal(own, PlayerPrefs.GetString("ExploreData"));
+    }
+
+    [Fact]
+    public void LeavingTheParkSharesItWithItsScoreAndAnotherPlayersVisitAndLikeReachTheServer()
+    {
+        GameObject axle = EnterAsNewPlayer(phone: "13800000001");
+        Drag("1", axle.transform.position);
+        GearUpTheCentre();
+        string park = GearHelpManager.Instance.GearDataBase.SaveAsJson();
+        Program.FindButton("Buttons/Return").onClick.Invoke();
+        Program.FindButton("PromptNode/OK").onClick.Invoke();
+        JsonData works = null;
+        HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_GetWorks, (d, success, data, p) => works = data["works"]);
+        Until(() => works != null);
+        Assert.Equal(park, works[0]["data"].ToString());
+        Assert.Equal(100, (int)works[0]["score"]);
+
+        // Another player finds it in the start screen's list, visits it and likes it.
+        Open("13800000002");
+        Until(() => Program.FindButton("Works/Item(Clone)") != null);
+        Program.FindButton("Works/Item(Clone)").onClick.Invoke();
+        Program.Frames(2);
+        Assert.Equal(ExploreManager.ExploreMode.Other, ExploreManager.Instance.Mode);
+        Assert.NotNull(Only(1));
+        Assert.Equal("100", Operate._scoreText.text);
+        Text likes = Operate._likeUserPanel.transform.Find("Text").GetComponent<Text>();
+        Assert.Equal("0", likes.text);
+        Program.FindButton("LikeUser/icon").onClick.Invoke();
+        Until(() => likes.text == "1");
+
+        // Its owner sees the like on the start screen.
+        Open("13800000001");
+        Until(() => Program.Find<Text>("ExploreLikeNode/LikeCount").text == "1");
     }
 }
