@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking's UnityWebRequest over System.Net.Http.HttpClient (POST only,
-// no proxy, cookies only as headers). The exchange runs in the background; the frame loop takes its
-// outcome and then completes the request's UnityWebRequestAsyncOperation, so it ends on the main thread.
+// no proxy, cookies only as headers). The exchange runs in the background; the next frame waits for its
+// outcome (up to 10 s) and then completes the request's UnityWebRequestAsyncOperation, so it ends on the
+// main thread, on the same frame each run.
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading;
@@ -130,12 +131,12 @@ namespace UnityEngine.Networking
             return response;
         }
 
-        // Runs on the frame loop: takes the outcome of each finished exchange.
+        // Runs on the frame loop: takes the outcome of each exchange, once finished.
         private static void Poll()
         {
             foreach (UnityWebRequest request in s_running.ToArray())
             {
-                if (request._task.IsCompleted)
+                if (request._task.Wait(10000))
                 {
                     s_running.Remove(request);
                     request.Finish(request._task.Result);
