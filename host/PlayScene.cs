@@ -13,6 +13,8 @@ public static partial class SceneRoots
         GameObject lookAt = new GameObject("DemoParent");
         foreach (string name in layers)
             new GameObject(name).transform.SetParent(lookAt.transform, false);
+        // The obstacles, and the tip balls that walk on them, lie in front of the gears.
+        lookAt.transform.Find("Obstacle").localPosition = lookAt.transform.Find("ObstacleGear").localPosition = new Vector3(0, 0, -1);
         GameObject tipballParent = new GameObject("TipballParent");
 
         GameObject fail = new GameObject("FailGround");

@@ -7,6 +7,7 @@
 //                 picks the Nth such object (default the first)
 //   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
 //   text PATH [N] print the text of the (Nth) shown Text whose object path ends with PATH
+//   show PATH [N] print where the (Nth) shown object whose path ends with PATH is and how far it is turned
 //   tap X Y       press and release the left mouse button at screen point (X, Y)
 //   drag [PATH|right] X1 Y1 X2 Y2 [HOLD [STEPS [X Y]...]]   press at (X1, Y1), hold HOLD frames, move
 //                 to (X2, Y2) and on through each further point, over STEPS frames each, and let go;
@@ -17,6 +18,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miroza.Tutorial;
 using Miroza.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,6 +29,7 @@ public static class Program
 {
     static readonly HashSet<Component> _shown = new HashSet<Component>();
     static string _music;
+    static object _script, _shoot;
 
     public static void Main(string[] args)
     {
@@ -86,6 +89,12 @@ public static class Program
                     Text text = Find<Text>(tx[0], tx.Length > 1 ? int.Parse(tx[1]) : 1);
                     Console.WriteLine(text == null ? "no text at " + arg : arg + ": " + text.text);
                     break;
+                case "show":
+                    string[] sh = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Transform shown = Find<Transform>(sh[0], sh.Length > 1 ? int.Parse(sh[1]) : 1);
+                    Console.WriteLine(shown == null ? "nothing at " + arg : string.Format("{0}: at ({1:0.##}, {2:0.##}, {3:0.##}) turned {4:0.#}", arg,
+                        shown.position.x, shown.position.y, shown.position.z, shown.eulerAngles.z));
+                    break;
                 case "tap":
                     float[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
                     Drag(null, 0, new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), 0, 0);
@@ -129,7 +138,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs frames, printing each page and node that opens and the music that starts or stops.
+    /// Runs frames, printing each page and node that opens, the music that starts or stops, and a tutorial script
+    /// that starts, a Play lesson's next step (its event waits anew) and the end.
     /// </summary>
     public static void Frames(int count)
     {
@@ -148,6 +158,11 @@ public static class Program
             if (music != _music)
                 Console.WriteLine(music == null ? "music stops" : "music: " + music);
             _music = music;
+            object script = TutorialManager.Instance.GetCurrentScript(), shoot = RegisterGeneralTutorialEvent.GeneralShoot;
+            if (script != _script || shoot != _shoot)
+                Console.WriteLine(script == null ? "tutorial ended" : "tutorial step");
+            _script = script;
+            _shoot = shoot;
         }
     }
 

@@ -13,12 +13,12 @@ public class ModuleTests
     static readonly StringWriter _log = new StringWriter();
 
     /// <summary>
-    /// A fresh engine and the statics a fresh program starts with, the board saved by setUp (if any),
-    /// then the start and StartGame into the Module scene.
+    /// A fresh engine (or, with restart, a fresh program over the saved progress) and the statics a fresh
+    /// program starts with, the board saved by setUp (if any), then the start and StartGame into the Module scene.
     /// </summary>
-    static ModuleLocalData Open(Action<ModuleLocalData> setUp = null)
+    internal static ModuleLocalData Open(Action<ModuleLocalData> setUp = null, bool restart = false)
     {
-        Fresh();
+        Fresh(restart);
         if (setUp != null)
             setUp(ModuleLocalData.Instance);
         Console.SetOut(_log);
@@ -30,9 +30,15 @@ public class ModuleTests
         return ModuleLocalData.Instance;
     }
 
-    static void Fresh()
+    static void Fresh(bool restart = false)
     {
-        Engine.Reset();
+        if (restart)
+        {
+            Player.Reset();
+            SaveDataUtils.ClearAll();
+        }
+        else
+            Engine.Reset();
         // Objects that Engine.Reset dropped got no OnDestroy, so their static subscriptions stay.
         ModuleInfo.isOpenedApplication = false;
         ModuleInfo.ResetOnceItem();
@@ -59,7 +65,7 @@ public class ModuleTests
         return Program.FindButton(path) != null;
     }
 
-    static Transform Square(int id)
+    internal static Transform Square(int id)
     {
         return ModuleDataBase.Instance.transform.Find("Grid/" + id);
     }

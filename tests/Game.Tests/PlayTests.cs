@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Miroza.Tutorial;
 using Miroza.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,17 +28,25 @@ public class PlayTests
         }
         else
             Engine.Reset();
-        // Objects that Engine.Reset dropped got no OnDestroy, so the statics they clear stay.
-        PlayTaskData.Instance.Clear();
-        PlayTipBallMove.ClearAllTipball();
-        GearUIUtils.ClearCustomClickAction();
-        Console.SetOut(_log);
-        _log.GetStringBuilder().Clear();
+        Fresh();
         SceneManager.sceneLoaded += (scene, mode) => SceneRoots.Create(scene.name);
         ModuleInfo.InitItemData(StepPointConfig.Instance.Get(square));
         LoadSceneManager.Instance.LoadSceneAsyncAndOpenPage("Play", "GearPlayPage");
         Program.Frames(10);
         return PageManager.Instance.CurrentPage.GetNode<PlayOperateNode>();
+    }
+
+    /// <summary>
+    /// The Play statics that a fresh program starts with: objects that Engine.Reset dropped got no
+    /// OnDestroy, so the statics they clear stay.
+    /// </summary>
+    static void Fresh()
+    {
+        PlayTaskData.Instance.Clear();
+        PlayTipBallMove.ClearAllTipball();
+        GearUIUtils.ClearCustomClickAction();
+        Console.SetOut(_log);
+        _log.GetStringBuilder().Clear();
     }
 
     static GearPropOperateBtn Prop(PlayOperateNode op, string type = "TwelveGear")
@@ -98,8 +107,9 @@ public class PlayTests
         GameObject motorAxis = Axis(1), target = Axis(2);
         Transform baffle = UnityEngine.Object.FindObjectOfType<GearCapstanUD>().transform.Find("Obj/Baffle");
         float top = baffle.position.y;
-        // The motor turns its own gear from the start; the lift's axle stands.
+        // The motor turns its own gear from the start; the lift's axle stands; no star shows yet.
         Assert.Equal(-30f, Speed(motorAxis));
+        Assert.False(op.ParentPage.GetNode<PlayInfoNode>()._starParent.GetChild(0).gameObject.activeSelf);
         Assert.False(GearModuleManager.AutoRotateDic.ContainsKey(target));
         Transform prop = Prop(op).transform;
         Assert.Equal("1", prop.Find("number/Text").GetComponent<Text>().text);
@@ -131,6 +141,275 @@ public class PlayTests
         Assert.NotNull(Program.FindButton("GameSuccessNode/BtnGroup/BtnContinue"));
         Assert.True(ModuleLocalData.Instance.GetPlayData[1]["1"].IsFinish);
         Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    static void Click(string path, int frames)
+    {
+        Program.FindButton(path).onClick.Invoke();
+        Program.Frames(frames);
+    }
+
+    static bool Built(int part)
+    {
+        return ModuleTests.Square(33).Find("CenterBuilding/Zhongxin_0" + part).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void AFirstFinishOnTheBoardGivesTheSquaresPartWhichFliesOntoTheCentreBuildingAndStays()
+    {
+        ModuleTests.Open();
+        Fresh();
+        Click("Other/Walk", 150);
+        Click("GetReady/Start", 40);
+        PlayOperateNode op = PageManager.Instance.CurrentPage.GetNode<PlayOperateNode>();
+        // The box waits in the goal's place, its mark hidden.
+        PlayBoxAnimator box = UnityEngine.Object.FindObjectOfType<PlayBoxAnimator>();
+        Assert.Equal(-6.6f, box.transform.localPosition.y, 3);
+        Assert.False(GameObject.Find("Tipball_1_goal").GetComponentInChildren<MeshRenderer>().enabled);
+        DragGear(Prop(op), Axis(2).transform.position);
+        Program.Frames(15);
+        Click("PlayGroup/Play", 260);
+
+        // The ball opens the box: its effect, then the square's part shown in the node's camera, to take.
+        Assert.NotNull(GameObject.Find("PlayEffect"));
+        Assert.NotNull(op.ParentPage.GetNode<PlayGetBuildingPartNode>().transform.Find("ModelCamera/LookAt/Level1(Clone)/Level1"));
+        Assert.False(op._returnBtn.activeSelf);
+        Assert.False(op._finishBtn.activeSelf);
+        Click("UIPanel/Receive", 150);
+        Assert.True(op._finishBtn.activeSelf);
+        Assert.Equal(new List<int> { 2 }, ModuleCenterBuildingSaveData.Instance.m_WaitingForAnimateLevelList);
+        Click("PlayGroup/Finish", 2);
+        Click("BtnGroup/BtnContinue", 60);
+
+        // On the board it flies from its square onto the centre building, which shakes the view as it lands.
+        Assert.False(ModulePage.Instance.gameObject.activeSelf);
+        Assert.NotNull(GameObject.Find("Level1"));
+        Assert.False(Built(1));
+        Program.Frames(150);
+        Assert.True(Built(1));
+        Assert.NotEqual(Vector3.zero, ModuleCameraShake.Instance.transform.localPosition);
+        Assert.True(ModulePage.Instance.gameObject.activeSelf);
+        Assert.Empty(ModuleCenterBuildingSaveData.Instance.m_WaitingForAnimateLevelList);
+        Assert.DoesNotContain("Exception", _log.ToString());
+
+        ModuleTests.Open(null, true);
+        Assert.True(Built(1));
+        Assert.False(Built(2));
+        Assert.Null(GameObject.Find("Level1"));
+    }
+
+    [Fact]
+    public void APartIsGivenOnlyOnASquareWithAModelAndOnlyOnce()
+    {
+        Open();
+        // The ball stands on the board's start square, which gives none.
+        Assert.False(PlayTaskData.Instance.ShouldGetBuild());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PlayBoxAnimator>());
+        ModuleLocalData.Instance.MoveStep(1);
+        Assert.Equal(1, PlayTaskData.Instance.GetCurrentModelId());
+        Assert.True(PlayTaskData.Instance.ShouldGetBuild());
+        ModuleCenterBuildingSaveData.Instance.AddLevel(2);
+        Assert.False(PlayTaskData.Instance.ShouldGetBuild());
+        ModuleLocalData.Instance.MoveStep(1);
+        Assert.True(PlayTaskData.Instance.ShouldGetBuild());
+    }
+
+    static string Shown(Transform t)
+    {
+        return t.gameObject.activeInHierarchy ? t.GetComponent<Text>().text : null;
+    }
+
+    [Fact]
+    public void TheStepsMissionOpensWhenItsScriptEndsWithItsTipAndATapShowsTheLevelsGoals()
+    {
+        PlayOperateNode op = Open();
+        PlayMissionNode mission = op.ParentPage.GetNode<PlayMissionNode>();
+        Assert.Same(InfoPanelNode.Instance.transform.Find("MissionPanelParent"), mission.transform.parent);
+        Assert.Equal(GearStepConfig.Instance.Get(1)._tip, Shown(mission.transform.Find("FirstGoalText")));
+        Assert.Null(Shown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
+
+        mission.OnPointerClick(null);
+        Program.Frames(15);
+        Assert.Equal(GearLevelConfig.Instance.Get(1)._taskDescription1, Shown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
+        Assert.Equal(3, mission.transform.Find("AllPanel/FirstGoal/StarAnchor").childCount);
+        Assert.Null(Shown(mission.transform.Find("AllPanel/SecondGoal/SecondGoalText")));
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    /// <summary>
+    /// From the motor's gear round the placed gear on axle 2 and back, in chain mode.
+    /// </summary>
+    static void DrawChain()
+    {
+        Program.FindButton("Edit/DrawChain").onClick.Invoke();
+        Program.Frames(40);
+        Program.Drag(null, 0, Screen2(-13, 0), Screen2(0, -5.7f), 0, 10, Screen2(-13, -0.2f));
+        Program.Frames(30);
+    }
+
+    [Fact]
+    public void ALevelsLessonWaitsOnEachStepInTurnWithTheCameraHeld()
+    {
+        PlayOperateNode op = Pick("level_2");
+        TutorialManager lesson = TutorialManager.Instance;
+        Action<bool> step1 = RegisterGeneralTutorialEvent.GeneralShoot;
+        Assert.NotNull(lesson.GetCurrentScript());
+        Assert.False(PlayCameraCtl.Instance.DragEnable);
+        // A tap on the play field does not end a step; the gear's drop does.
+        Program.Drag(null, 0, new Vector2(900, 600), new Vector2(900, 600), 0, 0);
+        Assert.Same(step1, RegisterGeneralTutorialEvent.GeneralShoot);
+        DragGear(Prop(op), Axis(2).transform.position);
+        Assert.NotNull(RegisterGeneralTutorialEvent.GeneralShoot);
+        Assert.NotSame(step1, RegisterGeneralTutorialEvent.GeneralShoot);
+        Assert.False(PlayCameraCtl.Instance.DragEnable);
+
+        DrawChain();
+        Assert.Null(lesson.GetCurrentScript());
+        Assert.Null(RegisterGeneralTutorialEvent.GeneralShoot);
+        Assert.True(PlayCameraCtl.Instance.DragEnable);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void ALessonIsRecordedFinishedWithItsLevelAndDoesNotRunAgain()
+    {
+        PlayOperateNode op = Open();
+        Assert.NotNull(TutorialManager.Instance.GetCurrentScript());
+        DragGear(Prop(op), Axis(2).transform.position);
+        Program.Frames(15);
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
+        // Left before the level's end, it runs again.
+        op = Open(2, true);
+        Assert.NotNull(TutorialManager.Instance.GetCurrentScript());
+        DragGear(Prop(op), Axis(2).transform.position);
+        Program.Frames(15);
+        Program.FindButton("PlayGroup/Play").onClick.Invoke();
+        for (int i = 0; i < 100 && !op._finishBtn.activeSelf; i++)
+            Program.Frames(1);
+        Program.FindButton("PlayGroup/Finish").onClick.Invoke();
+        Assert.Equal(1, ModuleLocalData.Instance.GetPlayData[1]["1"].IsFinishTutorial);
+
+        Open(2, true);
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
+    }
+
+    static Transform Ball(int id)
+    {
+        return GameObject.Find("Tipball_" + id).transform;
+    }
+
+    static void Frames(int max, Func<bool> until)
+    {
+        for (int i = 0; i < max && !until(); i++)
+            Program.Frames(1);
+    }
+
+    [Fact]
+    public void TheBallCrossesOnlyOnTheBridgeThePlayersGearTurnsDownAndAFallIsPutBack()
+    {
+        PlayOperateNode op = Pick("level_3");
+        Transform ball = Ball(2), bridge = PlayGearData.Instance.GetPlayObstacleDataByIndex(6)._relaObj.transform;
+        Assert.Equal(270f, bridge.localEulerAngles.z, 2);
+        Frames(30, () => op._tipBallGo.activeSelf);
+        // Without a gear the bridge stands: the ball walks off the board, falls and is put back.
+        Program.FindButton("PlayGroup/TipBallGo").onClick.Invoke();
+        Frames(200, () => ball.position.y < -30);
+        Assert.True(ball.position.y < -30);
+        Frames(100, () => op._tipBallGo.activeSelf);
+        Assert.Equal(-12f, ball.position.x, 3);
+        Assert.Equal(1.1f, ball.position.y, 2);
+        Assert.False(op._finishBtn.activeSelf);
+
+        // With the gear on its axle the bridge turns down as the ball walks, stops level and takes it over.
+        DragGear(Prop(op), Axis(2).transform.position);
+        Frames(60, () => op._tipBallGo.activeSelf);
+        Program.FindButton("PlayGroup/TipBallGo").onClick.Invoke();
+        Frames(60, () => !op._IsAutoRotating);
+        Assert.Equal(0f, Mathf.DeltaAngle(0, bridge.localEulerAngles.z), 2);
+        Assert.True(ball.position.x < -8);
+        Frames(300, () => op._finishBtn.activeSelf);
+        Assert.True(op._finishBtn.activeSelf);
+        Assert.InRange(ball.position.x, 7f, 8f);
+
+        // Its lesson comes after the finish, with the speed boxes: a tap on one ends it.
+        Program.Frames(2);
+        Assert.NotNull(TutorialManager.Instance.GetCurrentScript());
+        UnityEngine.Object.FindObjectOfType<TDRAxisRotateSpeedBoxNode>().OnPointerClick(null);
+        Assert.Null(TutorialManager.Instance.GetCurrentScript());
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    static Transform Escapement(PlayOperateNode op)
+    {
+        Transform parts = op._propBtnScroll.content;
+        DragGear(parts.Find("EscapeWheel"), Vector3.zero);
+        DragGear(parts.Find("EscapeReleaseCatch"), Vector3.zero);
+        DragGear(parts.Find("EscapePendulum"), new Vector3(0, 4, 0));
+        return parts;
+    }
+
+    [Fact]
+    public void TheClocksWheelCatchAndPendulumTickTheHandRoundAndLowerTheBall()
+    {
+        PlayOperateNode op = Pick("level_4");
+        PlayGearData data = PlayGearData.Instance;
+        Transform parts = op._propBtnScroll.content;
+        List<string> offered = new List<string>();
+        foreach (Transform t in parts)
+        {
+            if (t.gameObject.activeSelf)
+                offered.Add(t.name);
+        }
+        Assert.Equal(new List<string> { "EscapeWheel", "EscapeReleaseCatch", "EscapePendulum" }, offered);
+        Escapement(op);
+        Assert.Same(Axis(1), data.GetEscapeAxis());
+        Assert.Equal(4f, data.GetEscapeReleaseCatch().transform.Find("Obj").position.y, 3);
+        Assert.Equal(4f, data.GetEscapePendulum().transform.position.y, 3);
+        Assert.False(parts.Find("EscapePendulum").gameObject.activeSelf);
+
+        Transform wheel = data.GetEscapeWheel().transform, swing = data.GetEscapeReleaseCatch().transform.Find("Obj");
+        Transform hand = data.GetGearSpecialDataByIndex(5)._relaObj.transform, ball = Ball(1);
+        Program.FindButton("PlayGroup/Play").onClick.Invoke();
+        float lowest = 0, highest = 0, top = ball.position.y;
+        for (int i = 0; i < 300; i++)
+        {
+            Program.Frames(1);
+            lowest = Mathf.Min(lowest, Mathf.DeltaAngle(0, swing.localEulerAngles.z));
+            highest = Mathf.Max(highest, Mathf.DeltaAngle(0, swing.localEulerAngles.z));
+        }
+        // The catch swings both ways with the pendulum; the wheel has let teeth go and the hand turns clockwise.
+        Assert.True(lowest < -8 && highest > 5);
+        Assert.Equal(swing.localEulerAngles.z, data.GetEscapePendulum().transform.localEulerAngles.z, 3);
+        Assert.True(wheel.eulerAngles.z > 10);
+        Assert.True(Mathf.DeltaAngle(0, hand.eulerAngles.z) < -5);
+        Assert.True(ball.position.y < top);
+        Frames(400, () => op._finishBtn.activeSelf);
+        Assert.True(op._finishBtn.activeSelf);
+        Assert.DoesNotContain("Exception", _log.ToString());
+    }
+
+    [Fact]
+    public void EachImpactTicksTheWheelOnATwentiethOfATurnAndTheTrainFollowsByItsRatio()
+    {
+        PlayOperateNode op = Pick("level_4");
+        Escapement(op);
+        EscapeWheel wheel = PlayGearData.Instance.GetEscapeWheel().GetComponent<EscapeWheel>();
+        Transform hand = PlayGearData.Instance.GetGearSpecialDataByIndex(5)._relaObj.transform;
+        Assert.True(GearModuleManager.ResetAutoRotDic());
+        Assert.Equal(-0.5f, GearModuleManager.EscapeRotDic[hand.gameObject]._floatVal);
+        Assert.False(GearModuleManager.EscapeRotDic.ContainsKey(wheel.gameObject));
+        wheel.ImpactRotate();
+        Assert.Equal(18f, wheel.transform.eulerAngles.z, 3);
+        Assert.Equal(-9f, Mathf.DeltaAngle(0, hand.eulerAngles.z), 2);
+        Assert.Equal(18f, Mathf.DeltaAngle(0, Axis(1).transform.eulerAngles.z), 2);
+        wheel.ImpactRotate();
+        Assert.Equal(36f, wheel.transform.eulerAngles.z, 3);
+        Assert.Equal(-18f, Mathf.DeltaAngle(0, hand.eulerAngles.z), 2);
+        // Stopped, the wheel goes back to its first tooth.
+        wheel.Stop();
+        Assert.Equal(0f, wheel.transform.eulerAngles.z);
+        wheel.ImpactRotate();
+        Assert.Equal(18f, wheel.transform.eulerAngles.z, 3);
     }
 
     [Fact]

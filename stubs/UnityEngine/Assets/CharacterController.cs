@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's CharacterController: a capsule collider that moves its transform and stops against
-// other colliders' world bounds one axis at a time, sending OnControllerColliderHit for each collider it stops
+// Stand-in for UnityEngine's CharacterController: a capsule collider that moves its transform, first out of any
+// collider that moved into it, and stops against other colliders' world bounds one axis at a time, sending OnControllerColliderHit for each collider it stops
 // against and OnTriggerEnter/OnTriggerExit as it enters and leaves triggers.
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,26 @@ namespace UnityEngine
             List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
             List<Collider> others = Physics.Colliders();
             others.RemoveAll(c => c.gameObject == gameObject);
+            // Overlap recovery (Unity's default): a collider that moved into the controller pushes it out the shortest way.
+            foreach (Collider c in others)
+            {
+                Bounds b = c.bounds, me = BoundsAt(pos);
+                if (c.isTrigger || !Overlaps(me, b))
+                    continue;
+                Vector3 push = Vector3.zero;
+                for (int i = 0; i < 3; i++)
+                {
+                    foreach (float d in new[] { b.max[i] - me.min[i], b.min[i] - me.max[i] })
+                    {
+                        if (push == Vector3.zero || Math.Abs(d) < push.magnitude)
+                        {
+                            push = Vector3.zero;
+                            push[i] = d;
+                        }
+                    }
+                }
+                pos += push;
+            }
             foreach (int axis in new[] { 0, 2, 1 })
             {
                 if (motion[axis] == 0f)
