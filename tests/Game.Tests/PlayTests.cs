@@ -214,7 +214,7 @@ public class PlayTests
         Assert.True(PlayTaskData.Instance.ShouldGetBuild());
     }
 
-    static string Shown(Transform t)
+    static string TextShown(Transform t)
     {
         return t.gameObject.activeInHierarchy ? t.GetComponent<Text>().text : null;
     }
@@ -225,14 +225,14 @@ public class PlayTests
         PlayOperateNode op = Open();
         PlayMissionNode mission = op.ParentPage.GetNode<PlayMissionNode>();
         Assert.Same(InfoPanelNode.Instance.transform.Find("MissionPanelParent"), mission.transform.parent);
-        Assert.Equal(GearStepConfig.Instance.Get(1)._tip, Shown(mission.transform.Find("FirstGoalText")));
-        Assert.Null(Shown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
+        Assert.Equal(GearStepConfig.Instance.Get(1)._tip, TextShown(mission.transform.Find("FirstGoalText")));
+        Assert.Null(TextShown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
 
         mission.OnPointerClick(null);
         Program.Frames(15);
-        Assert.Equal(GearLevelConfig.Instance.Get(1)._taskDescription1, Shown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
+        Assert.Equal(GearLevelConfig.Instance.Get(1)._taskDescription1, TextShown(mission.transform.Find("AllPanel/FirstGoal/FirstGoalText")));
         Assert.Equal(3, mission.transform.Find("AllPanel/FirstGoal/StarAnchor").childCount);
-        Assert.Null(Shown(mission.transform.Find("AllPanel/SecondGoal/SecondGoalText")));
+        Assert.Null(TextShown(mission.transform.Find("AllPanel/SecondGoal/SecondGoalText")));
         Assert.DoesNotContain("Exception", _log.ToString());
     }
 
@@ -339,13 +339,16 @@ public class PlayTests
         Assert.DoesNotContain("Exception", _log.ToString());
     }
 
-    static Transform Escapement(PlayOperateNode op)
+    /// <summary>
+    /// The escape wheel onto the clock's free axle, its catch dropped there (its pivot above the wheel),
+    /// the pendulum onto the catch's pivot.
+    /// </summary>
+    static void Escapement(PlayOperateNode op)
     {
         Transform parts = op._propBtnScroll.content;
         DragGear(parts.Find("EscapeWheel"), Vector3.zero);
         DragGear(parts.Find("EscapeReleaseCatch"), Vector3.zero);
         DragGear(parts.Find("EscapePendulum"), new Vector3(0, 4, 0));
-        return parts;
     }
 
     [Fact]
