@@ -59,11 +59,9 @@ public static class Program
                     Frames(int.Parse(arg));
                     break;
                 case "click":
-                    string[] c = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    int nth = c.Length > 1 ? int.Parse(c[1]) : 1;
-                    Button button = Find<Button>(c[0], nth);
-                    Toggle toggle = Find<Toggle>(c[0], nth);
-                    Transform clicked = Find<Transform>(c[0], nth);
+                    Button button = FindNth<Button>(arg);
+                    Toggle toggle = FindNth<Toggle>(arg);
+                    Transform clicked = FindNth<Transform>(arg);
                     if (button != null && button.interactable)
                         button.onClick.Invoke();
                     else if (button != null)
@@ -85,13 +83,11 @@ public static class Program
                         field.text = t.Length > 1 ? t[1] : "";
                     break;
                 case "text":
-                    string[] tx = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Text text = Find<Text>(tx[0], tx.Length > 1 ? int.Parse(tx[1]) : 1);
+                    Text text = FindNth<Text>(arg);
                     Console.WriteLine(text == null ? "no text at " + arg : arg + ": " + text.text);
                     break;
                 case "show":
-                    string[] sh = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    Transform shown = Find<Transform>(sh[0], sh.Length > 1 ? int.Parse(sh[1]) : 1);
+                    Transform shown = FindNth<Transform>(arg);
                     Console.WriteLine(shown == null ? "nothing at " + arg : string.Format("{0}: at ({1:0.##}, {2:0.##}, {3:0.##}) turned {4:0.#}", arg,
                         shown.position.x, shown.position.y, shown.position.z, shown.eulerAngles.z));
                     break;
@@ -180,6 +176,15 @@ public static class Program
     public static T Find<T>(string path, int nth = 1) where T : Component
     {
         return UnityEngine.Object.FindObjectsOfType<T>().Where(c => ("/" + PathOf(c.transform)).EndsWith("/" + path)).Skip(nth - 1).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// The component found by a command's "PATH [N]": the Nth shown object there (default the first).
+    /// </summary>
+    static T FindNth<T>(string arg) where T : Component
+    {
+        string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        return Find<T>(words[0], words.Length > 1 ? int.Parse(words[1]) : 1);
     }
 
     /// <summary>

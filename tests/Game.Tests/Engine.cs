@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -16,5 +17,15 @@ public static class Engine
         Player.Reset();
         PlayerPrefs.DeleteAll();
         Miroza.SaveData.SaveDataUtils.ClearAll();
+    }
+
+    /// <summary>
+    /// Runs frames until the server's answer has done what is awaited (it comes on the frame after a request).
+    /// </summary>
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++)
+            Program.Frames(1);
+        Assert.True(done());
     }
 }

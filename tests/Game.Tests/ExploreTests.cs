@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using LitJson;
 using Miroza.SaveData;
 using Miroza.Tutorial;
@@ -67,23 +66,10 @@ public class ExploreTests : IDisposable
         Program.Find<InputField>("LoginPanel/Phone").text = phone;
         Program.FindButton("LoginPanel/SendCode").onClick.Invoke();
         Match code = null;
-        Until(() => (code = Regex.Match(log.ToString(), "verification code for " + phone + ": (\\d+)")).Success);
+        Engine.Until(() => (code = Regex.Match(log.ToString(), "verification code for " + phone + ": (\\d+)")).Success);
         Program.Find<InputField>("LoginPanel/Code").text = code.Groups[1].Value;
         Program.FindButton("LoginPanel/Confirm").onClick.Invoke();
-        Until(() => SceneManager.GetActiveScene().name == "Module");
-    }
-
-    /// <summary>
-    /// Runs frames until the server's answer has done what is awaited.
-    /// </summary>
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 300 && !done(); i++)
-        {
-            Thread.Sleep(5);
-            Program.Frames(1);
-        }
-        Assert.True(done());
+        Engine.Until(() => SceneManager.GetActiveScene().name == "Module");
     }
 
     static void Load()
@@ -103,7 +89,7 @@ public class ExploreTests : IDisposable
         if (reopened)
             Load();
         Program.FindButton("BtnReceive").onClick.Invoke();
-        Until(() => Program.FindButton("goOn") != null);
+        Engine.Until(() => Program.FindButton("goOn") != null);
         Program.FindButton("goOn").onClick.Invoke();
         Program.FindButton("BtnEnter").onClick.Invoke();
         Program.Frames(2);
@@ -709,13 +695,13 @@ public class ExploreTests : IDisposable
         Program.FindButton("PromptNode/OK").onClick.Invoke();
         JsonData works = null;
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_GetWorks, (d, success, data, p) => works = data["works"]);
-        Until(() => works != null);
+        Engine.Until(() => works != null);
         Assert.Equal(park, works[0]["data"].ToString());
         Assert.Equal(100, (int)works[0]["score"]);
 
         // Another player finds it in the start screen's list, visits it and likes it.
         Open("13800000002");
-        Until(() => Program.FindButton("Works/Item(Clone)") != null);
+        Engine.Until(() => Program.FindButton("Works/Item(Clone)") != null);
         Program.FindButton("Works/Item(Clone)").onClick.Invoke();
         Program.Frames(2);
         Assert.Equal(ExploreManager.ExploreMode.Other, ExploreManager.Instance.Mode);
@@ -724,10 +710,10 @@ public class ExploreTests : IDisposable
         Text likes = Operate._likeUserPanel.transform.Find("Text").GetComponent<Text>();
         Assert.Equal("0", likes.text);
         Program.FindButton("LikeUser/icon").onClick.Invoke();
-        Until(() => likes.text == "1");
+        Engine.Until(() => likes.text == "1");
 
         // Its owner sees the like on the start screen.
         Open("13800000001");
-        Until(() => Program.Find<Text>("ExploreLikeNode/LikeCount").text == "1");
+        Engine.Until(() => Program.Find<Text>("ExploreLikeNode/LikeCount").text == "1");
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,19 +37,6 @@ public class LoginTests : IDisposable
         Program.Frames(frames);
     }
 
-    /// <summary>
-    /// Runs frames until the server's answer has done what is awaited.
-    /// </summary>
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 300 && !done(); i++)
-        {
-            Thread.Sleep(5);
-            Program.Frames(1);
-        }
-        Assert.True(done());
-    }
-
     static void Type(string path, string text)
     {
         Program.Find<InputField>(path).text = text;
@@ -79,10 +65,10 @@ public class LoginTests : IDisposable
         Open();
         Type("LoginPanel/Phone", "13812345678");
         Click("LoginPanel/SendCode", 1);
-        Until(() => Code("13812345678") != null);
+        Engine.Until(() => Code("13812345678") != null);
         Type("LoginPanel/Code", Code("13812345678"));
         Click("LoginPanel/Confirm", 1);
-        Until(() => SceneManager.GetActiveScene().name == "Module");
+        Engine.Until(() => SceneManager.GetActiveScene().name == "Module");
         Assert.Equal("13812345678", JsonMapper.ToObject(PlayerPrefs.GetString("PlayerInfo"))["loginPhone"].ToString());
 
         // The park's upload and score, as leaving the park sends them, are kept as this player's work.
@@ -91,7 +77,7 @@ public class LoginTests : IDisposable
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_UpdateData, (d, success, data, p) => stored = success, "{}");
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_UpdateScore, null, "42");
         HttpConnection.Instance.Request(HttpConnection.Instance.Url_Explore_GetWorks, (d, success, data, p) => works = data["works"]);
-        Until(() => works != null);
+        Engine.Until(() => works != null);
         Assert.True(stored);
         Assert.Equal(1, works.Count);
         Assert.True((bool)works[0]["mine"]);
@@ -113,7 +99,7 @@ public class LoginTests : IDisposable
 
         Type("LoginPanel/Phone", "13812345678");
         Click("LoginPanel/SendCode", 1);
-        Until(() => label.text == "60");
+        Engine.Until(() => label.text == "60");
         Assert.NotNull(Code("13812345678"));
         Assert.False(send.interactable);
         Program.Frames(2000);
@@ -122,14 +108,14 @@ public class LoginTests : IDisposable
 
         Type("LoginPanel/Phone", "13912345678");
         Click("LoginPanel/SendCode", 1);
-        Until(() => label.text == "60");
+        Engine.Until(() => label.text == "60");
         Assert.NotEqual(Code("13812345678"), Code("13912345678"));
 
         Click("LoginPanel/Confirm", 1);
         Assert.Equal("请输入验证码", Prompt());
         Type("LoginPanel/Code", Code("13812345678"));
         Click("LoginPanel/Confirm", 1);
-        Until(() => Program.Find<Text>("PromptNode/Text") != null);
+        Engine.Until(() => Program.Find<Text>("PromptNode/Text") != null);
         Assert.Equal("验证码错误", Prompt());
         Assert.Equal("SelectScene", SceneManager.GetActiveScene().name);
         Assert.Equal("", PlayerPrefs.GetString("PlayerInfo"));
