@@ -4,7 +4,8 @@
 //   frames N      run N frames
 //   click PATH [N]  invoke the onClick of the shown, interactable Button whose object path ends with
 //                 PATH, flip the shown Toggle there, or else call the pointer-click handlers there; N
-//                 picks the Nth such object (default the first)
+//                 picks the Nth such object (default the first); under a canvas whose GraphicRaycaster
+//                 is off nothing is reached (touch off)
 //   type PATH TEXT  set the text of the shown InputField whose object path ends with PATH
 //   text PATH [N] print the text of the (Nth) shown Text whose object path ends with PATH
 //   show PATH [N] print where the (Nth) shown object whose path ends with PATH is and how far it is turned
@@ -15,6 +16,7 @@
 //                 EventSystem; with right, the right mouse button
 //   scroll D      turn the mouse wheel by D for one frame
 //   quit          stop (so does the end of input)
+// What a handler that click or drag runs throws is logged and the session goes on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,12 +64,15 @@ public static class Program
                     Button button = FindNth<Button>(arg);
                     Toggle toggle = FindNth<Toggle>(arg);
                     Transform clicked = FindNth<Transform>(arg);
-                    if (button != null && button.interactable)
-                        button.onClick.Invoke();
+                    Component target = button != null ? button : toggle != null ? toggle : clicked;
+                    if (target != null && !Reached(target.gameObject))
+                        Console.WriteLine("touch off: " + arg);
+                    else if (button != null && button.interactable)
+                        Run(button.onClick.Invoke);
                     else if (button != null)
                         Console.WriteLine("not interactable: " + arg);
                     else if (toggle != null)
-                        toggle.isOn = !toggle.isOn;
+                        Run(() => toggle.isOn = !toggle.isOn);
                     else if (clicked != null && clicked.GetComponent<IPointerClickHandler>() != null)
                         Handle<IPointerClickHandler>(clicked.gameObject, h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
                     else
@@ -183,8 +188,8 @@ public static class Program
     /// </summary>
     static T FindNth<T>(string arg) where T : Component
     {
-        string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        return Find<T>(words[0], words.Length > 1 ? int.Parse(words[1]) : 1);
+        int space = arg.LastIndexOf(' '), nth;
+        return space > 0 && int.TryParse(arg.Substring(space + 1), out nth) ? Find<T>(arg.Substring(0, space).Trim(), nth) : Find<T>(arg);
     }
 
     /// <summary>
@@ -223,9 +228,38 @@ public static class Program
 
     static void Handle<T>(GameObject go, Action<T> call)
     {
-        if (go != null)
+        if (go != null && Reached(go))
             foreach (T h in go.GetComponents<T>())
-                call(h);
+                Run(() => call(h));
+    }
+
+    /// <summary>
+    /// Whether the EventSystem reaches the object: not under a canvas whose GraphicRaycaster is off.
+    /// </summary>
+    static bool Reached(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            GraphicRaycaster raycaster = t.GetComponent<GraphicRaycaster>();
+            if (raycaster != null)
+                return raycaster.enabled;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Runs a handler as the EventSystem does: what it throws is logged and the game goes on.
+    /// </summary>
+    static void Run(Action handler)
+    {
+        try
+        {
+            handler();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
     }
 
     static string PathOf(Transform t)
