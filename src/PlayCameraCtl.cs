@@ -105,6 +105,8 @@ public class PlayCameraCtl : MonoBehaviour, ICameraOperateBase
         hightEffect.blurMinSpread = 0.0f;
         hightEffect.blurSpread = 2.0f;
         hightEffect._blurIntensity = 1;
+        // The free build, which never calls ResetCameraView, keeps this view as the home view of Reset.
+        _angle = new List<int> { 0, 0, (int)_camera.orthographicSize };
         // Places the camera at angles 0,0 until ResetCameraView supplies the level angles.
         SetCameraViewByParam();
     }
