@@ -11,7 +11,15 @@ public class ModuleTitleNode : Node
     public override void Init(params object[] args)
     {
         base.Init(args);
+        // The scene's load opens the page before ModuleController.Start finishes the squares, and
+        // the page that the Start asks for is this one: the title counts again once the board starts.
+        ModuleController.StartModuleCallback += Refresh;
         Refresh();
+    }
+
+    private void OnDestroy()
+    {
+        ModuleController.StartModuleCallback -= Refresh;
     }
 
     public override void Refresh()

@@ -180,6 +180,8 @@ public class PlayTests
         Assert.Equal(new List<int> { 2 }, ModuleCenterBuildingSaveData.Instance.m_WaitingForAnimateLevelList);
         Click("PlayGroup/Finish", 2);
         Click("BtnGroup/BtnContinue", 60);
+        // The board's title counts the square that the board's start finished.
+        Assert.Equal("10", ModulePage.Instance.ModuleTitleNode._score.text);
 
         // On the board it flies from its square onto the centre building, which shakes the view as it lands.
         Assert.False(ModulePage.Instance.gameObject.activeSelf);
