@@ -301,8 +301,6 @@ public class ExploreDragMotorBtn : PropBtnBase,
                     // 关联创建
                     GearHelpManager.Instance.GearDataBase.AddSpecialToAxis(specData, _mineAxisData);
 
-                    GearHelpManager.Instance.GearDataBase.Save();
-
                     // 加入操作记录 -- 逆向
                     GearData.OperateRecord opRecord = new GearData.OperateRecord();
                     opRecord._isAdd = true;
@@ -335,6 +333,7 @@ public class ExploreDragMotorBtn : PropBtnBase,
             }
 
             GearHelpManager.Instance.GearOperateBase.PlayAutoRot(true, true, false, false);
+            GearHelpManager.Instance.GearDataBase.Save();
 
             // Gear info is refreshed only when no axle was targeted, which is the case that may
             // add a new axle.

@@ -622,8 +622,6 @@ public class ExploreOperateNode : Node, IGearOperateBase
             var opRecord = GearHelpManager.Instance.GearDataBase.RemoveGearAndRela(data);
             GearHelpManager.Instance.AddOperateRecord(opRecord);
         }
-        // Saved once after all removals, so one delete writes one save.
-        GearHelpManager.Instance.GearDataBase.Save();
         GearHelpManager.Instance.GearInfoBase.HideGearCount();
         RefreshBtnSts();
         HideDeleteUI();
@@ -632,6 +630,8 @@ public class ExploreOperateNode : Node, IGearOperateBase
         {
             PlayAutoRot();
         }
+        // Saved once after all removals, so one delete writes one save.
+        GearHelpManager.Instance.GearDataBase.Save();
     }
 
     /// <summary>

@@ -310,6 +310,19 @@ public class ExploreTests : IDisposable
     }
 
     [Fact]
+    public void AMotorDropAndADeleteSaveTheScoreThatTheyLeave()
+    {
+        GameObject axle = EnterAsNewPlayer();
+        Drag("1", axle.transform.position);
+        GameObject big = GearUpTheCentre();
+        Assert.Contains("\"parkData\":\"1_100_", PlayerPrefs.GetString("ExploreData"));
+
+        Tap(big.transform.position);
+        Program.FindButton("Buttons/DelGear").onClick.Invoke();
+        Assert.Contains("\"parkData\":\"1_0_", PlayerPrefs.GetString("ExploreData"));
+    }
+
+    [Fact]
     public void DrawChainSwapsTheBarForItsCancelWhichBringsTheGearsBack()
     {
         EnterAsNewPlayer();
