@@ -323,6 +323,26 @@ public class ExploreTests : IDisposable
     }
 
     [Fact]
+    public void TheBuildAndDecorateTabsTurnEachOtherOffAndTheShownTabStaysThroughGearMode()
+    {
+        EnterAsNewPlayer();
+        Toggle build = Operate._selectBuildTog, decorate = Operate._selectDecorateTog;
+        decorate.isOn = true;
+        Assert.False(build.isOn);
+        Assert.True(Operate._decorateView.activeSelf);
+        build.isOn = true;
+        // A click on the tab that is on leaves it on.
+        build.isOn = false;
+        Assert.True(build.isOn);
+        Assert.False(decorate.isOn);
+
+        Program.FindButton("SwitchGear").onClick.Invoke();
+        Program.FindButton("SwitchBuild").onClick.Invoke();
+        Assert.True(Operate._buildView.activeSelf);
+        Assert.False(Operate._decorateView.activeSelf);
+    }
+
+    [Fact]
     public void DrawChainSwapsTheBarForItsCancelWhichBringsTheGearsBack()
     {
         EnterAsNewPlayer();
