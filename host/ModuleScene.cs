@@ -45,7 +45,9 @@ public static partial class SceneRoots
             ModuleChild(square, "Texture", typeof(MeshRenderer));
             ModuleChild(square, "TipballPosition");
             ModuleChild(square, "TransformEffect");
-            ModuleChild(square, "CurrentEffect", typeof(ModuleCurrentStepEffect)).gameObject.SetActive(false);
+            Transform effect = ModuleChild(square, "CurrentEffect", typeof(ModuleCurrentStepEffect));
+            effect.GetComponent<ModuleCurrentStepEffect>().isZAxisRotate = true;
+            effect.gameObject.SetActive(false);
             ModuleChild(square, "Gear", typeof(ModuleGearRotate));
             for (int i = 0; i < 3; i++)
                 ModuleChild(ModuleChild(square, "BlackStar" + i), "YellowStar").parent.gameObject.SetActive(false);
