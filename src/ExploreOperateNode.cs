@@ -214,7 +214,6 @@ public class ExploreOperateNode : Node, IGearOperateBase
                 _wheelIndex = -1
             };
             GearHelpManager.Instance.AddOperateRecord(operateRecord);
-            GearHelpManager.Instance.GearDataBase.Save();
             _delChainBtn.SetActive(false);
             PageManager.Instance.CurrentPage.GetNode<ExploreGearInfoNode>().HideShowSpeed();
             // Removing a chain changes the drive graph, so rotation restarts if it was meant to be
@@ -223,6 +222,7 @@ public class ExploreOperateNode : Node, IGearOperateBase
             {
                 PlayAutoRot();
             }
+            GearHelpManager.Instance.GearDataBase.Save();
         }, _delChainBtn.transform.parent);
 
         UIUtils.RegisterButton("BottomBar/GearPanel/DrawChain", delegate ()

@@ -320,6 +320,19 @@ public class ExploreTests : IDisposable
         Tap(big.transform.position);
         Program.FindButton("Buttons/DelGear").onClick.Invoke();
         Assert.Contains("\"parkData\":\"1_0_", PlayerPrefs.GetString("ExploreData"));
+
+        // A motored gear chained to the centre turns the windmill again; deleting the chain stops it.
+        Drag("TwelveGear", new Vector3(-20, ExploreCameraControl.Instance.GetCurrentLayerParent().transform.position.y, 0));
+        GameObject other = Data.GetGearAxisDataByIndex(Data.GetAllGearAxis()[2])._relaAxisGo;
+        Drag("Motor", other.transform.position);
+        Program.FindButton("GearPanel/DrawChain").onClick.Invoke();
+        Program.Frames(30);
+        GameObject driven = Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[2])._relaWheelGo;
+        DrawChain(Data.GetGearWheelDataByIndex(Data.GetAllGearWheel()[0])._relaWheelGo, driven);
+        Assert.Contains("\"parkData\":\"1_50_", PlayerPrefs.GetString("ExploreData"));
+        Tap(driven.transform.position);
+        Program.FindButton("Buttons/DelChain").onClick.Invoke();
+        Assert.Contains("\"parkData\":\"1_0_", PlayerPrefs.GetString("ExploreData"));
     }
 
     [Fact]
