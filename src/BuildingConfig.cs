@@ -1,6 +1,7 @@
 using UnityEngine;
 using LitJson;
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza.Config;
 
 /// <summary>
@@ -38,10 +39,10 @@ public class BuildingConfig : IConfig
 			item._bestSpeedUpp = int.Parse(itemjd.TryGetString("Speed3"));
 			item._maxSpeed = int.Parse(itemjd.TryGetString("Speed4"));
 			item._direction = int.Parse (itemjd.TryGetString ("direction"));
-			item._radius = float.Parse (itemjd.TryGetString ("radius"));
+			item._radius = float.Parse (itemjd.TryGetString ("radius"), CultureInfo.InvariantCulture);
 			item._high = int.Parse (itemjd.TryGetString ("high"));
 			item._giftWeight = int.Parse(itemjd.TryGetString("weight"));
-			item._speedCe = float.Parse (itemjd.TryGetString ("speedCe"));
+			item._speedCe = float.Parse (itemjd.TryGetString ("speedCe"), CultureInfo.InvariantCulture);
 			// Add throws on a repeated id, and filling twice into the same instance also throws.
 			_items.Add(_id, item);
 		}
