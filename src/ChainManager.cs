@@ -42,6 +42,7 @@ public class ChainManager : MonoBehaviour
 
     private bool _finishDraw = false;
     private bool isBackLastChain = false;
+    private GameObject _backOffGear;
 
     private Dictionary<int, float> _rotateChainManual = new Dictionary<int, float>();
     private Dictionary<int, float> _rotateChainAuto = new Dictionary<int, float>();
@@ -313,6 +314,7 @@ public class ChainManager : MonoBehaviour
 
     private void ResetCompleteState()
     {
+        _currentSuctionGear = null;
         _drawDatas.Clear();
         _suctionPos.Clear();
         _leaveGearPos.Clear();
@@ -759,6 +761,7 @@ public class ChainManager : MonoBehaviour
         BackMouseLeavePos();
         BackDrawData();
 
+        _backOffGear = _currentSuctionGear;
         isBackLastChain = true;
         SetDrawState(DrawState.Drawing);
     }
@@ -775,7 +778,7 @@ public class ChainManager : MonoBehaviour
 
     private bool HoverSuctionGear()
     {
-        return Raycast() == _currentSuctionGear;
+        return Raycast() == _backOffGear;
     }
 
     private GameObject Raycast()
