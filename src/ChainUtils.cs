@@ -87,7 +87,7 @@ public static class ChainUtils
                 return CircleRelaLine.Leave;
             }
         }
-        else if (FloatEquals(dsn + den, mlen))
+        else if (FloatEquals(dsn + den, mlen) || rsc < r || rec < r)
         {
             return CircleRelaLine.Intersect;
         }
