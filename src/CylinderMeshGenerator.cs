@@ -88,7 +88,7 @@ public class CylinderMeshGenerator : MonoBehaviour
         vertices[0] = Vector3.zero;
         for (int i = 0; i < vertices.Length; i += 2)
         {
-            float angle = i * everyAngle * Mathf.Deg2Rad;
+            float angle = i / 2 * everyAngle * Mathf.Deg2Rad;
             Vector3 point = new Vector3(radius * Mathf.Sin(angle), radius * Mathf.Cos(angle), 0f);
             point.z = -thickness * 0.5f;
             vertices[i] = point;
@@ -100,16 +100,17 @@ public class CylinderMeshGenerator : MonoBehaviour
         int triIndex = 0;
         for (int segment = 0; segment < segmentCount; segment++)
         {
-            int next = segment + 2;
+            int index = segment * 2;
+            int next = index + 2;
             // Wraps the last quad back to the first vertex pair so the wall closes.
-            if (next > segmentCount)
+            if (next >= vertices.Length)
             {
-                next -= segmentCount;
+                next -= vertices.Length;
             }
-            triangles[triIndex] = segment;
-            triangles[triIndex + 1] = segment + 1;
+            triangles[triIndex] = index;
+            triangles[triIndex + 1] = index + 1;
             triangles[triIndex + 2] = next;
-            triangles[triIndex + 3] = segment + 1;
+            triangles[triIndex + 3] = index + 1;
             triangles[triIndex + 4] = next;
             triangles[triIndex + 5] = next + 1;
             triIndex += 6;
