@@ -36,7 +36,8 @@ public class EscapeWheelOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandle
 
     void Update()
     {
-        CheckFocus();
+        if (_isLayerShift)
+            CheckFocus();
     }
     #endregion
     #endregion
