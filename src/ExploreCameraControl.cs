@@ -120,6 +120,8 @@ public class ExploreCameraControl : MonoBehaviour,ICameraOperateBase {
         // throws.
         SetCurrentLayerIndex(2);
         SetCameraToDefaultPos();
+        ChangeCameraPitching();
+        _mainCamera.orthographicSize = _cameraSize;
         _moveType = MoveType.CheckPress;
         _holdType = HoldType.None;
         var obj = _mainCamera.GetComponent<HighlightingEffect>();
@@ -804,6 +806,11 @@ public class ExploreCameraControl : MonoBehaviour,ICameraOperateBase {
         // State callbacks can arrive before Init, and without this guard _mainCamera and the
         // transforms would be used while still unset.
         if (!_inited) {
+            return;
+        }
+
+        // While drag input is off, input is not read.
+        if (_moveType == MoveType.Disable) {
             return;
         }
 
