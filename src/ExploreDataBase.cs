@@ -609,11 +609,10 @@ public class ExploreDataBase : GearData, IGearDataBase
             switch(wheel._buildingType)
             {
                 case BuildType.FUN:
-                    // If any FUN building's axis is missing, the method returns without assigning
-                    // _score, so the previous score stays.
+                    // A FUN building whose axis is missing adds nothing to the score.
                     if (GearHelpManager.Instance.GearDataBase.GetGearAxisDataByIndex(item._relaAxis) == null)
                     {
-                        return;    
+                        break;    
                     }
                     
                     GameObject go = GearHelpManager.Instance.GearDataBase.GetGearAxisDataByIndex(item._relaAxis)._relaAxisGo;
