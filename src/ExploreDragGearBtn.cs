@@ -320,7 +320,11 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
             // blocked, the shadow stays shown with the invalid material.
             if (!_localization)
             {
-                _mineShadow.SetActive(!localcheck);
+                _mineShadow.SetActive(localcheck);
+            }
+            else
+            {
+                _mineShadow.SetActive(true);
             }
 
             ChgLocalization();
@@ -531,13 +535,12 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
         float focalLength1 = -GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.FindChild("Second").localPosition.z * GearModuleManager._RadiusScale;
         float focalLength2 = -GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.FindChild("Third").localPosition.z * GearModuleManager._RadiusScale;
 
-        // These use _relaColumnV2 before it is updated below, so they hold the axle position from
-        // the previous call.
+        _relaColumnV2 = new Vector2(_relaColumn.transform.localPosition.x, _relaColumn.transform.localPosition.y) * GearModuleManager._RadiusScale;
+
+        // These use _relaColumnV2 after it is updated above, so they hold the current axle position.
         _firstLayerWorldPos = new Vector3(_relaColumnV2.x, focalLength0, _relaColumnV2.y);
         _SecondLayerWorldPos = new Vector3(_relaColumnV2.x, focalLength1, _relaColumnV2.y);
         _thirdLayerWorldPos = new Vector3(_relaColumnV2.x, focalLength2, _relaColumnV2.y);
-
-        _relaColumnV2 = new Vector2(_relaColumn.transform.localPosition.x, _relaColumn.transform.localPosition.y) * GearModuleManager._RadiusScale;
 
         // Screen heights of the first and second layers are the boundaries FocusAxis uses to pick
         // a layer from the finger's height.
