@@ -294,6 +294,7 @@ public class ExploreDragPropBtn : PropBtnBase,
         _mineShadow.transform.SetParent(ExploreManager.Instance._buildLayer.transform);
 
         _relaColumn = null;
+        _localization = false;
 
 
         // 计算朝向稀释度
