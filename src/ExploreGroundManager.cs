@@ -103,9 +103,9 @@ public class ExploreGroundManager : MonoBehaviour
         }
         for(int i = 0;i < _gearAreaList.Count;i++)
         {
-            // The destroyed objects stay in _gearAreaList.
             Destroy(_gearAreaList[i]);
         }
+        _gearAreaList.Clear();
     }
 
     #region 修改地面区域
@@ -208,8 +208,7 @@ public class ExploreGroundManager : MonoBehaviour
         _targetPoint = point;
         _targetPoint.y = 0;
         // CheckOverFlow(float, float, float) reads these cached fields, so they must be set before
-        // any branch that calls it; the cached values also feed CheckOverFlowOneArea, so call this
-        // first.
+        // any branch that calls it.
         _targetRaduis = radius;
         _targetDis = _targetPoint.magnitude;
         // Inside the first ring the building is always in bounds whatever its angle; for example
@@ -286,9 +285,8 @@ public class ExploreGroundManager : MonoBehaviour
         }
 
         float currentAngle = ExploreUtils.GetAngle(Vector3.right, Pos);
-        // This uses _targetRaduis and _targetDis cached by the last CheckOverFlow call, not Pos
-        // and radius, so the angular margin follows that earlier placement.
-        float offsetAngle = Mathf.Atan(_targetRaduis / _targetDis) * Mathf.Rad2Deg;
+        // The angular margin follows this building's own radius and flat distance from the centre.
+        float offsetAngle = Mathf.Atan(radius / new Vector3(Pos.x, 0, Pos.z).magnitude) * Mathf.Rad2Deg;
         float leftAngle = currentAngle - offsetAngle;
         float rightAngle = currentAngle + offsetAngle;
         
