@@ -186,6 +186,7 @@ public class ExploreInfoNode : Node
             {
                 rfs.FindChild("intger").gameObject.SetActive(false);
                 rfs.GetComponent<RectTransform>().sizeDelta = new Vector3(70, 5.6f, 0f);
+                rfs.localPosition = orginPos;
                 var num = rfs.FindChild("numerator").GetComponent<Text>();
                 var den = rfs.FindChild("denominator").GetComponent<Text>();
                 num.text = d2._numerator.ToString();
@@ -416,6 +417,7 @@ public class ExploreInfoNode : Node
             {
                 infoFloat.FindChild("intger").gameObject.SetActive(false);
                 infoFloat.GetComponent<RectTransform>().sizeDelta = new Vector3(70, 5.6f, 0f);
+                infoFloat.localPosition = orginPos;
                 var num = infoFloat.FindChild("numerator").GetComponent<Text>();
                 var den = infoFloat.FindChild("denominator").GetComponent<Text>();
                 num.text = att._numerator.ToString();
