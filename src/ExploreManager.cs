@@ -456,9 +456,9 @@ public class ExploreManager : MonoBehaviour
                     {
                         if (null == GearHelpManager.Instance.GearDataBase.GetGearAxisDataByIndex(data._relaAxis))
                         {
-                            // A missing axis ends the whole pass, so the buildings after it are
-                            // not updated and CalculateScore is skipped.
-                            return;
+                            // A missing axis skips only this building; the rest are still
+                            // updated and CalculateScore still runs.
+                            break;
                         }
                         GameObject axis = GearHelpManager.Instance.GearDataBase.GetGearAxisDataByIndex(data._relaAxis)._relaAxisGo;
 
