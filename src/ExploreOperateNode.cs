@@ -1894,13 +1894,13 @@ public class ExploreOperateNode : Node, IGearOperateBase
             float realMid = (cfg._bestSpeedLow + cfg._bestSpeedUpp) * 0.5f;
             float mo = (realMid - mid) / (cfg._maxSpeed - mid) * (sw * 0.5f);
             mo = Mathf.Clamp(mo, -sw * 0.5f, sw * 0.5f);
-            sm.localPosition += new Vector3(mo, 0, 0);
+            sm.localPosition = new Vector3(mo, sm.localPosition.y, sm.localPosition.z);
             // Band width is the best range over the full range; with the numbers above, 20/100 ×
             // 200 = 40.
             float bestWidth = (float)(cfg._bestSpeedUpp - cfg._bestSpeedLow) / (float)(cfg._maxSpeed - cfg._minSpeed) * sw;
             sm.sizeDelta = new Vector2(bestWidth, sm.sizeDelta.y);
             sl.sizeDelta = new Vector2(sw * 0.5f + sm.localPosition.x - bestWidth * 0.5f + Mathf.Abs(sl.anchoredPosition.x), sl.sizeDelta.y);
-            sr.sizeDelta = new Vector2(sw * 0.5f + sm.localPosition.x - bestWidth * 0.5f + Mathf.Abs(sl.anchoredPosition.x), sr.sizeDelta.y);
+            sr.sizeDelta = new Vector2(sw * 0.5f - sm.localPosition.x - bestWidth * 0.5f + Mathf.Abs(sr.anchoredPosition.x), sr.sizeDelta.y);
             if (bd == null)
             {
                 sle.gameObject.SetActive(false);
