@@ -144,6 +144,16 @@ public class ExploreUtils : MonoBehaviour
                     default:
                         break;
                 }
+                if (matSet._state == ExploreMatSet.State.Select)
+                {
+                    foreach (Material oldMat in mesh.sharedMaterials)
+                    {
+                        if (null != oldMat)
+                        {
+                            Object.Destroy(oldMat);
+                        }
+                    }
+                }
                 mesh.sharedMaterials = matList;
                 matSet._state = type;
             }
