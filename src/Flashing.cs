@@ -38,7 +38,11 @@ public class Flashing : MonoBehaviour
     /// <param name="end"> 渐变的终止颜色</param>
     public void StartFlashing(Color start, Color end, float duration)
     {
-        // Clearing first keeps a second start from recording the flashing colour as the original.
+        // Restoring and clearing first keeps a second start from recording the flashing colour as the original.
+        foreach (var item in m_OriginColor.Keys)
+        {
+            item.color = m_OriginColor[item];
+        }
         m_OriginColor.Clear();
         var main = transform.GetComponentsInChildren<MeshRenderer>();
         foreach (var item in main)
