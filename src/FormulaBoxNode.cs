@@ -66,6 +66,7 @@ public class FormulaBoxNode : Node
     private void CalcStartWidth()
     {
         m_StartWithMotor = false;
+        m_StartIsInt = false;
         // The start of the chain is the last used entry in the list, and the result in the end
         // step is taken from entry 0. The list therefore runs from the final axis back to the
         // driving one, and the formula is built from the far end toward index 0.
