@@ -438,8 +438,8 @@ public class GearAutoMatchManager : MonoBehaviour
     /// </summary>
     private float GetTouchDis()
     {
-        Vector2 touchPos = GearHelpManager.Instance.CameraOperateBase.GetWorldPosByTouch(InputUtils.GetTouchPosition(0), -1);
-        Vector2 wheelPos = _clickGameObject.transform.position;
+        Vector3 touchPos = GearHelpManager.Instance.CameraOperateBase.GetWorldPosByTouch(InputUtils.GetTouchPosition(0), -1);
+        Vector3 wheelPos = _clickGameObject.transform.position;
         // Distance projected perpendicular to the camera's view direction, ignoring depth.
         float curWheelDis = Vector3.Cross(touchPos - wheelPos, GearHelpManager.Instance.CameraOperateBase.GetLookAtObj().transform.forward).magnitude;
         return curWheelDis;
