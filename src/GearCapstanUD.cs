@@ -198,9 +198,9 @@ public class GearCapstanUD : GearObstacleBase
         targetY = Mathf.Clamp(targetY, PlayConstantData.Instance._CapstanMin * 0.5f, PlayConstantData.Instance._CapstanMax * 0.5f);
         targetY *= -1;
 
-        // Only the change in line y is added, so the baffle's world position moves by the
+        // Only the change in baffle y is added, so the baffle's world position moves by twice the
         // predicted line offset.
-        wdPos.y += targetY - line.y;
+        wdPos.y += (targetY - line.y) * 2f;
 
         _predictInfo.wdPos = wdPos;
         _predictInfo.angle = 0f;
