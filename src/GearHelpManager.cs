@@ -126,8 +126,8 @@ public class GearHelpManager : MonoBehaviour
 
     public void FrontToNext()
     {
-        // Redo applies the record as it was recorded and moves the cursor onto it. Unlike undo, it
-        // does not refresh the operate buttons or reset the rotation dictionary.
+        // Redo applies the record as it was recorded and moves the cursor onto it. Like undo, it
+        // refreshes the operate buttons and resets the rotation dictionary.
         if (_recordCursor < _recordList.Count - 1)
         {
             int index = _recordCursor + 1;
@@ -141,6 +141,10 @@ public class GearHelpManager : MonoBehaviour
                 DeleteAddOperate(curOr);
             }
             _recordCursor++;
+
+            GearOperateBase.RefreshGearPropOperateBtn();
+
+            GearModuleManager.ResetAutoRotDic();
         }
     }
 
