@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza;
 using Miroza.Config;
 using LitJson;
@@ -301,10 +302,10 @@ public class GearLevelConfig : IConfig {
             item._levelData = iitem.TryGetString("levelData", string.Empty);
 
             item._receiveBuildId = int.Parse(iitem.TryGetString("buildId", string.Empty));//接受接受装配的小游戏齿轮ID
-            // float.Parse uses the current culture, so a decimal point may be misread on locales
-            // that use a comma separator.
-            item._receiveBuildBeginSize = float.Parse(iitem.TryGetString("buildInitScale", string.Empty));//接受装配的小游戏齿轮的初始大小
-            item._receiveBuildEndSize = float.Parse(iitem.TryGetString("buildFinalScale", string.Empty));//接受装配的小游戏齿轮的最终大小
+            // float.Parse uses the invariant culture, so a decimal point is read the same on every
+            // locale.
+            item._receiveBuildBeginSize = float.Parse(iitem.TryGetString("buildInitScale", string.Empty), CultureInfo.InvariantCulture);//接受装配的小游戏齿轮的初始大小
+            item._receiveBuildEndSize = float.Parse(iitem.TryGetString("buildFinalScale", string.Empty), CultureInfo.InvariantCulture);//接受装配的小游戏齿轮的最终大小
             // Only 1 hides the machine.
             item._isHideMachine = int.Parse(iitem.TryGetString("hideMachine", string.Empty)) == 1 ? true : false;//是否接受装配小游戏齿轮隐藏装配机
 
