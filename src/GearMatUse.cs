@@ -56,7 +56,8 @@ public class GearMatUse : MonoBehaviour
         {
             for (int i = 0; i < (int)current.childCount; i++)
             {
-                // Children that have no mesh renderer are skipped. SetMatByObj has no such check.
+                // Children that have no mesh renderer are skipped. The Material overload of
+                // SetMatByObj has no such check.
                 if (current.GetChild(i).GetComponentInChildren<MeshRenderer>() == null)
                 {
                     continue;
@@ -95,6 +96,10 @@ public class GearMatUse : MonoBehaviour
         {
             for (int i = 0; i < (int)current.childCount; i++)
             {
+                if (current.GetChild(i).GetComponentInChildren<MeshRenderer>() == null)
+                {
+                    continue;
+                }
                 current.GetChild(i).GetComponentInChildren<MeshRenderer>().sharedMaterial = 
                     current.GetComponent<GearMatUse>()._specialMatAry[specialIndex];
                 if (current.GetChild(i).name == "Texture")
