@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class GearMiscUtils
 {
@@ -20,28 +21,28 @@ public class GearMiscUtils
         // comma-separated values.
         str = str.Replace("(", string.Empty).Replace(")", string.Empty);
         string[] valueAry = str.Split(new char[] { ',' });
-        return new Vector2(float.Parse(valueAry[0]), float.Parse(valueAry[1]));
+        return new Vector2(float.Parse(valueAry[0], CultureInfo.InvariantCulture), float.Parse(valueAry[1], CultureInfo.InvariantCulture));
     }
 
 	public static Vector3 StringToVector3(string str)
 	{
 		str = str.Replace("(", string.Empty).Replace(")", string.Empty);
 		string[] valueAry = str.Split(new char[]{','});
-		float x = float.Parse(valueAry[0]);
-		float y = float.Parse(valueAry[1]);
+		float x = float.Parse(valueAry[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(valueAry[1], CultureInfo.InvariantCulture);
 		// The z value is optional, so a Vector2 string parses with z = 0.
-		float z = (valueAry.Length > 2)? float.Parse(valueAry[2]):0.0f;
+		float z = (valueAry.Length > 2)? float.Parse(valueAry[2], CultureInfo.InvariantCulture):0.0f;
 		return new Vector3(x, y, z);
 	}
 
 	public static string FloatToStringFLimit(float f,int limit = 3)
 	{
-		string str = f.ToString();
+		string str = f.ToString(CultureInfo.InvariantCulture);
 		// The length check counts the dot plus the decimals and is fixed at 3, whatever limit is.
 		// With limit 3, 1.25 stays "1.25" and 1.23456 becomes "1.235".
 		if (str.IndexOf(".") != -1 && str.Substring(str.IndexOf(".")).Length > 3)
         {
-			str = f.ToString("f" + limit);
+			str = f.ToString("f" + limit, CultureInfo.InvariantCulture);
 		}
 		return str;
 	}
@@ -57,10 +58,10 @@ public class GearMiscUtils
         string[] valueAry = str.Split(new char[] { ',' });
         // All four components are overwritten, so the string must hold exactly four values.
         Quaternion q = Quaternion.identity;
-		q.x = float.Parse(valueAry[0]);
-		q.y = float.Parse(valueAry[1]);
-		q.z = float.Parse(valueAry[2]);
-		q.w = float.Parse(valueAry[3]);
+		q.x = float.Parse(valueAry[0], CultureInfo.InvariantCulture);
+		q.y = float.Parse(valueAry[1], CultureInfo.InvariantCulture);
+		q.z = float.Parse(valueAry[2], CultureInfo.InvariantCulture);
+		q.w = float.Parse(valueAry[3], CultureInfo.InvariantCulture);
         return q;
     }
 
