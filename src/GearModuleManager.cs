@@ -613,9 +613,9 @@ public class GearModuleManager
                         // ↓最基本的链条判断法则
                         // (基本模型必须只有两种转向属性，即要么全正要么全负)
                         List<GearData.ChainData> cList = GearHelpManager.Instance.GearDataBase.GetGearChainDataByIndex(relaChain[i]);
-                        // cList[i] uses the chain loop index i to pick the reference wheel, and
-                        // rotDic must already hold that wheel, or the lookup throws.
-                        List<int> chainWheelDir = GetChainSpeedDirList(cList, cList[i]._gear, rotDic[cList[i]._gear]);
+                        // The current wheel go, already held in rotDic, is the reference wheel for
+                        // the chain's direction pattern.
+                        List<int> chainWheelDir = GetChainSpeedDirList(cList, go, rotDic[go]);
 
                         for (int j = 0; j < cList.Count; j++)
                         {
@@ -1324,17 +1324,15 @@ public class GearModuleManager
                 if (isMade && relaDic.ContainsKey(obj))
                 {
                     ClockwiseAngleToCoincideStruct structData1 = ClockwiseAngleToCoincide(shadow.gameObject, obj);
-                    // This rotation is built from structData, the result for obj computed in the
-                    // previous branch or loop step, while only the pitch comes from structData1; a
-                    // change to one must keep the other in step.
-                    Quaternion addAdjustRot = Quaternion.AngleAxis(-structData._adjustClockwiseAngle, fromToDir) * shadow.transform.rotation;
+                    // Both the rotation and the pitch come from structData1, the result for obj.
+                    Quaternion addAdjustRot = Quaternion.AngleAxis(-structData1._adjustClockwiseAngle, fromToDir) * shadow.transform.rotation;
                     Vector3 addOffsetEular = addAdjustRot.eulerAngles - obj.transform.rotation.eulerAngles;
                     float addDeltaOffset = Vector3.Dot(addOffsetEular, fromToDir);
                     // Meshing passes when the residual angle is within 0.003 degrees of a multiple
-                    // of the tooth pitch; the second test catches a negative remainder near minus
+                    // of the tooth pitch; the second test catches a remainder near plus or minus
                     // one pitch, since C# % keeps the sign of the dividend.
                     if (Mathf.Abs((relaDic[obj]._floatVal - addDeltaOffset) % structData1._adjustEveryAngle) < 3 / 1000.0f ||
-                        Mathf.Abs((relaDic[obj]._floatVal - addDeltaOffset) % structData1._adjustEveryAngle - structData1._adjustEveryAngle) < 3 / 1000.0f)
+                        Mathf.Abs(Mathf.Abs((relaDic[obj]._floatVal - addDeltaOffset) % structData1._adjustEveryAngle) - structData1._adjustEveryAngle) < 3 / 1000.0f)
                     {
                         continue;
                     }
@@ -1397,8 +1395,8 @@ public class GearModuleManager
         structData._isStdConverx = resi % 2 == 0; // 这个角度本身是以凸为依据的
         structData._stdEveryCount = resi;
         structData._stdMinusAngle = resultR2R1 - structData._stdEveryCount * structData._stdEveryAngle;
-        // Integer division: 360 / (2*teeth) drops the fraction, e.g. 360/14 gives 25 not 25.7.
-        structData._adjustEveryAngle = 360 / ((int)adjustGo.GetComponent<CylinderMeshGenerator>()._type * 2);
+        // One pitch of the adjusted gear, 360/(2*teeth), e.g. 7.5 degrees for 24 teeth.
+        structData._adjustEveryAngle = 360f / ((int)adjustGo.GetComponent<CylinderMeshGenerator>()._type * 2);
         // The leftover angle is scaled by the pitch-radius ratio so both gears advance the same
         // arc length.
         float modifyAngle = structData._stdMinusAngle * ((stdRadius + _radiusMinus) / (adjustRadius + _radiusMinus));
@@ -1459,10 +1457,10 @@ public class GearModuleManager
     public static float GetRotRadiusByType(GearData.GearType type)
     {
         int typeN = (int)type;
-        // Integer division happens before the 0.5 factor, and Mathf.Sin gets degrees as radians
-        // here.
+        // Integer division happens before the 0.5 factor; the angle is converted to radians for
+        // Mathf.Sin.
         float angle = 360 / (typeN * 2) * 0.5f;
-        float rotR = _halfGearWidth * 0.5f / Mathf.Sin(angle);
+        float rotR = _halfGearWidth * 0.5f / Mathf.Sin(angle * Mathf.Deg2Rad);
         return rotR;
     }
 
