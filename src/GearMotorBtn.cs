@@ -115,6 +115,9 @@ public class GearMotorBtn : PropBtnBase, IDragHandler, IBeginDragHandler, IEndDr
         //得到每层对象列表
         GearHelpManager.Instance.GearOperateBase.TransAllLayer();
 
+        _localization = false;
+        _relaColumn = null;
+
         //正在拖拽
         _draging = true;
     }
