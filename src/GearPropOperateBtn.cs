@@ -53,11 +53,13 @@ public class GearPropOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
     int _currentLayer;
 
     /// <summary>
-    /// Runs the layer-focus state machine every frame, even when no drag is active. Outside a drag
-    /// the state stays put unless it is CheckHoldAxis, Check or CheckSucceed.
+    /// Runs the layer-focus state machine every frame while automatic layer shift is on, even when
+    /// no drag is active. Outside a drag the state stays put unless it is CheckHoldAxis, Check or
+    /// CheckSucceed.
     /// </summary>
     private void Update() {
-        CheckFocus();
+        if (_isLayerShift)
+            CheckFocus();
     }
 
     public void OnBeginDrag(PointerEventData eventData) {
