@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza;
 using Miroza.Config;
 using LitJson;
@@ -195,11 +196,11 @@ public class GearTaskConfig : IConfig
                 // speedParam2 is optional and stays 0 when missing.
                 item._axisSpeedDirection = (GearTaskConfigSpeedDirect)int.Parse(iitem.TryGetString("axlDirection", string.Empty));//读取速度方向
                 item._axisSpeedType = (GearTaskConfigValueCompare)int.Parse(iitem.TryGetString("axlSpeedType", string.Empty));//速度比较方式
-                item._axisSpeedParam1 = float.Parse(iitem.TryGetString("axlSpeedParam1", string.Empty));//速度参数1          
+                item._axisSpeedParam1 = float.Parse(iitem.TryGetString("axlSpeedParam1", string.Empty), CultureInfo.InvariantCulture);//速度参数1          
                 string s = iitem.TryGetString("axlSpeedParam2", string.Empty);
                 if (!string.IsNullOrEmpty(s))
                 {
-                    item._axisSpeedParam2 = float.Parse(s);//速度参数2 
+                    item._axisSpeedParam2 = float.Parse(s, CultureInfo.InvariantCulture);//速度参数2 
                 }
                 item._axisName = iitem.TryGetString("axlName", string.Empty);//目标轴名称
             }
