@@ -51,11 +51,12 @@ public class InfoPanelNode : Node
     {
         base.Init(args);
 
-        // A duplicate is destroyed, but the rest of Init still runs and subscribes its handlers.
+        // A duplicate is destroyed and the rest of Init is skipped.
         if (Instance != null)
         {
             Debug.LogError("there must be only one InfoPanelNode exist!");
             Destroy(gameObject);
+            return;
         }
         else
         {
@@ -66,8 +67,7 @@ public class InfoPanelNode : Node
         m_CurrentStaticTipPanel = null;
         m_CurrentShowAxis = null;
 
-        // These handlers are added on every Init and never removed here, so another Init adds them
-        // again.
+        // These handlers are added once, by the one live instance, and never removed here.
         GearHelpManager.Instance.GearOperateBase.PauseAutoRotCallback += PauseRot;
         GearHelpManager.Instance.GearOperateBase.PlayAutoRotCallback += StartRot;
         GearHelpManager.Instance.GearOperateBase.SelectGameObjectCallback += SetCurrentShowGameObject;
