@@ -54,6 +54,13 @@ public class LoginPanel : MonoBehaviour {
         _instance = null;
     }
 
+    // Resumes a countdown that was interrupted when the panel was hidden.
+    void OnEnable()
+    {
+        if (_sendTxt != null && _sendTxt.text != btnTxt)
+            StartCoroutine(CountDown());
+    }
+
     // Use this for initialization
     void Start()
     {
