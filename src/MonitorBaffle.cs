@@ -87,7 +87,7 @@ public class MonitorBaffle : MonoBehaviour
                 {
                     _hasDone = true;
                     PlayTutorialManager.Instance.CompleteOneEvent(true);
-                    float baffleChangedDeg = _obj.transform.localEulerAngles.z - _param;
+                    float baffleChangedDeg = Mathf.DeltaAngle(_param, _obj.transform.localEulerAngles.z);
                     GearMiscUtils.Fraction fs = GearModuleManager.AutoRotateDic[_obj];
                     // Turns the baffle's overshoot back into parent wheel degrees using its gear
                     // ratio, e.g. a 1.5 degree overshoot at ratio 1/2 gives 3 degrees, which is
