@@ -226,9 +226,8 @@ public class PendulumOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
                 _data._gearPos = _finalPos;
                 _data._gearRot = _finalRot;
                 _data._objType = GearObjType.EscapePendulum;
-                // The pendulum is stored on layer 0, so UpEscapeColor below receives 0 / 2 - 1 =
-                // -1.
-                _data._layer = 0;
+                // The pendulum is stored on the layer of the release catch it hangs from.
+                _data._layer = GearHelpManager.Instance.GearDataBase.GetGearSpecialDataByGameObject(_releaseCatch)._layer;
 
                 GearHelpManager.Instance.GearDataBase.AddGearSpecialObj(_data, false);
 
