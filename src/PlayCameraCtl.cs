@@ -208,11 +208,11 @@ public class PlayCameraCtl : MonoBehaviour, ICameraOperateBase
     {
         transform.position = Vector3.Lerp(transform.position, targetPos, _moveSpeed * Time.deltaTime);
         transform.rotation = Quaternion.Lerp(transform.rotation, targetRot, _moveSpeed * Time.deltaTime);
-        // Snaps once within 1 unit of position and within a squared euler difference below 1, then
+        // Snaps once within 1 unit of position and within 1 degree of rotation, then
         // fires each stored callback once.
         if ((transform.position - targetPos).sqrMagnitude < 1f)
         {
-            if ((targetRot.eulerAngles - transform.rotation.eulerAngles).sqrMagnitude < 1f)
+            if (Quaternion.Angle(targetRot, transform.rotation) < 1f)
             {
                 transform.position = targetPos;
                 transform.rotation = targetRot;

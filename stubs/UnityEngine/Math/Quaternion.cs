@@ -40,6 +40,13 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
+        // The angle in degrees of the turn that takes a to b.
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
+            return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             if (axis.sqrMagnitude < Mathf.Epsilon)
