@@ -187,14 +187,15 @@ public class PlayGearData : GearData, IGearDataBase {
 				if (gad == null) {
 					if (_playObstacleQueueDic[index]._obType == ObstacleType.GearAxisBaffle)
 						_playObstacleQueueDic [index]._relaAxis = 0;
-					else
+					else {
 						deleteGoList.Add (_playObstacleQueueDic [index]._relaObj);
-					continue;
+						continue;
+					}
+				} else {
+					// Attached obstacles are snapped onto their axis position before they are written
+					// out, so the saved position always matches the axis.
+					_playObstacleQueueDic [index]._relaObj.transform.localPosition = gad._relaAxisGo.transform.localPosition;
 				}
-
-				// Attached obstacles are snapped onto their axis position before they are written
-				// out, so the saved position always matches the axis.
-				_playObstacleQueueDic [index]._relaObj.transform.localPosition = gad._relaAxisGo.transform.localPosition;
 			}
 			// Each entry is "index^fields" and entries are joined by '|', with no trailing
 			// separator. The count check relies on total being taken before the loop; entries
