@@ -116,6 +116,18 @@ public class PlayGetBuildingPartNode : Node
         //拿到当前齿轮control模型Id
         int currentModelId = PlayTaskData.Instance.GetCurrentModelId();
 
+        if (_lookObj != null)
+        {
+            UnityEngine.Object.Destroy(_lookObj);
+            _lookObj = null;
+        }
+
+        if (m_Light != null)
+        {
+            UnityEngine.Object.Destroy(m_Light);
+            m_Light = null;
+        }
+
         // With a model id of 0 no model is made, and DelayCreate then only logs an error and never
         // shows the claim button.
         if (currentModelId != 0)
