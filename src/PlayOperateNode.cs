@@ -255,7 +255,7 @@ public class PlayOperateNode : Node, IGearOperateBase
 					GearLevelConfig.Instance.Get((int)PlaySelectLevelNode.CurrentLevel)._engine != GearLevelConfig.EngineType.Spring))
 				{
 					_isReverse = true;
-					PlayAutoRot();
+					PlayAutoRot(true, true, true);
 				}
 			}, _playReverse.transform.parent);
 		}
