@@ -3,6 +3,7 @@ using Action = System.Action;
 using Math = System.Math;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza.UI;
 using Miroza.Tutorial;
 using UnityEngine.UI;
@@ -101,7 +102,7 @@ public class PlayTaskData
 				// The aim parameter holds x and y separated by '|'; z comes from the tipball
 				// parent, and the box sits 0.6 below the aim point. The last matching tipball
 				// wins.
-				modelPos = new Vector3(float.Parse(tempPosAry[0]),float.Parse(tempPosAry[1]),GameObject.Find("TipballParent").transform.position.z);
+				modelPos = new Vector3(float.Parse(tempPosAry[0], CultureInfo.InvariantCulture),float.Parse(tempPosAry[1], CultureInfo.InvariantCulture),GameObject.Find("TipballParent").transform.position.z);
 				modelPos += Vector3.down *0.6f;
 			}
 		}
