@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
@@ -215,7 +216,7 @@ public class PlayTipBallMove : MonoBehaviour
             {
                 GameObject goal = _opNode._tbParent.transform.FindChild("Tipball_" + p._id + "_goal").gameObject;
                 string[] posStr = p._aimParam.Split('|');
-                goal.transform.localPosition = new Vector3(float.Parse(posStr[0]), float.Parse(posStr[1]), 0);
+                goal.transform.localPosition = new Vector3(float.Parse(posStr[0], CultureInfo.InvariantCulture), float.Parse(posStr[1], CultureInfo.InvariantCulture), 0);
                 PlayTaskData.Instance.AddToGoal(p._aimParam, goal.GetComponent<PlayTipBallGoal>(), p._id);
             }
             p._lastEdge = null;
@@ -613,7 +614,7 @@ public class PlayTipBallMove : MonoBehaviour
             // _aimParam is expected to hold "x|y" local coordinates. A missing part or a
             // non-numeric part throws here.
             string[] posStr = _aimParam.Split('|');
-            goal.transform.localPosition = new Vector3(float.Parse(posStr[0]), float.Parse(posStr[1]), 0);
+            goal.transform.localPosition = new Vector3(float.Parse(posStr[0], CultureInfo.InvariantCulture), float.Parse(posStr[1], CultureInfo.InvariantCulture), 0);
             PlayTaskData.Instance.AddToGoal(_aimParam, goal.GetComponent<PlayTipBallGoal>(), _id);
             if (PlayTaskData.Instance.ShouldGetBuild() && _resultType == TipballConfig.ResultType.Success)
             {
