@@ -123,10 +123,9 @@ public class ReleaseCatch : MonoBehaviour
             {
                 m_Wheel = null;
             }
-            else
+            else if (m_Wheel != null)
             {
-                // Assumes a wheel was found whenever a catch record exists; if not, m_Wheel is
-                // null and this throws.
+                // Links only when a wheel was found alongside the catch record.
                 m_Wheel.SetReleaseCatch(this);
             }
         }
@@ -338,7 +337,10 @@ public class ReleaseCatch : MonoBehaviour
     {
         m_Status = Status.Idle;
         m_Obj.localEulerAngles = Vector3.zero;
-        // Throws if no wheel was ever linked.
-        m_Wheel.Stop();
+        // Skipped if no wheel was ever linked.
+        if (m_Wheel != null)
+        {
+            m_Wheel.Stop();
+        }
     }
 }
