@@ -241,12 +241,12 @@ public class ReleaseCatchOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandl
             _angle = 180 + Vector2.Angle(new Vector2(dir.x, dir.y), Vector2.down);
         }
 
-        // Shifts by half a step so values round to the nearest 18° slot. Example: 100° → 91 → slot
-        // 5 → -90°.
-        _angle -= 9;
+        // Shifts by half a step so values round to the nearest 18° slot. Example: 100° → 109 → slot
+        // 6 → -108°.
+        _angle += 9;
 
-        // Converts the angle to an int before dividing, so negatives truncate toward zero; -5
-        // gives slot 0.
+        // Converts the angle to an int before dividing, so the slot is the whole number of 18°
+        // steps.
         int _div = (int)_angle / 18;
         _shadowObj.transform.eulerAngles = new Vector3(0, 0, -18 * _div);
     }
@@ -258,9 +258,9 @@ public class ReleaseCatchOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandl
         if (_draging)
         {
             Vector3 _finalPos = _shadowObj.transform.localPosition;
-            // TransformPoint is given a world position, so the result is offset by the layer
-            // parent's transform unless that parent is identity.
-            Vector3 _finalPos_World = GearHelpManager.Instance.CameraOperateBase.GetCurrentLayerParent().transform.TransformPoint(_shadowObj.transform.GetChild(0).transform.position);
+            // The child's world position is brought into the column parent's space, where the new
+            // axis is placed.
+            Vector3 _finalPos_World = GearHelpManager.Instance.CameraOperateBase.GetColumnParent().transform.InverseTransformPoint(_shadowObj.transform.GetChild(0).transform.position);
             Quaternion _finalRot = _shadowObj.transform.localRotation;
 
             Destroy(_mineObj);
