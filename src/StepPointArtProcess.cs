@@ -32,6 +32,7 @@ public class StepPointArtProcess : MonoBehaviour
     public List<int> m_StartRotateArray = new List<int>();
     List<int> m_PlayStepItemList = new List<int>();
     List<int> m_ShouldRotateArray = new List<int>();
+    int m_AnimatingLevelCount = 0;
 
     void Awake()
     {
@@ -85,10 +86,16 @@ public class StepPointArtProcess : MonoBehaviour
     {
         if (ModuleInfo.isOpenedApplication)
         {
+            if (m_AnimatingLevelCount > 0)
+            {
+                return;
+            }
             if (ModuleCenterBuildingSaveData.Instance.m_WaitingForAnimateLevelList.Count > 0)
             {
+                m_AnimatingLevelCount = ModuleCenterBuildingSaveData.Instance.m_WaitingForAnimateLevelList.Count;
                 StartCoroutine(AnimationStream((int levelID) =>
                 {
+                    m_AnimatingLevelCount--;
                     ModuleCameraAnimation.Instance.EndExtraAnimation();
                     ModuleCameraAnimation.Instance.LoadUI();
                     ModuleCameraShake.Instance.Shake();
