@@ -483,9 +483,10 @@ public class TDRAxisRotateSpeedBoxNode : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public static void ClearMaps()
     {
-        // m_NodeMap is not cleared here, so a later Init for the same axle throws on its Add.
+        // All three maps are cleared, so a later Init for the same axle can add it again.
         m_AnchorMap.Clear();
         m_RectMap.Clear();
+        m_NodeMap.Clear();
         return;
     }
 
