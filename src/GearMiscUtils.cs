@@ -161,7 +161,7 @@ public class GearMiscUtils
 		
 		// The decimal places are counted from the double's text and capped at 5. 0.1f prints as
 		// 0.100000001490116, so it is taken as 10000/100000 and reduced to 1/10.
-		string[] ary = d.ToString().Split (new char [] {'.'});
+		string[] ary = d.ToString(CultureInfo.InvariantCulture).Split (new char [] {'.'});
 		int digit = 0;
 		if (ary.Length>1)
 		{

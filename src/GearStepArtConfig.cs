@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza.Config;
 using LitJson;
 
@@ -25,11 +26,11 @@ public class GearStepArtConfig : IConfig
             JsonData iitem = jsondata[key];
             StepArtConfigItem item = new StepArtConfigItem();
             item.id = int.Parse(iitem.TryGetString("id", string.Empty));
-            item.rotateSpeed = float.Parse(iitem.TryGetString("rotateSpeed", "0"));
+            item.rotateSpeed = float.Parse(iitem.TryGetString("rotateSpeed", "0"), CultureInfo.InvariantCulture);
             item.relatedPoint = int.Parse(iitem.TryGetString("relatedPoint", "0"));
             // 0 means the point gives no part of the centre building.
             item.modelId = int.Parse(iitem.TryGetString("modelId", "0"));
-            item.modelScale = float.Parse(iitem.TryGetString("modelScale", "1"));
+            item.modelScale = float.Parse(iitem.TryGetString("modelScale", "1"), CultureInfo.InvariantCulture);
             _items.Add(item.id, item);
         }
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using Miroza.UI;
 
 public class MonitorBaffle : MonoBehaviour
@@ -48,7 +49,7 @@ public class MonitorBaffle : MonoBehaviour
         {
             string[] pts = str.Split('|');
             int index = int.Parse(pts[0]);
-            float angle = float.Parse(pts[1]);
+            float angle = float.Parse(pts[1], CultureInfo.InvariantCulture);
             PlayGearData.PlayObstacleData pog = PlayGearData.Instance.GetPlayObstacleDataByIndex(index);
             if (pog != null)
             {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using Miroza.Config;
 
@@ -36,11 +37,11 @@ public class ParkConfig : IConfig
 			item._motorUpperLimit = int.Parse(itemjd.TryGetString("motorNumber"));
 			item._levelUpDemandScore = int.Parse(itemjd.TryGetString("score"));
 			// "odAndId" holds "outer;inner"; "10;4" gives outer radius 10 and inner radius 4.
-			item._externalRadius = float.Parse(itemjd.TryGetString("odAndId").Split(';')[0]);
-			item._internalRadius = float.Parse(itemjd.TryGetString("odAndId").Split(';')[1]);
+			item._externalRadius = float.Parse(itemjd.TryGetString("odAndId").Split(';')[0], CultureInfo.InvariantCulture);
+			item._internalRadius = float.Parse(itemjd.TryGetString("odAndId").Split(';')[1], CultureInfo.InvariantCulture);
 			// "angle" holds "start;end", and a value without ';' throws on index 1.
-			item._startAngle = float.Parse(itemjd.TryGetString("angle").Split(';')[0]);
-			item._endAngle = float.Parse(itemjd.TryGetString("angle").Split(';')[1]);
+			item._startAngle = float.Parse(itemjd.TryGetString("angle").Split(';')[0], CultureInfo.InvariantCulture);
+			item._endAngle = float.Parse(itemjd.TryGetString("angle").Split(';')[1], CultureInfo.InvariantCulture);
 
 			// Levels become keys here, which GetAreaList expects to run 1 through 13 with no gaps.
 			_items.Add(item._level, item);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 using System;
+using System.Globalization;
 using UnityEngine;
 using Miroza.SaveData;
 using Miroza.UI;
@@ -53,7 +54,7 @@ public class PlayGearData : GearData, IGearDataBase {
 			// Only x and y of the position are saved. When the string is read back, z comes from
 			// the layer parent, because the object is re-parented by layer.
 			str += GearMiscUtils.Vector2ToString((Vector2)_obPos) + "_" + GearMiscUtils.QuaternionToString(_obRot) + "_" + (int)_obType + "_" + _layer
-                + "_" + _relaAxis + "_" + _extra + "_" + _extra1 + "_" + _extra2 + "_" + _extra3 + "_" + GearMiscUtils.Vector3ToString(_scale);
+                + "_" + _relaAxis + "_" + _extra.ToString(CultureInfo.InvariantCulture) + "_" + _extra1.ToString(CultureInfo.InvariantCulture) + "_" + _extra2.ToString(CultureInfo.InvariantCulture) + "_" + _extra3.ToString(CultureInfo.InvariantCulture) + "_" + GearMiscUtils.Vector3ToString(_scale);
 			return str;
 		}
 
@@ -73,13 +74,13 @@ public class PlayGearData : GearData, IGearDataBase {
 			obData._layer = int.Parse(strAry[3]);
 			obData._relaAxis = int.Parse(strAry[4]);
             if (strAry.Length > 5)
-                obData._extra = float.Parse(strAry[5]);
+                obData._extra = float.Parse(strAry[5], CultureInfo.InvariantCulture);
             if (strAry.Length > 6)
-                obData._extra1 = float.Parse(strAry[6]);
+                obData._extra1 = float.Parse(strAry[6], CultureInfo.InvariantCulture);
             if (strAry.Length > 7)
-                obData._extra2 = float.Parse(strAry[7]);
+                obData._extra2 = float.Parse(strAry[7], CultureInfo.InvariantCulture);
             if (strAry.Length > 8)
-                obData._extra3 = float.Parse(strAry[8]);
+                obData._extra3 = float.Parse(strAry[8], CultureInfo.InvariantCulture);
             if (strAry.Length > 9)
                 obData._scale = GearMiscUtils.StringToVector3(strAry[9]);
 			return obData;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Miroza;
 using Miroza.Config;
 using LitJson;
@@ -138,10 +139,10 @@ public class TipballConfig : IConfig
             string posString = iitem.TryGetString("pos", string.Empty);
             // "x|y" sets position, z is always 0; a field with fewer than two parts throws.
             var pos = posString.Split('|');
-            item._pos = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), 0);//小球位置
+            item._pos = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), 0);//小球位置
             // Maps the table code to a sign: 0 gives 0, 1 gives -1, any other value gives 1.
             item._orginDirection = int.Parse(iitem.TryGetString("direction", string.Empty)) == 0 ? 0 : (int.Parse(iitem.TryGetString("direction", string.Empty)) == 1 ? -1 : 1);//初始朝向
-            item._speed = float.Parse(iitem.TryGetString("speed", string.Empty));//速度
+            item._speed = float.Parse(iitem.TryGetString("speed", string.Empty), CultureInfo.InvariantCulture);//速度
             // Any nonzero value enables the flag, here and for autoJump.
             item._autoTurn = int.Parse(iitem.TryGetString("autoTurn", string.Empty)) == 0 ? false : true;//是否会随着碰撞墙壁自动反向
             // The move type is read from the "autoMove" column.
