@@ -207,6 +207,7 @@ public class ExploreDragGearBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
         GameObject.DestroyImmediate(_mineObj.transform.FindChild("Radius").gameObject);
 
         _relaColumn = null;
+        _localization = false;
 
         // Drag timing factor from camera tilt. The dot product is 1 when the look-at object is
         // upright, giving (0 + 1) * 0.2 = 0.2. It is -1 when upside down, giving (1 + 1) * 0.2 =

@@ -142,6 +142,8 @@ public class ExploreDragMotorBtn : PropBtnBase,
         }
 
         _draging = true;
+        _localization = false;
+        _relaColumn = null;
 
         _mineObj = Instantiate(ResourceLoadUtils.Load<GameObject>("Play/" + _gearObjType.ToString()));
         _mineObj.transform.localScale = Vector3.one;

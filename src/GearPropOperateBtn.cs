@@ -128,6 +128,7 @@ public class GearPropOperateBtn : PropBtnBase, IDragHandler, IBeginDragHandler, 
         UnityEngine.Object.DestroyImmediate(_mineShadow.transform.FindChild("Radius").gameObject);
         UnityEngine.Object.DestroyImmediate(_mineObj.transform.FindChild("Radius").gameObject);
         _relaColumn = null;
+        _localization = false;
 
         // Maps the camera's tilt to a value between 0.2 and 0.4. A dot of 1 (upright) gives 1 - 1
         // = 0, then 0.2. A dot of 0 gives 0.5, then 0.3. A dot of -1 gives 1, then 0.4.
