@@ -251,7 +251,10 @@ public class ExploreTests : IDisposable
         Program.FindButton("SwitchBuild").onClick.Invoke();
         Assert.True(Operate._levelUp.activeSelf);
         Program.FindButton("TopPanel/LevelUp").onClick.Invoke();
+        // A swipe during the level-up sweep leaves the camera where the sweep ends.
+        Program.Drag(null, 0, new Vector2(900, 500), new Vector2(1100, 500), 0, 10);
         Program.Frames(90);
+        Assert.True(CameraParent.eulerAngles.y < 1f || CameraParent.eulerAngles.y > 359f);
         Assert.Equal(2, Data.Level);
         Assert.Equal(1, Data.GetBuildCount(1));
         Assert.Equal(1f, GameObject.Find("CL_EXP_LeveUp").transform.Find("2").localPosition.y);
@@ -412,6 +415,11 @@ public class ExploreTests : IDisposable
         // Let go before it comes back round: no chain, and the mode stays for another go.
         DrawChain(centre, driven, false);
         Assert.Equal(0, Data.GetGearChainCount());
+        Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
+        // Nor does a tap on the gear that the let-go chain reached end the mode.
+        Vector2 at = Camera.main.WorldToScreenPoint(driven.transform.position);
+        Program.Drag(null, 0, at, at, 0, 0);
+        Program.Frames(30);
         Assert.True(GearOperateStateController.IsCurrentState(GearOperateStateController.GearOperateState.DrawChain));
 
         DrawChain(centre, driven);

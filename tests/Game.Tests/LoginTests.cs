@@ -102,6 +102,10 @@ public class LoginTests : IDisposable
         Engine.Until(() => label.text == "60");
         Assert.NotNull(Code("13812345678"));
         Assert.False(send.interactable);
+        // Closed and opened again during the countdown, the panel counts on.
+        Click("LoginPanel/Cancel", 100);
+        Click("Login", 1);
+        Assert.False(send.interactable);
         Program.Frames(2000);
         Assert.True(send.interactable);
         Assert.Equal("发送验证码", label.text);

@@ -394,6 +394,16 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheCatchDroppedBesideTheWheelTurnsToItsNearestEighteenDegreeSlot()
+    {
+        PlayOperateNode op = Pick("level_4");
+        DragGear(op._propBtnScroll.content.Find("EscapeWheel"), Vector3.zero);
+        // Its pivot about 14 degrees clockwise from up: one slot on, not none.
+        DragGear(op._propBtnScroll.content.Find("EscapeReleaseCatch"), new Vector3(1f, 0, 0));
+        Assert.Equal(-18f, Mathf.DeltaAngle(0, PlayGearData.Instance.GetEscapeReleaseCatch().transform.localEulerAngles.z), 2);
+    }
+
+    [Fact]
     public void EachImpactTicksTheWheelOnATwentiethOfATurnAndTheTrainFollowsByItsRatio()
     {
         PlayOperateNode op = Pick("level_4");
