@@ -151,8 +151,9 @@ public class GearMatUse : MonoBehaviour
         {
             for (int i = 0; i < (int)current.childCount; i++)
             {
-                // The check uses the part's parent name, not the name of the Obj child.
-                if (!ts.parent.name.Equals("ChainArcLink(Clone)"))
+                // The check uses the part's parent name, not the name of the Obj child. Children
+                // that have no mesh renderer are skipped.
+                if (!ts.parent.name.Equals("ChainArcLink(Clone)") && current.GetChild(i).GetComponentInChildren<MeshRenderer>() != null)
                 {
                     current.GetChild(i).GetComponentInChildren<MeshRenderer>().material.SetFloat("_DefaultPower", power);
                 }
