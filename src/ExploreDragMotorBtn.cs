@@ -186,7 +186,7 @@ public class ExploreDragMotorBtn : PropBtnBase,
         {
             Vector2 mp = InputUtils.GetTouchPosition(0);
             // 使齿轮处于手指拖动位置偏上位置
-            mp += new Vector2(0, Screen.height * (float)ExploreConstantData.Instance.DragOffsetUp);
+            mp += new Vector2(0, Screen.height * ExploreConstantData.Instance.DragOffsetUp);
             Vector3 pos = GearHelpManager.Instance.CameraOperateBase.GetWorldPosByTouch(mp, (int)_motorType);
 
             // 射线没有点击到目标物体时返回

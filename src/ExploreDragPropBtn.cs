@@ -345,7 +345,7 @@ public class ExploreDragPropBtn : PropBtnBase,
         {
             Vector2 mp = InputUtils.GetTouchPosition(0);
             // 使齿轮处于手指拖动位置偏上位置
-            mp += new Vector2(0, Screen.height * (float)ExploreConstantData.Instance.DragOffsetUp);
+            mp += new Vector2(0, Screen.height * ExploreConstantData.Instance.DragOffsetUp);
             // Same upward finger offset as the gear button; NaN below means the ray missed and the
             // last state is kept.
             Vector3 pos = ExploreCameraControl.Instance.GetWorldPosByTouch(mp, ExploreManager.Instance._buildLayer.transform);

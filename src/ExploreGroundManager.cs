@@ -136,23 +136,23 @@ public class ExploreGroundManager : MonoBehaviour
         {
             case 3:
             case 5:
-                gearArea = GameObject.Instantiate(_areaPrefab_90_Depth) as GameObject;
+                gearArea = GameObject.Instantiate(_areaPrefab_90_Depth);
                 break;
             case 2:
             case 4:
-                gearArea = GameObject.Instantiate(_areaPrefab_90) as GameObject;
+                gearArea = GameObject.Instantiate(_areaPrefab_90);
                 break;
             case 6:
             case 8:
             case 10:
             case 12:
-                gearArea = GameObject.Instantiate(_areaPrefab_45_Depth) as GameObject;
+                gearArea = GameObject.Instantiate(_areaPrefab_45_Depth);
                 break;
             case 7:
             case 9:
             case 11:
             case 13:
-                gearArea = GameObject.Instantiate(_areaPrefab_45) as GameObject;
+                gearArea = GameObject.Instantiate(_areaPrefab_45);
                 break;
             default:
                 gearArea = null;
@@ -480,7 +480,7 @@ public class ExploreGroundManager : MonoBehaviour
     // 光源
     private void InstantiateLevelUpEffect(Vector3 pos,Vector3 parent)
     {
-        GameObject levelEffectObj = GameObject.Instantiate(_levelUpEffect) as GameObject;
+        GameObject levelEffectObj = GameObject.Instantiate(_levelUpEffect);
         levelEffectObj.name = "LevelUpEffect";
         levelEffectObj.transform.SetParent(_buildingAreaParent);
         levelEffectObj.transform.position = pos;

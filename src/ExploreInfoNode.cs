@@ -146,7 +146,7 @@ public class ExploreInfoNode : Node
         }
         // Offset is shared by every gear label and is recomputed on each call.
         _gearInfoOffset = new Vector3(0f, ExploreConstantData.Instance.GearInfoOffset * GearModuleManager._RadiusScale, 0f);
-        var go = GameObject.Instantiate(_gearInfoPrefab) as GameObject;
+        var go = GameObject.Instantiate(_gearInfoPrefab);
         go.name = "GearInfo";
         go.transform.SetParent(_infoParent);
         go.transform.localPosition = Vector3.zero;
@@ -261,7 +261,7 @@ public class ExploreInfoNode : Node
 
     public void ShowBuildingInfo(GameObject go)
     {
-        var obj = GameObject.Instantiate(_rotateInfoPrefab) as GameObject;
+        var obj = GameObject.Instantiate(_rotateInfoPrefab);
         obj.transform.SetParent(_infoParent);
         obj.transform.localRotation = Quaternion.identity;
         obj.transform.localScale = Vector3.one;

@@ -302,7 +302,7 @@ public class ExploreStartNode : Node
         foreach (int key in battleDic.Keys)
         {
             // Weights are truncated to int before summing.
-            totalWeight += (int)battleDic[key]._giftWeight;
+            totalWeight += battleDic[key]._giftWeight;
             weightDic[key] = totalWeight;
         }
         while (ids.Count < _giftItemCount)

@@ -209,7 +209,7 @@ public class GearAxisBaffleProp : GearObstacleBase
     //生成单边
     private void GenerateOneSide(GameObject prefab, Transform parent, float zPos)
     {
-        var go = Object.Instantiate(prefab) as GameObject;
+        var go = Object.Instantiate(prefab);
         go.transform.SetParent(parent);
 
         // The strip length follows the board length through GetExtra1, so SetExtraParam has to set

@@ -152,7 +152,7 @@ public class GearLevelConfig : IConfig {
     {
         get
         {
-            return ConfigUtils.GetConfig<GearLevelConfig>() as GearLevelConfig;
+            return ConfigUtils.GetConfig<GearLevelConfig>();
         }
     }
 

@@ -54,7 +54,7 @@ public class GearMatUse : MonoBehaviour
         current = current.FindChild("Obj");
         if (current != null)
         {
-            for (int i = 0; i < (int)current.childCount; i++)
+            for (int i = 0; i < current.childCount; i++)
             {
                 // Children that have no mesh renderer are skipped. The Material overload of
                 // SetMatByObj has no such check.
@@ -94,7 +94,7 @@ public class GearMatUse : MonoBehaviour
         current = current.FindChild("Obj");
         if (current != null)
         {
-            for (int i = 0; i < (int)current.childCount; i++)
+            for (int i = 0; i < current.childCount; i++)
             {
                 if (current.GetChild(i).GetComponentInChildren<MeshRenderer>() == null)
                 {
@@ -125,7 +125,7 @@ public class GearMatUse : MonoBehaviour
         current = current.FindChild("Obj");
         if (current != null)
         {
-            for (int i = 0; i < (int)current.childCount; i++)
+            for (int i = 0; i < current.childCount; i++)
             {
                 current.GetChild(i).GetComponentInChildren<MeshRenderer>().sharedMaterial = mat;
             }
@@ -149,7 +149,7 @@ public class GearMatUse : MonoBehaviour
         Transform current = ts.FindChild("Obj");
         if (current != null)
         {
-            for (int i = 0; i < (int)current.childCount; i++)
+            for (int i = 0; i < current.childCount; i++)
             {
                 // The check uses the part's parent name, not the name of the Obj child. Children
                 // that have no mesh renderer are skipped.

@@ -86,7 +86,7 @@ public class GearMotorBtn : PropBtnBase, IDragHandler, IBeginDragHandler, IEndDr
     {
         // The prefab path is "Play/" plus the enum name, so the object type names have to match
         // resource names.
-        _mineObj = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Play/" + _gearObjType.ToString())) as GameObject;
+        _mineObj = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Play/" + _gearObjType.ToString()));
         _mineObj.transform.localScale = Vector3.one;
 
         //禁止摄像机拖动

@@ -126,7 +126,7 @@ public class GearStepConfig : IConfig
     {
         get
         {
-            return ConfigUtils.GetConfig<GearStepConfig>() as GearStepConfig;
+            return ConfigUtils.GetConfig<GearStepConfig>();
         }
     }
 

@@ -166,7 +166,7 @@ public class GearTaskConfig : IConfig
     {
         get
         {
-            return ConfigUtils.GetConfig<GearTaskConfig>() as GearTaskConfig;
+            return ConfigUtils.GetConfig<GearTaskConfig>();
         }
     }
     public GearTaskConfigItem Get(int index)

@@ -279,7 +279,7 @@ public class InfoPanelNode : Node
                 m_CurrentStaticTipPanel.Close(true);
             }
             m_CurrentShowWheel = data;
-            m_CurrentStaticTipPanel = PageManager.Instance.CurrentPage.AddNode<TDRAxisBoxNode>(true, data) as TDRAxisBoxNode;
+            m_CurrentStaticTipPanel = PageManager.Instance.CurrentPage.AddNode<TDRAxisBoxNode>(true, data);
         }
     }
 
@@ -369,7 +369,7 @@ public class InfoPanelNode : Node
             // top of the axis.
             anchor.transform.localPosition = -data._relaAxisGo.transform.forward * HalfAxisLength;
 
-            TDRAxisRotateSpeedBoxNode node = (Instantiate(ResourceLoadUtils.Load<GameObject>("UI/Nodes/TDRAxisRotateSpeedBoxNode", false)) as GameObject).GetComponent<TDRAxisRotateSpeedBoxNode>();
+            TDRAxisRotateSpeedBoxNode node = Instantiate(ResourceLoadUtils.Load<GameObject>("UI/Nodes/TDRAxisRotateSpeedBoxNode", false)).GetComponent<TDRAxisRotateSpeedBoxNode>();
             node.transform.SetParent(transform.FindChild("PanelParent"));
             node.Init(data, anchor, false);
             m_SpeedNodeList.Add(node);
@@ -444,7 +444,7 @@ public class InfoPanelNode : Node
 
 
         GearHelpManager.Instance.CameraOperateBase.TransToFormulaView();
-        m_CurrentFormularBoxNode = PageManager.Instance.CurrentPage.AddNode<FormulaBoxNode>(true, m_FormulaAxisList) as FormulaBoxNode;
+        m_CurrentFormularBoxNode = PageManager.Instance.CurrentPage.AddNode<FormulaBoxNode>(true, m_FormulaAxisList);
 
         NormalGearMaterial(true);
 

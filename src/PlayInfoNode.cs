@@ -136,7 +136,7 @@ public class PlayInfoNode : Node, IGearInfoBase
 
         Transform uiParent = _gearCountPrefab.transform.parent.FindChild("UIParent");
 
-        GameObject tempGo = GameObject.Instantiate(_gearCountPrefab.gameObject) as GameObject;
+        GameObject tempGo = GameObject.Instantiate(_gearCountPrefab.gameObject);
         // The label is the gear's type cast to int, followed by localized string 10018.
         tempGo.GetComponent<Text>().text = ((int)GearHelpManager.Instance._select.GetComponent<CylinderMeshGenerator>()._type).ToString() + LocalizationConfig.Instance.GetStringById(10018);
         tempGo.transform.SetParent(uiParent);
@@ -167,7 +167,7 @@ public class PlayInfoNode : Node, IGearInfoBase
         var tempDebug = GearHelpManager.Instance.GearDataBase.GetWheelDic();
         foreach (GameObject item in tempDebug.Keys)
         {
-            GameObject tempGo = GameObject.Instantiate(_gearCountPrefab.gameObject) as GameObject;
+            GameObject tempGo = GameObject.Instantiate(_gearCountPrefab.gameObject);
             tempGo.GetComponent<Text>().text = ((int)item.GetComponent<CylinderMeshGenerator>()._type).ToString() + LocalizationConfig.Instance.GetStringById(10018);
             tempGo.transform.SetParent(uiParent);
             tempGo.transform.localScale = Vector3.one;
@@ -200,7 +200,7 @@ public class PlayInfoNode : Node, IGearInfoBase
         // Only shafts (IsColumn) get speed labels; gear wheels are skipped.
         if (item.GetComponent<CylinderMeshGenerator>() != null && item.GetComponent<CylinderMeshGenerator>().IsColumn)
         {
-            GameObject tempGo = GameObject.Instantiate(_gearSpeedPrefab.gameObject) as GameObject;
+            GameObject tempGo = GameObject.Instantiate(_gearSpeedPrefab.gameObject);
             // The shown speed is divided by 6 and formatted with a limit of 5.
             tempGo.GetComponent<Text>().text = GearMiscUtils.FloatToStringFLimit(GearModuleManager.GetShowSpeed(item) / 6f, 5);
             tempGo.transform.SetParent(uiParent);
@@ -244,7 +244,7 @@ public class PlayInfoNode : Node, IGearInfoBase
 
         Transform uiParent = _gearCountPrefab.transform.parent.FindChild("UIParent");
 
-        GameObject tempGo = GameObject.Instantiate(_gearSpeedPrefab.gameObject) as GameObject;
+        GameObject tempGo = GameObject.Instantiate(_gearSpeedPrefab.gameObject);
         // A shaft in neither rotate dictionary is not turning and shows "0".
         if (GearModuleManager.ManualRotateDic.ContainsKey(hehe.gameObject) || GearModuleManager.AutoRotateDic.ContainsKey(hehe.gameObject))
         {

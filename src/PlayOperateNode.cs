@@ -513,7 +513,7 @@ public class PlayOperateNode : Node, IGearOperateBase
 	/// </summary>
 	private void FinishCurLevel()
 	{
-		var addNodeTemp = PageManager.Instance.CurrentPage.AddNode<GameSuccessNode>() as GameSuccessNode;
+		var addNodeTemp = PageManager.Instance.CurrentPage.AddNode<GameSuccessNode>();
 		var name = "Play_" + (int)(PlaySelectLevelNode.CurrentLevel);
 		if (!string.IsNullOrEmpty(ModuleLocalData.Instance.GetCurrentItem().name))
 		{
@@ -1315,7 +1315,7 @@ public class PlayOperateNode : Node, IGearOperateBase
 		// on "12" for obstacles and "Default" for everything else.
 		foreach (Transform t in go.transform.FindChild("Obj"))
 		{
-			((Transform)t).gameObject.layer = LayerMask.NameToLayer("8");
+			t.gameObject.layer = LayerMask.NameToLayer("8");
 		}
 
 		go.GetComponent<HighlightableObject>().ConstantOn(new Color(180 / 255f, 1f, 0, 255f));
@@ -1664,7 +1664,7 @@ public class PlayOperateNode : Node, IGearOperateBase
 	{
 		// The effect appears after 0.15 s, and the fly sound plays 1.8 s after that.
 		yield return new WaitForSeconds(0.15f);
-		var ef = GameObject.Instantiate(_openEffect) as GameObject;
+		var ef = GameObject.Instantiate(_openEffect);
 		ef.name = "PlayEffect";
 		ef.transform.position = PlayTaskData.Instance.GetSuccessFinalPos();
 		yield return new WaitForSeconds(1.8f);

@@ -690,7 +690,7 @@ public class PlayTaskData
 			_playMissionNode.Close(true);
 			_playMissionNode = null;
 		}
-		_playMissionNode = PageManager.Instance.CurrentPage.AddNode<PlayMissionNode>(true) as PlayMissionNode;
+		_playMissionNode = PageManager.Instance.CurrentPage.AddNode<PlayMissionNode>(true);
     	this._playMissionNode.SetFirstGoalText(this._curStep._tip);
     	this._playMissionNode.SetInfo(GearLevelConfig.Instance.Get((int)PlaySelectLevelNode.CurrentLevel));
 		AllUIFadeIn();
@@ -1064,7 +1064,7 @@ public class PlayTaskData
 		_tipBallUIRect.localScale = Vector3.one;
 		// The start offset is the element width scaled by the screen ratio, used for both x and y,
 		// so the ball starts near the bottom-left and ends the same distance below the top.
-		float startX = ((float)_tipBallUIRect.sizeDelta.x) * TDRAxisRotateSpeedBoxNode.CalcRatio();
+		float startX = _tipBallUIRect.sizeDelta.x * TDRAxisRotateSpeedBoxNode.CalcRatio();
 		_tipBallStartPos = new Vector3(startX, startX, 0);
 		_tipBallDestPos = new Vector3(startX, Screen.height - startX, 0);
 		_tipBallAnimationTimer = 1f;

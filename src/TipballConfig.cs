@@ -115,7 +115,7 @@ public class TipballConfig : IConfig
     {
         get
         {
-            return ConfigUtils.GetConfig<TipballConfig>() as TipballConfig;
+            return ConfigUtils.GetConfig<TipballConfig>();
         }
     }
 

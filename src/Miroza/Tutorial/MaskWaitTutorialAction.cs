@@ -10,7 +10,7 @@ namespace Miroza.Tutorial
         {
             // A copy of the arrow prefab serves as the mask; only its image and rect are used
             // here.
-            _mask = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Tutorial/TutorialArrow", false)) as GameObject;
+            _mask = GameObject.Instantiate(ResourceLoadUtils.Load<GameObject>("Tutorial/TutorialArrow", false));
             _mask.SetActive(false);
             RectTransform rect = _mask.GetComponent<RectTransform>();
             rect.SetParent(TutorialUIManager.Instance.SwitchTransform);

@@ -59,7 +59,7 @@ namespace Miroza.Tutorial
         {
             if (_pointer == null)
             {
-                _pointer = (Instantiate(Resources.Load<GameObject>("Tutorial/TutorialArrow")) as GameObject).transform;
+                _pointer = Instantiate(Resources.Load<GameObject>("Tutorial/TutorialArrow")).transform;
                 _pointer.SetParent(SwitchTransform, false);
             }
             _pointer.gameObject.SetActive(true);
