@@ -90,6 +90,8 @@ public class FormulaBoxNode : Node
 
     private void CalcResultWidth()
     {
+        GearMiscUtils.Fraction resultFrac = GearModuleManager.GetSpeedByGameObject(m_FormulaAxisList[0]._relaAxisGo);
+        SetWidthByFraction(ref m_ResultWidth, new GearMiscUtils.Fraction(Mathf.Abs(resultFrac._numerator), resultFrac._denominator));
     }
     private void CalcFormulaWidth()
     {
@@ -104,7 +106,10 @@ public class FormulaBoxNode : Node
         {
             m_FormulaPadWidth += (SignInterval * 2 + CrossWidth);
             int temp = 0;
-            SetWidthByFraction(ref temp, m_FormulaAxisList[i + 1]._relaAxisGo);
+            // The pair shows its tooth ratio, which is the driven axis's speed over the driving one's.
+            GearMiscUtils.Fraction driven = GearModuleManager.GetSpeedByGameObject(m_FormulaAxisList[i]._relaAxisGo);
+            GearMiscUtils.Fraction driving = GearModuleManager.GetSpeedByGameObject(m_FormulaAxisList[i + 1]._relaAxisGo);
+            SetWidthByFraction(ref temp, new GearMiscUtils.Fraction(Mathf.Abs(driven._numerator * driving._denominator), Mathf.Abs(driven._denominator * driving._numerator)));
             m_FormulaPadWidth += temp;
         }
         m_FormulaPadWidth += SignInterval * 2 + EqualSignWidth + m_ResultWidth;
@@ -122,9 +127,8 @@ public class FormulaBoxNode : Node
     /// Width of a fraction is its longer digit count times CharacterWidth. For example, 12/5 gives
     /// 2 * 53 = 106. Returns true when the denominator is 1, meaning it is drawn as a whole number.
     /// </summary>
-    private bool SetWidthByFraction(ref int width, GameObject obj)
+    private bool SetWidthByFraction(ref int width, GearMiscUtils.Fraction endFrac)
     {
-        GearMiscUtils.Fraction endFrac = GearModuleManager.GetSpeedByGameObject(obj);
         int numeratorWidth = endFrac._numerator.ToString().Length;
         int denominatorWidth = endFrac._denominator.ToString().Length;
         if (endFrac._denominator == 1)

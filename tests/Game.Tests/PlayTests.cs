@@ -492,14 +492,14 @@ public class PlayTests
     }
 
     /// <summary>
-    /// The free build's motor with a 24-tooth gear on its axle and a 12-tooth gear meshing beside it.
+    /// The free build's motor with a 24-tooth gear on its axle and a 12-tooth (or the given) gear meshing beside it.
     /// </summary>
-    static PlayOperateNode FreeMachine()
+    static PlayOperateNode FreeMachine(string gear = "TwelveGear")
     {
         PlayOperateNode op = Pick("Parent/free");
         DragGear(op.transform.Find("ShowGroup/Motor"), new Vector3(-5, 0, 0));
         DragGear(Prop(op, "TwentyFourGear"), new Vector3(-5, 0, 0));
-        DragGear(Prop(op), new Vector3(1.5f, 0, 0));
+        DragGear(Prop(op, gear), new Vector3(1.5f, 0, 0));
         return op;
     }
 
@@ -624,6 +624,17 @@ public class PlayTests
         Program.Frames(1);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<TDRAxisRotateSpeedBoxNode>());
         Assert.DoesNotContain("Exception", _log.ToString());
+
+        // A 10-tooth gear shows 12/5 and 38 2/5; the background is as wide as those, not the axles' speeds:
+        // 156 + 246 + 74 + 156 + 90 + 106 + 114 + 159 + 130.
+        FreeMachine("TenGear");
+        Program.FindButton("CloseSpeed").onClick.Invoke();
+        Program.Frames(10);
+        UnityEngine.Object.FindObjectsOfType<TDRAxisRotateSpeedBoxNode>()[1].OnPointerClick(null);
+        Program.Frames(200);
+        FormulaBoxNode formula = UnityEngine.Object.FindObjectOfType<FormulaBoxNode>();
+        Assert.Equal("16|24|10|16|12|5|38|2|5", Texts(formula));
+        Assert.Equal(1231f, formula.transform.Find("BG").GetComponent<RectTransform>().sizeDelta.x);
     }
 
     static Material[] Shown(GameObject gear)
